@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct SetMove {
+    public SetChange change;
+    public SetAction action;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum TFILE_TYPE
+{
+    URL,
+    RESOURCE,
+    STREAMINGASSET,
+    LOCALFILE,
+    ANOTHER
+}
