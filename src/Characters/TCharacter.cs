@@ -317,63 +317,63 @@ public class TCharacter : MonoBehaviour
             }
             if (t.name == (string)(model.bonename["LeftLipCorner"]))
             {
-                unitynode[(int)E_NODE.left_lip_corner] = t;
+                unitynode[(int)E_NODE.LeftLipCorner] = t;
             }
             if (t.name == (string)(model.bonename["LeftLipLower"]))
             {
-                unitynode[(int)E_NODE.left_lip_lower] = t;
+                unitynode[(int)E_NODE.LeftLipLower] = t;
             }
             if (t.name == (string)(model.bonename["LeftLipUpper"]))
             {
-                unitynode[(int)E_NODE.left_lip_upper] = t;
+                unitynode[(int)E_NODE.LeftLipUpper] = t;
             }
 
             if (t.name == (string)(model.bonename["RightLipCorner"]))
             {
-                unitynode[(int)E_NODE.right_lip_corner] = t;
+                unitynode[(int)E_NODE.RightLipCorner] = t;
             }
             if (t.name == (string)(model.bonename["RightLipLower"]))
             {
-                unitynode[(int)E_NODE.right_lip_lower] = t;
+                unitynode[(int)E_NODE.RightLipLower] = t;
             }
             if (t.name == (string)(model.bonename["RightLipUpper"]))
             {
-                unitynode[(int)E_NODE.right_lip_upper] = t;
+                unitynode[(int)E_NODE.RightLipUpper] = t;
             }
 
             if (t.name == (string)(model.bonename["RightEyelidLower"]))
             {
-                unitynode[(int)E_NODE.right_eyelid_lower] = t;
+                unitynode[(int)E_NODE.RightEyelidLower] = t;
             }
             if (t.name == (string)(model.bonename["RightEyelidUpper"]))
             {
-                unitynode[(int)E_NODE.right_eyelid_upper] = t;
+                unitynode[(int)E_NODE.RightEyelidUpper] = t;
             }
             if (t.name == (string)(model.bonename["LeftEyelidLower"]))
             {
-                unitynode[(int)E_NODE.left_eyelid_lower] = t;
+                unitynode[(int)E_NODE.LeftEyelidLower] = t;
             }
             if (t.name == (string)(model.bonename["LeftEyelidUpper"]))
             {
-                unitynode[(int)E_NODE.left_eyelid_upper] = t;
+                unitynode[(int)E_NODE.LeftEyelidUpper] = t;
             }
 
             if (t.name == (string)(model.bonename["LeftInnerBrow"]))
             {
-                unitynode[(int)E_NODE.left_inner_brow] = t;
+                unitynode[(int)E_NODE.LeftInnerBrow] = t;
             }
             if (t.name == (string)(model.bonename["LeftIOuterBrow"]))
             {
-                unitynode[(int)E_NODE.left_outer_brow] = t;
+                unitynode[(int)E_NODE.LeftIOuterBrow] = t;
             }
 
             if (t.name == (string)(model.bonename["RightInnerBrow"]))
             {
-                unitynode[(int)E_NODE.right_inner_brow] = t;
+                unitynode[(int)E_NODE.RightInnerBrow] = t;
             }
             if (t.name == (string)(model.bonename["RightIOuterBrow"]))
             {
-                unitynode[(int)E_NODE.right_outer_brow] = t;
+                unitynode[(int)E_NODE.RightIOuterBrow] = t;
             }
         }      	
 	}
@@ -4173,7 +4173,7 @@ public class TCharacter : MonoBehaviour
             if (expressionFirstCalled)
             {
                 expressionDefaultVertices.Clear();
-                for (int i = (int)E_NODE.left_lip_corner; i <= (int)E_NODE.right_outer_brow; i++)
+                for (int i = (int)E_NODE.LeftLipCorner; i <= (int)E_NODE.RightIOuterBrow; i++)
                 {
                     if (unitynode[i] != null)
                     {
@@ -4201,12 +4201,12 @@ public class TCharacter : MonoBehaviour
                 }
 
                         
-                for (int i = (int)E_NODE.left_lip_corner; i <= (int)E_NODE.right_outer_brow; i++)
+                for (int i = (int)E_NODE.LeftLipCorner; i <= (int)E_NODE.RightIOuterBrow; i++)
                 {
                     if (unitynode[i] != null)
                     {
                         Vector3 bn = new Vector3(unitynode[i].transform.localPosition.x, unitynode[i].transform.localPosition.y, unitynode[i].transform.localPosition.z);
-                        int bti = i - (int)(E_NODE.left_lip_corner);
+                        int bti = i - (int)(E_NODE.LeftLipCorner);
                         Vector3 bt = (Vector3)expressionDefaultVertices[bti];
                         Vector3 expression = new Vector3(expressionNode[(int)manmove.expression.type].bonename[i].mx, expressionNode[(int)manmove.expression.type].bonename[i].my, expressionNode[(int)manmove.expression.type].bonename[i].mz);
                         if (expression == Vector3.zero)
@@ -4338,16 +4338,16 @@ public class TCharacter : MonoBehaviour
         if (manmove.expression.isStarted)
         {
             int endIndex = 0;
-            for (int i = (int)E_NODE.left_lip_corner; i <= (int)E_NODE.right_outer_brow; i++)
+            for (int i = (int)E_NODE.LeftLipCorner; i <= (int)E_NODE.RightIOuterBrow; i++)
             {
                 if (unitynode[i] != null)
                 {
                     try
                     {
-                        if(i > ((int)E_NODE.left_lip_corner -1) && !expressionEnd[i])
+                        if(i > ((int)E_NODE.LeftLipCorner -1) && !expressionEnd[i])
                         {
                         Vector3 currentBoneVect = new Vector3(unitynode[i].transform.localPosition.x, unitynode[i].transform.localPosition.y, unitynode[i].transform.localPosition.z);
-                        endIndex = i - (int)E_NODE.left_lip_corner;
+                        endIndex = i - (int)E_NODE.LeftLipCorner;
                         Vector3 targetVect = (Vector3)expressionTargets[endIndex];
                         float distance = Mathf.Abs(Vector3.Distance(targetVect, currentBoneVect));
                         if (distance > 0.0f || distance < 0.0f)

@@ -188,12 +188,13 @@ public class TMove : MonoBehaviour {
 		bouncedeg = bounce;
 		this.ylevel = ylevel;
 		maxmy = -100000.0f;
+		timer = Time.deltaTime;
 		status = true;
 	}
 	
 	// physcis based trajectory
 	public void Throw(ref float mx, ref float my, ref float mz){
-		float timer = Time.deltaTime;
+		float timer = this.timer;
 		mx = tsx + spx*timer;
 		my = tsy + spy*timer - 0.5f*gg*timer*timer;
 		mz = tsz + spz*timer;
@@ -212,6 +213,7 @@ public class TMove : MonoBehaviour {
 			tsy = my;
 			tsz = mz;
 			maxmy = -100000.0f;
+			this.timer = Time.deltaTime;
 		}
 	}
 

@@ -935,16 +935,6 @@ public struct SSwing {	// yaw and roll
 	public Node diffroot;
 };
 
-public struct SWalk{
-	public bool  trigger;
-	public bool  status;
-	public float  x;
-	public float  y;
-	public float  z;
-	public float  speed;
-	public float  stride;
-	public bool wait;
-};
 public struct PropMovepos{
 	public bool  trigger;
 	public bool  status;

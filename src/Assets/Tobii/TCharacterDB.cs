@@ -215,7 +215,7 @@ public class TCharacterDB : MonoBehaviour
 		//XMLをロードする仕様を無くしたので Ver1形式 じゃないと動かない
 		string	xml = null;
 		
-		if (tempfiletype == TFILE_TYPE.WWW || tempfiletype == TFILE_TYPE.LOCALFILE)
+		if (tempfiletype == TFILE_TYPE.URL || tempfiletype == TFILE_TYPE.LOCALFILE)
 		{
 			//万が一プロパティファイルが添付されていないときサーバ側にロードするようにする
 			//エラー処理も併せて行う

@@ -260,7 +260,7 @@ public class TCamera : MonoBehaviour
 				  E_PARSER_PARAMETER_IS.EPPI_SPECIFIED, E_PARSER_PARAMETER_IS.EPPI_SPECIFIED, E_PARSER_PARAMETER_IS.EPPI_SPECIFIED,
 				  E_PARSER_PARAMETER_IS.EPPI_SPECIFIED, speed, speedType);
 		switch (targettype) {
-			case E_CAMERA_TARGET.ECT_CHARA:
+			case E_CAMERA_TARGET.ECT_CHARACTER:
 				trbase = 2;
 				hldirX = 0.27f;
 				trgtdist = 1.65f;
@@ -533,7 +533,7 @@ public class TCamera : MonoBehaviour
 				  E_PARSER_PARAMETER_IS.EPPI_SPECIFIED, E_PARSER_PARAMETER_IS.EPPI_SPECIFIED, E_PARSER_PARAMETER_IS.EPPI_SPECIFIED,
 				  E_PARSER_PARAMETER_IS.EPPI_SPECIFIED, speed, speedType);
 		switch (targettype1) {
-			case E_CAMERA_TARGET.ECT_CHARA:
+			case E_CAMERA_TARGET.ECT_CHARACTER:
 				TCharacter tc1;
 				tc1 = (TCharacter)target1;	// キャラ
 				tc1.getHeadAlignment2 (ref lBase1, ref rBase1, ref zTgt1, ref nBase1, ref tlf1, ref brt1, ref h1rotX);
@@ -565,7 +565,7 @@ public class TCamera : MonoBehaviour
 				return;
 		}
 		switch (targettype2) {
-			case E_CAMERA_TARGET.ECT_CHARA:
+			case E_CAMERA_TARGET.ECT_CHARACTER:
 				TCharacter tc2;
 				tc2 = (TCharacter)target2;	// キャラ
 				tc2.getHeadAlignment2 (ref lBase2, ref rBase2, ref zTgt2, ref nBase2, ref tlf2, ref brt2, ref h2rotX);
@@ -960,7 +960,7 @@ public class TCamera : MonoBehaviour
 		cammove.revolve.ry = ry;
 		cammove.revolve.speed = speed;
 		switch (targettype) {
-			case E_CAMERA_TARGET.ECT_CHARA:
+			case E_CAMERA_TARGET.ECT_CHARACTER:
 				TCharacter tc;
 				tc = (TCharacter)target;	// キャラ
 				tc.getHeadAlignment2 (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref rotX);
@@ -1057,7 +1057,7 @@ public class TCamera : MonoBehaviour
 		if (cammove.move.trigger) {
 			cammove.move.trigger = false;
 			cammove.closeup.track = false;
-			if (cammove.move.transition == E_CAMERA_TRANSITION.ECTI_NONE) {
+			if (cammove.move.transition == E_CAMERA_TRANSITION.ECT_IMMEDIATE) {
 				camdata.x = cammove.move.x;
 				camdata.y = cammove.move.y;
 				camdata.z = cammove.move.z;
@@ -1086,7 +1086,7 @@ public class TCamera : MonoBehaviour
 			cammove.scatch.track = false;
 			cammove.twoshot.track = false;
 			cammove.revolve.status = false;
-			if (cammove.closeup.transition == E_CAMERA_TRANSITION.ECTI_NONE) {
+			if (cammove.closeup.transition == E_CAMERA_TRANSITION.ECT_IMMEDIATE) {
 				camdata.x = 0;
 				camdata.y = 0;
 				camdata.z = 0;
@@ -1123,7 +1123,7 @@ public class TCamera : MonoBehaviour
 			cammove.scatch.track = false;
 			cammove.closeup.track = false;
 			cammove.revolve.status = false;
-			if (cammove.twoshot.transition == E_CAMERA_TRANSITION.ECTI_NONE) {
+			if (cammove.twoshot.transition == E_CAMERA_TRANSITION.ECT_IMMEDIATE) {
 				camdata.x = cammove.twoshot.x;
 				camdata.y = cammove.twoshot.y;
 				camdata.z = cammove.twoshot.z;
@@ -1895,7 +1895,7 @@ public class TCamera : MonoBehaviour
 		float mposx, mposy, mposz;
 		float distxz;
 		float czcitaX, czcitaY;
-		if(cammove.closeup.targettype == E_CAMERA_TARGET.ECT_CHARA){
+		if(cammove.closeup.targettype == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)cammove.closeup.target;	// キャラ
 			tc.getHeadAlignment2 (ref lBase3, ref rBase3, ref zTgt3, ref nBase3, ref tlf3, ref brt3, ref h3rotX);
@@ -1960,7 +1960,7 @@ public class TCamera : MonoBehaviour
 		float tarposx, tarposy, tarposz, mposx, mposy, mposz, distxz;
 		float czcitaY, czcitaX;
 
-		if(cammove.twoshot.targettype1 == E_CAMERA_TARGET.ECT_CHARA){
+		if(cammove.twoshot.targettype1 == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)cammove.twoshot.target1;	// キャラ
 			tc.getHeadAlignment2 (ref lBase3, ref rBase3, ref zTgt3, ref nBase3, ref tlf3, ref brt3, ref h3rotX);
@@ -1987,7 +1987,7 @@ public class TCamera : MonoBehaviour
 			brt3.y = p3brty;
 			brt3.z = p3brtz;
 		} else {return;}
-		if(cammove.twoshot.targettype2 == E_CAMERA_TARGET.ECT_CHARA){
+		if(cammove.twoshot.targettype2 == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)cammove.twoshot.target2;	// キャラ
 			tc.getHeadAlignment2 (ref lBase4, ref rBase4, ref zTgt4, ref nBase4, ref tlf4, ref brt4, ref h4rotX);
@@ -2052,7 +2052,7 @@ public class TCamera : MonoBehaviour
 	{
 		float d2tlfx = 0, d2tlfy = 0, d2tlfz = 0, d2brtx = 0, d2brty = 0, d2brtz = 0;
 		float scsy = 0;
-		if(cammove.scatch.targettype == E_CAMERA_TARGET.ECT_CHARA){
+		if(cammove.scatch.targettype == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)target;
 			Vector3 lBase = Vector3.zero;
@@ -2092,7 +2092,7 @@ public class TCamera : MonoBehaviour
 		Vector3 brt = Vector3.zero;
 		float trgtposx, trgtposy, trgtposz;
 		float mposx, mposy, mposz, distxz;
-		if(cammove.scatch.targettype == E_CAMERA_TARGET.ECT_CHARA){
+		if(cammove.scatch.targettype == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)target;
 			tc.getHeadAlignment2 (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref vrotX);

@@ -75,7 +75,7 @@ public class tvmlplayer : MonoBehaviour {
 	void Awake(){
 		wwidth = 883;
 		wheight = (int)(0.5625f * (wwidth - 30) + 55);
-		Screen.SetResolution (wwidth, wheight, false);
+		UnityEngine.Screen.SetResolution (wwidth, wheight, false);
 	}
 
 // Use this for initialization

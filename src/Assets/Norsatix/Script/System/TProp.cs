@@ -204,7 +204,7 @@ public class TProp : MonoBehaviour
 
             m_propInstance.GetComponent<Renderer>().enabled = true;
         }
-        else {m_propInstance.GetComponent<Renderer>().enabled = false;} 
+        else if (m_propInstance.GetComponent<Renderer>() != null) {m_propInstance.GetComponent<Renderer>().enabled = false;} 
 
         Visible(isActive);
         this.calc();
@@ -722,7 +722,7 @@ public class TProp : MonoBehaviour
         if (targettype == E_CAMERA_TARGET.ECT_CHARACTER)
         {
             E_NODE node;
-            if (joint == E_JOINT.Hips)
+            if (joint == E_JOINT.Root)
             {
                 node = E_NODE.root;
             }
@@ -1239,6 +1239,7 @@ public class TProp : MonoBehaviour
 
         // Rendererコンポーネント郡を取得
         Renderer[] renderers = m_propInstance.GetComponentsInChildren<Renderer>();
+        if (renderers.Length == 0) { dx = m_propInstance.transform.position.x; dy = m_propInstance.transform.position.y; dz = m_propInstance.transform.position.z; return; } // 描画物がなければモデルの位置
         if (renderers.Length > 0)
         {
             foreach (Renderer renderer in renderers)

@@ -83,6 +83,7 @@ public class TSuper : MonoBehaviour {
 
     //スーパーをアクティブにする
     this.isActive = true;
+    this.guiTextComp.enabled = true;//描画オン (initialize でオフにしたまま)
   }
 
   public void SuperOff() {
