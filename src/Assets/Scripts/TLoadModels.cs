@@ -59,6 +59,7 @@ public class TLoadModels : MonoBehaviour
     IEnumerator LoadModel_core()
     {
 		m_gameObject = null;
+		loadmodelerror = 0;
         switch ( m_filetype )
         {
             case TFILE_TYPE.RESOURCE:
@@ -96,7 +97,7 @@ public class TLoadModels : MonoBehaviour
 				break;
         }
 
-        while (m_gameObject == null)
+        while (m_gameObject == null && loadmodelerror == 0)
         {
 			yield return 0;
         }

@@ -560,6 +560,7 @@ public class TTS : MonoBehaviour
 		case TFILE_TYPE.ANOTHER:
 			break;
 		}
+		if (GetComponent<AudioSource>().clip == null) { this.run_thread = false; yield break; }	// 読み込めなかったとき
 		wc = Mathf.Acos((-0.5f + 2 * AdjustVoiceLPF - 0.5f * AdjustVoiceLPF * AdjustVoiceLPF) / (AdjustVoiceLPF));
         Sampling_Rate = GetComponent<AudioSource>().clip.frequency;
         lipsyncLevel = lipsyncLevel_Talkfile;

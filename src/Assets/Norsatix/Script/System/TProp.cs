@@ -231,6 +231,7 @@ public class TProp : MonoBehaviour
     {
         // 初期化
         m_propData = new PropData();
+        m_propData.scale = Vector3.one; // 位置指定までの大きさ (構造体の既定値は0)
         this.isActive = true;
 
         this.name = tname;

@@ -1084,7 +1084,7 @@ public class TDrawing : MonoBehaviour
                 DrawingInstance.GetComponent<GUITexture>().color = new Color(color.r, color.g, color.b, transparent);
             }
         }
-
+        fadeStatus = false; // フェード終了
     }
 
     private static float ParseFloat(string value)

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 /// <summary>
 /// TVMLエンジン
-/// スクリプトを毎フレーム1行ずつ tvmlparser で解釈し、各DBのオブジェクトへ振り分ける。
+/// 毎フレーム、待ちになるまでスクリプトを1行ずつ tvmlparser で解釈し、各DBのオブジェクトへ振り分ける。
 /// wait=yes は各オブジェクトの setXxxAsync / getXxxAsync / getStatusXxx の組で待つ。
 /// TCameraDB は Awake で付ける (TCameraDB.Awake が tvmlengine を探すので RequireComponent にはしない)。
 /// </summary>
@@ -232,7 +232,11 @@ public class tvmlengine : MonoBehaviour
 				playing = false;
 				break;
 			}
-			RunLine(cur.index++);
+			try {
+				RunLine(cur.index++);
+			} catch (Exception e) {
+				TError.Log(gameObject, "Error: " + cur.lines[cur.index - 1].Trim(), e);
+			}
 			FlushError();
 		}
 		FlushError();
@@ -271,12 +275,7 @@ public class tvmlengine : MonoBehaviour
 		}
 		// 引数なしの「wait()」はパーサが誤ってエラーを出すが既定値で実行できる
 		if (rest.Substring(pos + 1).Trim() == ")") TError.ResetError();
-
-		try {
-			Dispatch(ev, cmd);
-		} catch (Exception e) {
-			TError.Log(gameObject, "Error: " + text, e);
-		}
+		Dispatch(ev, cmd);
 	}
 
 	// TError のメッセージを行と行番号つきでログファイルに追記する (tvmlplayer が開始時に空にするファイル)
@@ -823,6 +822,7 @@ public class tvmlengine : MonoBehaviour
 			break;
 		}
 		case "prop:wait_throw":
+			// prop:throw の TMove の状態で待つ
 			Hold(p.GetComponent<TMove>().statusThrow, null);
 			break;
 		case "prop:attach": {
@@ -1020,6 +1020,7 @@ public class tvmlengine : MonoBehaviour
 			foreach (TCamera tc in cameradb.caminstance) tc.GetComponent<Camera>().backgroundColor = (Color)bgcolor;
 			break;
 		case "cgenv:loadscene":
+			// ここにはシーンを読み込む手段がない
 			Err("cgenv:loadscene is not supported: no scene can be loaded here (name=" + n + ")");
 			break;
 
@@ -1077,12 +1078,13 @@ public class tvmlengine : MonoBehaviour
 			break;
 		}
 		case "direct:pop":
-			if (stack.Count == 0) { Err("pop: nothing was pushed"); break; }
-			Use(stack.Pop());
+			// 積んだ位置へ戻る (一度戻った後の pop では積まれていないので何もしない)
+			if (stack.Count > 0) Use(stack.Pop());
 			break;
 
 		// ---- developper
 		case "developper:runmethod": {
+			// 名前のオブジェクトにメソッドを SendMessage で送る
 			GameObject go = GameObject.Find(n);
 			if (!Found(go, "object", n)) break;
 			go.SendMessage(S("method"));
@@ -1214,6 +1216,12 @@ public class tvmlengine : MonoBehaviour
 	void ResetScene()
 	{
 		if (!initialized) initialize();
+		for (int i = 0; i < characterdb.GetNumberOfCharacters(); i++) {
+			// 消えるまでの間に動かないように (共有のモーションDBも空にするため)
+			TCharacter tc = characterdb.getCharacterByid(i);
+			Safe(tc.clearStatus);
+			tc.enabled = false;
+		}
 		Safe(characterdb.deleteAllCharacters);
 		characterdb.modeldb.Clear();	// deleteAllModels は TLoadModels を消してしまうので使わない
 		Safe(() => { cameradb.deleteAllCameras(); DummyCamera(); });
