@@ -5,11 +5,12 @@ cd "$(dirname "$0")"
 ./build.sh
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+out=$(mktemp)
 set +e
-xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -parallel none "$@" | tee /tmp/tvml-test-output.txt
+xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -parallel none "$@" | tee "$out"
 rc=${PIPESTATUS[0]}
 set -e
-summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/tvml-test-output.txt | tail -1)
+summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" "$out" | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
 failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
