@@ -15,7 +15,7 @@ namespace UnityEngine {
 
 		static int Px(float f, int screen) {
 			int p = (int)(System.Math.Min(System.Math.Max(f, 0f), 1f) * screen + 0.5f);
-			return p > 0 ? p : 1;
+			return p;
 		}
 	}
 }

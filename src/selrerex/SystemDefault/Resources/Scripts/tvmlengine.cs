@@ -216,6 +216,8 @@ public class tvmlengine : MonoBehaviour
 	void Update()
 	{
 		frame++;
+		// 字幕の後に行が進んだら次のフレームで表示時間を数え始める (同じフレームでは字幕がまだ描かれていない)
+		if (captionLines > 0) { captionLines = -1; Safe(() => subtitle.LineNumberListner(1)); }
 		UpdateThrow();
 		FlushError();
 		if (!playing || paused || cur == null) return;
@@ -247,7 +249,7 @@ public class tvmlengine : MonoBehaviour
 		string text = cur.lines[row].Trim();
 		lineNumber = row + 1;
 		TError.SetPlayRow(row);
-		if (captionLines >= 0) { captionLines++; Safe(() => subtitle.LineNumberListner(captionLines)); }
+		if (captionLines >= 0) captionLines++;
 
 		// コメントはここで読み飛ばす (パーサは1行の /* */ の後をずっとコメント扱いにするため)
 		if (cur.comment) { cur.comment = !text.EndsWith("*/"); return; }
@@ -935,6 +937,7 @@ public class tvmlengine : MonoBehaviour
 		case "title:on":
 			drawingdb.OpenBase(TITLE, "0%", "0%", string.Empty, "100%", "100%", "100", S("bg") == "white" ? "#ffffff" : S("bg") == "black" ? "#000000" : S("bg"));
 			drawingdb.SetText(TITLE + ":text", S("text"), TITLE, "0%", "0%", string.Empty, "100%", "100%", "center", "clip", "ja", "transparent", "100%");
+			drawingdb.Search(TITLE + ":text").DrawingText.GetComponent<GUIText>().color = S("bg") == "white" ? Color.black : Color.white;	// 白地に白文字にしない
 			drawingdb.Search(TITLE).Display("on");
 			break;
 		case "title:off":
