@@ -123,6 +123,7 @@ public class TSound : MonoBehaviour {
             AudioObject.GetComponent<AudioSource>().time = From ;
         }
         AudioObject.GetComponent<AudioSource>().Play();
+        playStatus = IsPlaying;	// 再開した音も wait_play で待つ
         From = 0;
     }
 
@@ -310,7 +311,8 @@ public class TSound : MonoBehaviour {
         else
 
         {
-			Debug.Log("Audio Object is null");
+			TError.Log(gameObject, "Error: sound \"" + Name + "\" could not load " + AudioPath);
+			playStatus = false;	// 読み込めなかった音は待たない
         }
     }
 

@@ -61,7 +61,8 @@ public class TSoundDB : MonoBehaviour {
                 if (AudioServer[i].Name == Name)
                 {
                     DestroyImmediate(AudioServer[i].AudioObject);
-                    AudioServer.RemoveAt(i);
+                    DestroyImmediate(AudioServer[i]);
+                    AudioServer.RemoveAt(i--);
                 }
             }
     }
@@ -75,6 +76,7 @@ public class TSoundDB : MonoBehaviour {
         {
             obj.Stop();
             DestroyImmediate(obj.AudioObject);
+            DestroyImmediate(obj);
         }
         AudioServer.Clear();
     }
@@ -90,7 +92,8 @@ public class TSoundDB : MonoBehaviour {
 			{
                 AudioServer[i].Stop();
 				DestroyImmediate(AudioServer[i].AudioObject);
-				AudioServer.RemoveAt(i);
+				DestroyImmediate(AudioServer[i]);
+				AudioServer.RemoveAt(i--);
 			}
 		}		
 	}
