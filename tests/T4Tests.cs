@@ -92,13 +92,16 @@ public class T4Tests
 		Assert.InRange(TestScene.RunUntil(() => !e.getStatusPlay(), 5), 0.9f, 1.15f);
 	}
 
-	[Fact]
-	public void SoundDeleteDestroysIt()
+	[Theory]
+	[InlineData("sound: delete(name=A)")]
+	[InlineData("reset()")]
+	public void SoundDeleteDestroysIt(string line)
 	{
-		TestScene.PlayToEnd("sound: open(name=A, filename=\"" + Wav("a1", 1f) + "\")\nsound: play(name=A)\nwait(time=0.2)\n", 5);
+		tvmlengine e = TestScene.Play("sound: open(name=A, filename=\"" + Wav("a1", 1f) + "\")\nsound: play(name=A)\nwait(time=0.3)\n" + line + "\n");
+		TestScene.Run(0.1f);
 		TSound s = Sound("A");
 		GameObject o = s.AudioObject;
-		TestScene.PlayToEnd("sound: delete(name=A)\n", 5);
+		Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 2) >= 0);
 		Assert.Null(Sound("A"));
 		Assert.True(o == null);
 		Assert.True(s == null);
@@ -145,18 +148,23 @@ public class T4Tests
 	}
 
 	[Fact]
-	public void MoviePauseResumeAndStop()
+	public void MoviePauseAndResume()
 	{
 		tvmlengine e = TestScene.Play("movie: open(name=M, filename=\"" + Movie() + "\")\nmovie: play(name=M)\nwait(time=0.5)\nmovie: pause(name=M)\n"
-			+ "wait(time=1)\nmovie: resume(name=M)\nwait(time=0.5)\nmovie: stop(name=M)\n");
+			+ "wait(time=1)\nmovie: resume(name=M)\nmovie: wait_play(name=M)\n");
 		TestScene.Run(1f);
 		Assert.False(Mov("M").GetMovieTexture().isPlaying);
 		Assert.False(Mov("M").getStatusMovie());
-		TestScene.Run(0.8f);
-		Assert.True(Mov("M").GetMovieTexture().isPlaying);
-		Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 2) >= 0);
+		Assert.InRange(TestScene.RunUntil(() => !e.getStatusPlay(), 3), 1.45f, 1.8f);
+	}
+
+	[Fact]
+	public void MovieStop()
+	{
+		TestScene.PlayToEnd("movie: open(name=M, filename=\"" + Movie() + "\")\nmovie: play(name=M)\nwait(time=0.5)\nmovie: stop(name=M)\n", 5);
 		TestScene.Run(0.1f);
 		Assert.False(Mov("M").GetMovieTexture().isPlaying);
+		Assert.False(Mov("M").getStatusMovie());
 		Assert.Equal(0f, Mov("M").getPlayedTime());
 	}
 

@@ -225,6 +225,7 @@ public class TMovie : MonoBehaviour
 	public bool getStatusMovie(){
 		if (m_movieTexture != null) {
 			if(m_status == E_MOVIE_PLAY_STATUS.PLAY ||
+			   m_status == E_MOVIE_PLAY_STATUS.RESUME ||	// 再開した動画も待つ
 			   m_status == E_MOVIE_PLAY_STATUS.PLAYING ||
 			   m_status == E_MOVIE_PLAY_STATUS.PLAYEND){
 				return true;
