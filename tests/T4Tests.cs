@@ -129,12 +129,15 @@ public class T4Tests
 		Assert.NotNull(Sound("Z"));
 	}
 
-	[Fact]
-	public void MoviePlaysOnItsPlateAndWaits()
+	// Played once after a loop, the movie plays once again.
+	[Theory]
+	[InlineData("", 1.5f)]
+	[InlineData("movie: play(name=M, repeat=0)\nwait(time=0.5)\n", 2f)]
+	public void MoviePlaysOnItsPlateAndWaits(string before, float seconds)
 	{
 		float t = TestScene.PlayToEnd("movie: open(name=M, filename=\"" + Movie() + "\")\nprop: openmovieplate(name=P, moviename=M, hsize=1.6, vsize=1.2)\n"
-			+ "movie: play(name=M, wait=yes)\n", 10);
-		Assert.InRange(t, 1.4f, 1.7f);
+			+ before + "movie: play(name=M, wait=yes)\n", 10);
+		Assert.InRange(t, seconds - 0.1f, seconds + 0.2f);
 		Assert.Same(Mov("M").GetMovieTexture(), TestScene.Find("P").GetComponentInChildren<Renderer>().material.mainTexture);
 		Assert.False(Mov("M").GetMovieTexture().isPlaying);
 	}

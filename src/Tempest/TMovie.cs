@@ -175,6 +175,7 @@ public class TMovie : MonoBehaviour
 		} else {
 			m_loopFlg = false;
 			m_repeatCount = repeat;
+			m_movieTexture.loop = false;	// 前のループ再生を残さない
 		}
 		
 		StatusManager (E_MOVIE_PLAY_STATUS.PLAY,skipscript);
