@@ -43,13 +43,15 @@ public class T4Tests
 
 	static string Log { get { return File.ReadAllText(TestScene.LogFile); } }
 
+	// A play after a from/to play plays the whole clip.
 	[Theory]
-	[InlineData("", 1.0f)]
-	[InlineData(", from=0.25, to=0.75", 0.5f)]
-	[InlineData(", repeat=3", 3.0f)]
-	public void SoundPlayWaitsForItsLength(string args, float seconds)
+	[InlineData("", "", 1.0f)]
+	[InlineData("", ", from=0.25, to=0.75", 0.5f)]
+	[InlineData("", ", repeat=3", 3.0f)]
+	[InlineData("sound: play(name=A, from=0.25, to=0.75, wait=yes)\n", "", 1.5f)]
+	public void SoundPlayWaitsForItsLength(string before, string args, float seconds)
 	{
-		float t = TestScene.PlayToEnd("sound: open(name=A, filename=\"" + Wav("a1", 1f) + "\")\nsound: play(name=A" + args + ", wait=yes)\n", 10);
+		float t = TestScene.PlayToEnd("sound: open(name=A, filename=\"" + Wav("a1", 1f) + "\")\n" + before + "sound: play(name=A" + args + ", wait=yes)\n", 10);
 		Assert.InRange(t, seconds - 0.1f, seconds + 0.15f);
 		Assert.False(Source("A").isPlaying);
 	}

@@ -90,6 +90,7 @@ public class TSound : MonoBehaviour {
 	/// 
     public void Play(float From, float To, float Repeat)
     {
+        IsPlaying = false;	// 読み込んで鳴らすまで前の再生の終わりで playStatus を落とさない
         StartCoroutine(PlayAudio(From, To, Repeat));
 		playStatus=true;
     }
@@ -304,6 +305,7 @@ public class TSound : MonoBehaviour {
             
             AudioObject.GetComponent<AudioSource>().time = this.From;
             AudioObject.GetComponent<AudioSource>().Play();
+            this.From = 0;	// from は一回きり (Resume と同じ)
 
             IsPlaying = true;
             ForcedToStop = false;
