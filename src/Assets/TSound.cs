@@ -90,6 +90,7 @@ public class TSound : MonoBehaviour {
 	/// 
     public void Play(float From, float To, float Repeat)
     {
+        IsPlaying = false;	// 読み込んで鳴らすまで前の再生の終わりで playStatus を落とさない
         StartCoroutine(PlayAudio(From, To, Repeat));
 		playStatus=true;
     }
@@ -123,6 +124,7 @@ public class TSound : MonoBehaviour {
             AudioObject.GetComponent<AudioSource>().time = From ;
         }
         AudioObject.GetComponent<AudioSource>().Play();
+        playStatus = IsPlaying;	// 再開した音も wait_play で待つ
         From = 0;
     }
 
@@ -303,6 +305,7 @@ public class TSound : MonoBehaviour {
             
             AudioObject.GetComponent<AudioSource>().time = this.From;
             AudioObject.GetComponent<AudioSource>().Play();
+            this.From = 0;	// from は一回きり (Resume と同じ)
 
             IsPlaying = true;
             ForcedToStop = false;
@@ -310,7 +313,8 @@ public class TSound : MonoBehaviour {
         else
 
         {
-			Debug.Log("Audio Object is null");
+			TError.Log(gameObject, "Error: sound \"" + Name + "\" could not load " + AudioPath);
+			playStatus = false;	// 読み込めなかった音は待たない
         }
     }
 
