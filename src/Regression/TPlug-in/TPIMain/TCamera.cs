@@ -124,13 +124,13 @@ public class TCamera : MonoBehaviour
 	{
 		cammove.move.trigger = true;
 		cammove.move.status = true;
-		cammove.move.x = x;
-		cammove.move.y = y;
-		cammove.move.z = z;
-		cammove.move.rx = rx;
-		cammove.move.ry = ry;
-		cammove.move.rz = rz;
-		cammove.move.vangle = vangle;
+		cammove.move.x = flagx == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.x : x;	// 省略した軸は今の値 (uniform の到達判定が既定値を待たないように)
+		cammove.move.y = flagy == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.y : y;
+		cammove.move.z = flagz == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.z : z;
+		cammove.move.rx = flagrx == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.rx : rx;
+		cammove.move.ry = flagry == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.ry : ry;
+		cammove.move.rz = flagrz == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.rz : rz;
+		cammove.move.vangle = flagvangle == E_PARSER_PARAMETER_IS.EPPI_OMITTED ? camdata.vangle : vangle;
 		cammove.move.speed = speed;
 		cammove.move.speedType = speedType;
 		cammove.move.type = type;
