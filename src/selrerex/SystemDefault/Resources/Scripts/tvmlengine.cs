@@ -507,6 +507,9 @@ public class tvmlengine : MonoBehaviour
 			if (md == null || md.Value.prefab == null) { Err("model \"" + S("model") + "\" is not loaded"); break; }
 			characterdb.Delete(n);
 			characterdb.addCharacter(n, S("model"));
+			c = characterdb.getCharacterByname(n);
+			c.m_pPose = c.GetComponent<TPose>();	// 配役したら原点に立たせる (position がなくても動けるように)
+			c.Position(0f, 0f, 0f, 0f, 0f, 0f, 1f, "standing");
 			NextFrame();	// TCharacter.Start / TTS.Start は次のフレーム
 			break;
 		}
