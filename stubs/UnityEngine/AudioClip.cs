@@ -37,6 +37,14 @@ namespace UnityEngine {
 			return true;
 		}
 
+		public bool GetData(float[] data, int offsetSamples) {
+			if (data == null || offsetSamples < 0) return false;
+			long start = (long)offsetSamples * m_channels;
+			for (long i = 0; i < data.Length && start + i < m_data.Length; i++)
+				data[i] = m_data[start + i];
+			return true;
+		}
+
 		// A silent clip of the given length (a movie's sound track).
 		internal static AudioClip Silent(string name, float seconds) {
 			int rate = 44100;

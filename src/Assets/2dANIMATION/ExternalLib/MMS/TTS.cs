@@ -563,6 +563,8 @@ public class TTS : MonoBehaviour
 		if (GetComponent<AudioSource>().clip == null) { this.run_thread = false; yield break; }	// 読み込めなかったとき
 		wc = Mathf.Acos((-0.5f + 2 * AdjustVoiceLPF - 0.5f * AdjustVoiceLPF * AdjustVoiceLPF) / (AdjustVoiceLPF));
         Sampling_Rate = GetComponent<AudioSource>().clip.frequency;
+        f_data = new float[(int)(GetComponent<AudioSource>().clip.length * Sampling_Rate)];	// GetLipsync が読む波形
+        GetComponent<AudioSource>().clip.GetData(f_data, 0);
         lipsyncLevel = lipsyncLevel_Talkfile;
 		GetComponent<AudioSource>().spatialBlend = 0.0f;
 		GetComponent<AudioSource>().Play();
