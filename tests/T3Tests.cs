@@ -134,17 +134,158 @@ public class T3Tests
 			"character: sequencepose(name=A, sequencepose=s)\n");
 		Assert.True(Bone("A", "RightElbow").position.y < Bone("A", "RightShoulder").position.y - 0.2f);
 	}
-}
-public class T3Debug
-{
+
 	[Fact]
-	public void Dbg()
+	public void MocapPlaysTheMotionAndEnds()
 	{
-		var e = TestScene.Play("character: openmodel(model=bob, filename=Characters/Bob/Bob)\ncharacter: casting(name=A, model=bob)\ncharacter: casting(name=B, model=bob)\ncharacter: position(name=B, x=2, z=2)\ncharacter: look(name=A, target=B)\n");
+		tvmlengine e = TestScene.Play(CastA + "character: openmocap(motion=m, filename=BVHs/I17)\ncharacter: mocap(name=A, motion=m)\n");
 		TCharacter a = null;
-		for (int i = 0; i < 40; i++) { TestScene.Run(0.02f); a = GameObject.Find("tvml").GetComponent<TCharacterDB>().getCharacterByname("A");
-			string s = i + " play=" + e.getStatusPlay() + " line=" + e.getLineNumber() + " look=" + (a==null?"-":a.getStatusLook()+"");
-			if (a != null) foreach (Transform t in a.GetComponentsInChildren<Transform>()) if (t.name == "Hips" || t.name == "Chest" || t.name == "Neck" || t.name == "Head" || t.name=="LeftEye") s += " " + t.name + "=" + t.rotation.eulerAngles.y + "/" + t.localRotation.eulerAngles.y;
-			Console.WriteLine(s); }
+		Assert.True(TestScene.RunUntil(() => (a = Chara("A")) != null && a.getStatusMocap(), 2) >= 0);
+		float y0 = Bone("A", "RightWrist").position.y, top = y0;
+		float t = TestScene.RunUntil(() => { top = Math.Max(top, Bone("A", "RightWrist").position.y); return !e.getStatusPlay(); }, 5);
+		Assert.InRange(t, 0.9f, 2.5f);
+		Assert.True(top > y0 + 0.2f, "the arm did not rise");
+	}
+
+	[Fact]
+	public void ExpressionMovesTheFaceAndEnds()
+	{
+		Assert.InRange(TestScene.PlayToEnd(CastA + "character: expression(name=A, type=happy)\n", 10), 0f, 3f);
+		Assert.InRange(Bone("A", "LeftLipCorner").localPosition.y, -0.042f, -0.039f);
+	}
+
+	[Fact]
+	public void BlinkClosesTheEyes()
+	{
+		End(CastA + "character: blink(name=A, frequency=0.3)\n");
+		Assert.True(TestScene.RunUntil(() => Bone("A", "LeftEyelidUpper").localPosition.y < 0.07f, 3) >= 0);
+	}
+
+	[Fact]
+	public void OpenmouthOpensTheJawAndEnds()
+	{
+		End(CastA + "character: openmouth(name=A, degree=1)\n");
+		Assert.NotEqual(0f, Bone("A", "Jaw").localRotation.eulerAngles.x, 0);
+		Assert.False(Chara("A").getStatusOpenMouth());
+	}
+
+	[Theory]
+	[InlineData("gesture(name=A, type=arm)\ncharacter: setvoice(name=A, voicetype=FLite:kal)\ncharacter: talk(name=A, text=\"Hello everybody, good evening.\", wait=no)", "RightElbow")]
+	[InlineData("shake(name=A)", "Head")]
+	[InlineData("swing(name=A)", "Chest")]
+	public void GestureShakeSwingMoveTheBody(string cmd, string bone)
+	{
+		End(CastA + "character: " + cmd + "\n");
+		Quaternion q = Bone("A", bone).rotation;
+		Assert.True(TestScene.RunUntil(() => {
+			Quaternion r = Bone("A", bone).rotation;
+			return Math.Abs(q.x - r.x) + Math.Abs(q.y - r.y) + Math.Abs(q.z - r.z) > 0.001f;
+		}, 1) >= 0, bone + " did not move");
+	}
+
+	[Fact]
+	public void VisibleHidesAndDeleteRemoves()
+	{
+		End(CastAB + "character: visible(name=A, switch=off)\ncharacter: delete(name=B)\n");
+		TestScene.Run(0.1f);
+		Assert.False(Chara("A").GetComponentInChildren<Renderer>().enabled);
+		Assert.DoesNotContain("A/Bob(Clone)/Body", Host.ScreenReport());
+		Assert.Null(Chara("B"));
+		Assert.Null(TestScene.Find("B"));
+	}
+
+	[Fact]
+	public void MoveReachesThePlace()
+	{
+		End(CastA + "character: move(name=A, x=1, y=0.5, z=-1, speed=0.5)\n");
+		Assert.Equal(1f, Root("A").x, 2);
+		Assert.Equal(0.5f, Root("A").y, 2);
+		Assert.Equal(-1f, Root("A").z, 2);
+	}
+
+	[Fact]
+	public void ThrowFliesAndLands()
+	{
+		tvmlengine e = TestScene.Play(CastA + "character: move(name=A, type=throw, vx=1, vy=1, vz=0, v0=3, ylevel=0, bounce=0)\n");
+		float top = 0;
+		Assert.True(TestScene.RunUntil(() => { if (Chara("A") != null) top = Math.Max(top, Root("A").y); return !e.getStatusPlay(); }, 5) >= 0);
+		Assert.True(top > 0.1f, "top " + top);
+		Assert.True(Root("A").x > 0.5f, "x " + Root("A").x);
+	}
+
+	[Fact]
+	public void SitAndStand()
+	{
+		End(CastA + "character: sit(name=A)\n");
+		float sitting = Bone("A", "Hips").position.y;
+		Assert.True(sitting < 0.8f, "hips at " + sitting);
+		End(CastA + "character: sit(name=A)\ncharacter: stand(name=A)\n");
+		Assert.True(Bone("A", "Hips").position.y > sitting + 0.2f);
+	}
+
+	[Fact]
+	public void ActionPlaysTheModelsClip()
+	{
+		Assert.InRange(TestScene.PlayToEnd(CastA + "character: action(name=A, action=wave)\n"), 2f, 2.4f);
+	}
+
+	[Fact]
+	public void WaitWalkHoldsUntilTheWalkEnds()
+	{
+		End(CastA + "character: walk(name=A, z=2, wait=no)\ncharacter: wait_walk(name=A)\ncharacter: position(name=B)\n" +
+			"character: casting(name=B, model=bob)\n");
+		Assert.Equal(2f, Root("A").z, 1);
+	}
+
+	[Fact]
+	public void ByebyeWavesTheRaisedHandThenLowersIt()
+	{
+		tvmlengine e = TestScene.Play(CastA + "character: byebye(name=A, hand=right)\n");
+		float top = -1;
+		float t = TestScene.RunUntil(() => {
+			if (Chara("A") != null) top = Math.Max(top, Bone("A", "RightWrist").position.y - Bone("A", "Head").position.y);
+			return !e.getStatusPlay();
+		}, 20);
+		Assert.True(t > 1f, "ended after " + t);
+		Assert.True(top > 0f, "the hand was not raised above the head");
+		TestScene.Run(0.5f);
+		Assert.True(Bone("A", "RightWrist").position.y < Bone("A", "RightShoulder").position.y - 0.3f);
+	}
+
+	[Fact]
+	public void ChangepartsAttachesAPartToAJointAndResetpartsRemovesIt()
+	{
+		End(CastA + "character: openparts(part=hat, filename=Setprops/newnormal/newnormal)\n" +
+			"character: changeparts(name=A, joint=Head, part=hat)\ncharacter: changeparts(name=A, joint=RightHand, part=hat)\n" +
+			"character: resetparts(name=A, joint=RightHand)\n");
+		TestScene.Run(0.1f);
+		Transform hat = Bone("A", "newnormal(Clone)");
+		Assert.Equal("Head", hat.parent.name);
+		Assert.Equal(Bone("A", "Head").position.y, hat.position.y, 3);
+		Assert.Single(Array.FindAll(Chara("A").GetComponentsInChildren<Transform>(), t => t.name == hat.name));
+	}
+
+	[Fact]
+	public void AVoiceSetAfterAquesTalk2Speaks()
+	{
+		End(CastAB + "character: setvoice(name=A, voicetype=AquesTalk2:aq_f1c)\ncharacter: talk(name=A, text=\"こんにちは\")\n" +
+			"character: setvoice(name=A, voicetype=FLite:kal)\ncharacter: setvoice(name=B, voicetype=FLite:kal)\n" +
+			"character: talk(name=A, text=Hello, wait=no)\ncharacter: talk(name=B, text=Hello)\n");
+		Assert.Equal(Chara("B").GetComponent<AudioSource>().clip.length, Chara("A").GetComponent<AudioSource>().clip.length, 3);
+	}
+
+	[Theory]
+	[InlineData("character: casting(name=C, model=nobody)", "model \"nobody\" is not loaded")]
+	[InlineData("character: setvoice(name=A, voicetype=Nobody:x)\ncharacter: talk(name=A, text=Hello)", "TTSの展開に失敗しました")]
+	[InlineData("character: openmocap(motion=m, filename=BVHs/none)\ncharacter: mocap(name=A, motion=m)", "motion \"BVHs/none\" could not load")]
+	[InlineData("character: pose(name=A, pose=nopose)", null)]
+	[InlineData("character: mocap(name=A, motion=nomotion)", null)]
+	public void ErrorsAreLoggedAndTheScriptGoesOn(string lines, string error)
+	{
+		Assert.InRange(TestScene.PlayToEnd(CastA + lines + "\ncharacter: position(name=A, x=3)\n", 5), 0f, 0.5f);
+		TestScene.Run(0.1f);
+		Assert.Equal(3f, Root("A").x, 2);
+		Assert.Null(Chara("C"));
+		if (error != null) Assert.Contains(error, Log());
 	}
 }

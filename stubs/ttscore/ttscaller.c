@@ -21,11 +21,11 @@ static const struct { const char *name; int pitch; } voices[] = {
 	{ "ar_f4", 70 }, { "ar_m5", 40 }, { "ar_mf2", 55 }, { "ar_rm3", 30 },
 };
 
-/* The C# side passes a byte[] without a terminating zero: read up to the first zero or control byte. */
+/* The C# side passes the Shift_JIS bytes with a terminating zero, as AquesTalk2 reads a C string. */
 static size_t text_length(const unsigned char *s)
 {
 	size_t n = 0;
-	while (n < MAX_TEXT && s[n] != 0 && (s[n] >= 0x20 || s[n] == '\t' || s[n] == '\n' || s[n] == '\r'))
+	while (n < MAX_TEXT && s[n] != 0)
 		n++;
 	return n;
 }

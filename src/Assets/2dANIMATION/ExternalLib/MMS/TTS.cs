@@ -168,6 +168,7 @@ public class TTS : MonoBehaviour
 			return 0;
 		}
 		
+		anotherVoice = -1;	// AquesTalk2 の後の声
 		m_pVoice = TtsOpen(voice_type);
 		if (m_pVoice == IntPtr.Zero) {
 			TError.Log(this.gameObject, string.Format("TTSの展開に失敗しました。"));
@@ -243,7 +244,7 @@ public class TTS : MonoBehaviour
 			int		aq_speed	= (int)(100.0f * speed);
 	
 			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-			byte[] buf	= enc.GetBytes(text2);
+			byte[] buf	= enc.GetBytes(text2 + "\0");	// ネイティブ側は終端の 0 まで読む
 			if( kigou ){
 				aq_size	= calcAquestalkKigou(buf, anotherVoicetype, aq_speed);
 			}else{
