@@ -126,12 +126,18 @@ public class T3Tests
 	}
 
 	[Fact]
-	public void SequenceposeEndsInItsLastPose()
+	public void SequenceposeRunsItsPosesInTurn()
 	{
-		End(CastA + "character: definepose(name=A, pose=up, joint=RightUpperArm, rz=80)\n" +
+		tvmlengine e = TestScene.Play(CastA + "character: definepose(name=A, pose=up, joint=RightUpperArm, rz=80)\n" +
 			"character: definepose(name=A, pose=down, joint=RightUpperArm, rz=0)\n" +
 			"character: definesequencepose(name=A, sequencepose=s, pose=up)\ncharacter: definesequencepose(name=A, sequencepose=s, pose=down)\n" +
 			"character: sequencepose(name=A, sequencepose=s)\n");
+		float top = -1;
+		Assert.True(TestScene.RunUntil(() => {
+			if (Chara("A") != null) top = Math.Max(top, Bone("A", "RightElbow").position.y - Bone("A", "RightShoulder").position.y);
+			return !e.getStatusPlay();
+		}, 10) >= 0);
+		Assert.True(top > -0.1f, "the arm was not raised");
 		Assert.True(Bone("A", "RightElbow").position.y < Bone("A", "RightShoulder").position.y - 0.2f);
 	}
 
