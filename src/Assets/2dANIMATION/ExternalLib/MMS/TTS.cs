@@ -168,6 +168,7 @@ public class TTS : MonoBehaviour
 			return 0;
 		}
 		
+		anotherVoice = -1;	// AquesTalk2 の後の声
 		m_pVoice = TtsOpen(voice_type);
 		if (m_pVoice == IntPtr.Zero) {
 			TError.Log(this.gameObject, string.Format("TTSの展開に失敗しました。"));
@@ -243,7 +244,7 @@ public class TTS : MonoBehaviour
 			int		aq_speed	= (int)(100.0f * speed);
 	
 			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-			byte[] buf	= enc.GetBytes(text2);
+			byte[] buf	= enc.GetBytes(text2 + "\0");	// ネイティブ側は終端の 0 まで読む
 			if( kigou ){
 				aq_size	= calcAquestalkKigou(buf, anotherVoicetype, aq_speed);
 			}else{
@@ -563,6 +564,8 @@ public class TTS : MonoBehaviour
 		if (GetComponent<AudioSource>().clip == null) { this.run_thread = false; yield break; }	// 読み込めなかったとき
 		wc = Mathf.Acos((-0.5f + 2 * AdjustVoiceLPF - 0.5f * AdjustVoiceLPF * AdjustVoiceLPF) / (AdjustVoiceLPF));
         Sampling_Rate = GetComponent<AudioSource>().clip.frequency;
+        f_data = new float[(int)(GetComponent<AudioSource>().clip.length * Sampling_Rate)];	// GetLipsync が読む波形
+        GetComponent<AudioSource>().clip.GetData(f_data, 0);
         lipsyncLevel = lipsyncLevel_Talkfile;
 		GetComponent<AudioSource>().spatialBlend = 0.0f;
 		GetComponent<AudioSource>().Play();
