@@ -181,6 +181,7 @@ public class T3Tests
 	[InlineData("swing(name=A)", "Chest")]
 	public void GestureShakeSwingMoveTheBody(string cmd, string bone)
 	{
+		UnityEngine.Random.seed = 7;	// the noise table that swing reads is random
 		End(CastA + "character: " + cmd + "\n");
 		Quaternion q = Bone("A", bone).rotation;
 		Assert.True(TestScene.RunUntil(() => {

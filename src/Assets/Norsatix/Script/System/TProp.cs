@@ -1240,7 +1240,6 @@ public class TProp : MonoBehaviour
 
         // Rendererコンポーネント郡を取得
         Renderer[] renderers = m_propInstance.GetComponentsInChildren<Renderer>();
-        if (renderers.Length == 0) { dx = m_propInstance.transform.position.x; dy = m_propInstance.transform.position.y; dz = m_propInstance.transform.position.z; return; } // 描画物がなければモデルの位置
         if (renderers.Length > 0)
         {
             foreach (Renderer renderer in renderers)
