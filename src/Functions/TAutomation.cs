@@ -958,7 +958,7 @@ public class TAutomation : MonoBehaviour {
 							}
 							outOfFlameStartTime = 0;
 						}else if(Rand < 80){
-							CameraNum = PreviousCharNum;
+							CameraNum = PreviousCharNum*100 + PreviousCharNum;
 							convertCameraNumToName( CameraNum, ref CameraName );
 							outOfFlameStartTime = Time.time-Timer;	// 追い続けられなくなった時刻を記録
 						}else{
@@ -1001,7 +1001,7 @@ public class TAutomation : MonoBehaviour {
 						}
 						outOfFlameStartTime = 0;
 					}else if(Rand < 80){
-						CameraNum = PreviousCharNum;
+						CameraNum = PreviousCharNum*100 + PreviousCharNum;
 						convertCameraNumToName( CameraNum, ref CameraName );
 						outOfFlameStartTime = Time.time-Timer;	// 追い続けられなくなった時刻を記録
 					}else{

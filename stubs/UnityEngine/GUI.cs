@@ -8,15 +8,18 @@ using System.Globalization;
 namespace UnityEngine {
 	public static class GUI {
 		static Color s_contentColor = new Color(1f, 1f, 1f, 1f);
+		static Rect? s_hover;			// the mouse rests where the last button was clicked
+		static string s_tooltip = "";
+		static int s_tipFrame = -1;
 
 		public static Color contentColor {
 			get { return s_contentColor; }
 			set { s_contentColor = value; }
 		}
 
-		// No mouse hovers over a control here.
+		// The tooltip of the button under the mouse (where the last click was), once drawn in this frame.
 		public static string tooltip {
-			get { return ""; }
+			get { return s_tipFrame == Time.frameCount ? s_tooltip : ""; }
 		}
 
 		public static bool Button(Rect position, string text) {
@@ -24,7 +27,11 @@ namespace UnityEngine {
 		}
 
 		public static bool Button(Rect position, GUIContent content) {
-			return content != null && Click(content.text, content.tooltip);
+			if (content == null) return false;
+			bool hit = Click(content.text, content.tooltip);
+			if (hit) s_hover = position;
+			if (s_hover.HasValue && Same(s_hover.Value, position)) { s_tooltip = content.tooltip; s_tipFrame = Time.frameCount; }
+			return hit;
 		}
 
 		public static void Label(Rect position, string text) {
@@ -62,6 +69,10 @@ namespace UnityEngine {
 				hit = Same(a, tip.Substring(0, tip.IndexOf(" (", StringComparison.Ordinal)));
 			if (hit) Host.CurrentAction = null;
 			return hit;
+		}
+
+		static bool Same(Rect a, Rect b) {
+			return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
 		}
 
 		static bool Same(string a, string b) {
