@@ -35,7 +35,7 @@ namespace UnityEngine {
 				Rect r = t.pixelInset;
 				sb.Append("guitexture ").Append(t.gameObject.name).Append(" pixelInset=(").Append(F(r.x)).Append(',').Append(F(r.y))
 					.Append(',').Append(F(r.width)).Append(',').Append(F(r.height)).Append(") color=").Append(C(t.color))
-					.Append(" texture=").Append(ReferenceEquals(t.texture, null) || t.texture == null ? "none" : t.texture.name).Append('\n');
+					.Append(" texture=").Append(ReferenceEquals(t.texture, null) || t.texture == null ? "none" : t.texture.name + "(" + t.texture.width + "x" + t.texture.height + ")").Append('\n');
 			}
 			foreach (string l in s_drawn) sb.Append(l).Append('\n');
 		}
