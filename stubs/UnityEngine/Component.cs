@@ -18,8 +18,6 @@ namespace UnityEngine {
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
 			return go != null ? go.GetComponentsInChildren<T>(includeInactive) : new T[0];
 		}
-		public void SendMessage(string methodName) { if (go != null) go.SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value) { if (go != null) go.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component {
@@ -47,11 +45,6 @@ namespace UnityEngine {
 		public void StopCoroutine(IEnumerator routine) {
 			foreach (Coroutine c in Host.coroutines.ToArray())
 				if (c.owner == this && c.routine == routine) c.Stop();
-		}
-
-		public void StopAllCoroutines() {
-			foreach (Coroutine c in Host.coroutines.ToArray())
-				if (c.owner == this) c.Stop();
 		}
 	}
 

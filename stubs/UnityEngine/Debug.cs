@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine {
 	public static class Debug {
 		public static void Log(object message) { Write("log ", message); }
-		public static void LogWarning(object message) { Write("warning ", message); }
+		internal static void LogWarning(object message) { Write("warning ", message); }
 		public static void LogError(object message) { Write("error ", message); }
 
 		static void Write(string kind, object message) {

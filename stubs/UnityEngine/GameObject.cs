@@ -12,7 +12,6 @@ namespace UnityEngine {
 		internal Transform tr;
 		internal bool asset;			// prefab template: not in the scene, gets no Awake/Update
 		internal List<KeyValuePair<string, float>> clips;	// prefab clip=name:seconds tokens
-		bool m_active = true;
 
 		public GameObject() : this("New Game Object") {}
 
@@ -29,15 +28,8 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 
-		public bool activeSelf { get { return m_active; } }
-		public bool activeInHierarchy { get { return !asset && !destroyed && ActiveChain(); } }
-		internal bool ActiveChain() { return m_active && (tr.parent == null || tr.parent.go.ActiveChain()); }
-
-		public void SetActive(bool value) {
-			bool was = activeInHierarchy;
-			m_active = value;
-			if (!was && activeInHierarchy) Host.AwakeTree(this);
-		}
+		// Nothing here deactivates an object: a scene object is active until it is destroyed.
+		internal bool activeInHierarchy { get { return !asset && !destroyed; } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -72,30 +64,30 @@ namespace UnityEngine {
 		}
 
 		public T GetComponentInChildren<T>() {
-			foreach (Component c in Collect(typeof(T), false)) return (T)(object)c;
+			foreach (Component c in Collect(typeof(T))) return (T)(object)c;
 			return default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
-			List<Component> l = Collect(typeof(T), includeInactive);
+			List<Component> l = Collect(typeof(T));
 			T[] a = new T[l.Count];
 			for (int i = 0; i < a.Length; i++) a[i] = (T)(object)l[i];
 			return a;
 		}
 
-		internal List<Component> Collect(Type type, bool includeInactive) {
+		internal List<Component> Collect(Type type) {
 			List<Component> l = new List<Component>();
-			Walk(this, type, includeInactive, l);
+			Walk(this, type, l);
 			return l;
 		}
 
-		static void Walk(GameObject g, Type type, bool inactive, List<Component> l) {
-			if (g.destroyed || (!inactive && !g.m_active)) return;
+		static void Walk(GameObject g, Type type, List<Component> l) {
+			if (g.destroyed) return;
 			foreach (Component c in g.components)
 				if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
-			foreach (Transform ch in g.tr.children.ToArray()) Walk(ch.go, type, inactive, l);
+			foreach (Transform ch in g.tr.children.ToArray()) Walk(ch.go, type, l);
 		}
 
 		// Calls the named method on every component that has it (one optional argument).

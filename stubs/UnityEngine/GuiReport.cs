@@ -27,14 +27,13 @@ namespace UnityEngine {
 				if (!Shown(t)) continue;
 				Vector2 p = t.AnchorPoint();
 				sb.Append("guitext ").Append(t.gameObject.name).Append(" text=").Append(Quote(t.text))
-					.Append(" pos=(").Append(F(p.x)).Append(',').Append(F(p.y)).Append(") fontSize=")
-					.Append(t.fontSize.ToString(CultureInfo.InvariantCulture)).Append(" color=").Append(C(t.color)).Append('\n');
+					.Append(" pos=(").Append(Host.F(p.x)).Append(',').Append(Host.F(p.y)).Append(") fontSize=")
+					.Append(t.fontSize.ToString(CultureInfo.InvariantCulture)).Append(" color=").Append(Host.F(t.color)).Append('\n');
 			}
 			foreach (GUITexture t in Host.All<GUITexture>()) {
 				if (!Shown(t)) continue;
-				Rect r = t.pixelInset;
-				sb.Append("guitexture ").Append(t.gameObject.name).Append(" pixelInset=(").Append(F(r.x)).Append(',').Append(F(r.y))
-					.Append(',').Append(F(r.width)).Append(',').Append(F(r.height)).Append(") color=").Append(C(t.color))
+				sb.Append("guitexture ").Append(t.gameObject.name).Append(" pixelInset=").Append(Host.F(t.pixelInset))
+					.Append(" color=").Append(Host.F(t.color))
 					.Append(" texture=").Append(ReferenceEquals(t.texture, null) || t.texture == null ? "none" : t.texture.name + "(" + t.texture.width + "x" + t.texture.height + ")").Append('\n');
 			}
 			foreach (string l in s_drawn) sb.Append(l).Append('\n');
@@ -47,9 +46,5 @@ namespace UnityEngine {
 		static string Quote(string s) {
 			return "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "").Replace("\n", "\\n") + "\"";
 		}
-
-		static string F(float v) { return v.ToString("0.##", CultureInfo.InvariantCulture); }
-
-		static string C(Color c) { return "(" + F(c.r) + "," + F(c.g) + "," + F(c.b) + "," + F(c.a) + ")"; }
 	}
 }

@@ -327,7 +327,7 @@ namespace UnityEngine {
 			foreach (GameObject g in objects.ToArray()) {
 				if (!g.activeInHierarchy || g.hideFlags != HideFlags.None || g.GetComponent(typeof(Camera)) != null) continue;
 				Renderer r = (Renderer)g.GetComponent(typeof(Renderer));
-				bool model = g.tr.parent == null && g.tr.children.Count > 0 && g.Collect(typeof(Camera), true).Count == 0;
+				bool model = g.tr.parent == null && g.tr.children.Count > 0 && g.Collect(typeof(Camera)).Count == 0;
 				if (!(r != null && r.enabled) && !model) continue;
 				sb.Append("object ").Append(PathOf(g.tr)).Append(" pos=").Append(F(g.tr.position));
 				if (r != null) {
@@ -346,7 +346,7 @@ namespace UnityEngine {
 
 		internal static string F(float f) { return f.ToString("0.##", CultureInfo.InvariantCulture); }
 		static string F(Vector3 v) { return "(" + F(v.x) + "," + F(v.y) + "," + F(v.z) + ")"; }
-		static string F(Rect r) { return "(" + F(r.x) + "," + F(r.y) + "," + F(r.width) + "," + F(r.height) + ")"; }
-		static string F(Color c) { return "(" + F(c.r) + "," + F(c.g) + "," + F(c.b) + "," + F(c.a) + ")"; }
+		internal static string F(Rect r) { return "(" + F(r.x) + "," + F(r.y) + "," + F(r.width) + "," + F(r.height) + ")"; }
+		internal static string F(Color c) { return "(" + F(c.r) + "," + F(c.g) + "," + F(c.b) + "," + F(c.a) + ")"; }
 	}
 }

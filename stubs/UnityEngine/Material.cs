@@ -1,10 +1,9 @@
 // Stand-in for Unity's Material and Shader (UnityEngine): plain, not the real engine; they hold what is set.
 namespace UnityEngine {
 	public class Material : Object {
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 		internal Material() { name = "Default-Material"; }
 
-		public Shader shader { get; set; }
 		public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 		public Texture mainTexture { get; set; }
 	}

@@ -101,20 +101,19 @@ namespace UnityEngine {
 			bool was = cloning;
 			cloning = true;
 			GameObject copy;
-			try { copy = Copy(src, null, !src.asset); } finally { cloning = was; }
+			try { copy = Copy(src, null); } finally { cloning = was; }
 			copy.name = src.name + "(Clone)";
 			Host.AwakeTree(copy);
 			return copy;
 		}
 
-		static GameObject Copy(GameObject src, Transform parent, bool copyFields) {
+		static GameObject Copy(GameObject src, Transform parent) {
 			bool was = building;
 			building = false;
 			GameObject g;
 			try { g = new GameObject(src.name); } finally { building = was; }
 			g.layer = src.layer;
 			g.hideFlags = src.hideFlags;
-			if (!src.activeSelf) g.SetActive(false);
 			if (parent != null) g.tr.SetParentLocal(parent);
 			g.tr.localPosition = src.tr.localPosition;
 			g.tr.localRotation = src.tr.localRotation;
@@ -133,27 +132,14 @@ namespace UnityEngine {
 				if (d == null) continue;
 				if (c is Behaviour) ((Behaviour)d).enabled = ((Behaviour)c).enabled;
 				if (c is Renderer) { ((Renderer)d).enabled = ((Renderer)c).enabled; if (((Renderer)c).sharedMaterialOrNull != null) ((Renderer)d).material = ((Renderer)c).sharedMaterialOrNull; }
-				if (copyFields) CopyFields(c, d);
 			}
 			if (src.clips != null) {
 				g.clips = src.clips;
 				Animation a = g.GetComponent<Animation>() ?? (Animation)g.Attach(typeof(Animation));
 				foreach (KeyValuePair<string, float> k in src.clips) a.AddState(k.Key, k.Value);
 			}
-			foreach (Transform ch in src.tr.children.ToArray()) Copy(ch.go, g.tr, copyFields);
+			foreach (Transform ch in src.tr.children.ToArray()) Copy(ch.go, g.tr);
 			return g;
-		}
-
-		// A live object's serialised fields (public or [SerializeField]) of the project's own classes: values,
-		// strings and Object references; collections are not shared.
-		static void CopyFields(Component from, Component to) {
-			for (Type t = from.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
-					if (!f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
-					Type ft = f.FieldType;
-					if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft)) f.SetValue(to, f.GetValue(from));
-				}
 		}
 	}
 }

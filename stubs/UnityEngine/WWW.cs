@@ -27,9 +27,7 @@ namespace UnityEngine {
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 		public string error { get { return m_error; } }
-		public byte[] bytes { get { return m_bytes; } }
 
 		public string text {
 			get {
@@ -140,10 +138,6 @@ namespace UnityEngine {
 			if (p.IndexOf("://", StringComparison.Ordinal) < 0) p = "http://" + p;
 			Uri pu = new Uri(p);
 			WebProxy wp = new WebProxy(new Uri(pu.Scheme + "://" + pu.Host + ":" + pu.Port));
-			if (pu.UserInfo.Length > 0) {
-				string[] ui = Uri.UnescapeDataString(pu.UserInfo).Split(new char[] { ':' }, 2);
-				wp.Credentials = new NetworkCredential(ui[0], ui.Length > 1 ? ui[1] : "");
-			}
 			return wp;
 		}
 	}

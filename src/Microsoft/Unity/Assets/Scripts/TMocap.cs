@@ -48,6 +48,7 @@ public class TMocap : MonoBehaviour
         }
 
 		numMocap=0;
+		mocapdb.Clear();	// 次の makeMocapID が null の枠を指さないように
     }
 
     public int Openmocap(string motion, string filename)

@@ -1239,7 +1239,7 @@ public class tvmlengine : MonoBehaviour
 		Safe(drawingdb.Reset);
 		if (captionReady) Safe(subtitle.Reset);
 		Safe(() => { tsuper.deleteAll(); tsuper.initialize(); });
-		mocapdb.initialize();	// deleteAllMocap はリストを空にしないので使わない
+		mocapdb.deleteAllMocap();
 		tdirect.clearStatus();
 		TAutomation au = GetComponent<TAutomation>();
 		if (au != null) Destroy(au);
