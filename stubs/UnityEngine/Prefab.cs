@@ -75,7 +75,7 @@ namespace UnityEngine {
 
 		static Vector3 Vec(string s) {
 			string[] p = s.Split(',');
-			return Transform.V(p.Length > 0 ? Num(p[0]) : 0f, p.Length > 1 ? Num(p[1]) : 0f, p.Length > 2 ? Num(p[2]) : 0f);
+			return new Vector3(p.Length > 0 ? Num(p[0]) : 0f, p.Length > 1 ? Num(p[1]) : 0f, p.Length > 2 ? Num(p[2]) : 0f);
 		}
 
 		// A component type by its simple name: UnityEngine first, then every loaded assembly.

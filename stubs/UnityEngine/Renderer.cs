@@ -31,7 +31,7 @@ namespace UnityEngine {
 			Transform t = c.transform;
 			if (t == null) return new Bounds(Vector3.zero, Vector3.zero);
 			Vector3 s = t.lossyScale;
-			return new Bounds(t.position, Transform.V(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
+			return new Bounds(t.position, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
 		}
 	}
 

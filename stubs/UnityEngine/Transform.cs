@@ -9,7 +9,7 @@ namespace UnityEngine {
 		Transform m_parent;
 		Vector3 m_pos;
 		Quaternion m_rot = Quaternion.identity;
-		Vector3 m_scale = V(1f, 1f, 1f);
+		Vector3 m_scale = new Vector3(1f, 1f, 1f);
 
 		internal Transform() {}
 
@@ -24,7 +24,7 @@ namespace UnityEngine {
 
 		public Quaternion rotation {
 			get { return m_parent == null ? m_rot : m_parent.rotation * m_rot; }
-			set { m_rot = m_parent == null ? value : Inverse(m_parent.rotation) * value; }
+			set { m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
 
 		// Reparenting keeps the world position, rotation and (approximately) scale, as Unity's parent setter does.
@@ -40,8 +40,8 @@ namespace UnityEngine {
 				if (value != null) value.children.Add(this);
 				position = p;
 				rotation = r;
-				Vector3 ps = value == null ? V(1f, 1f, 1f) : value.lossyScale;
-				m_scale = V(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
+				Vector3 ps = value == null ? new Vector3(1f, 1f, 1f) : value.lossyScale;
+				m_scale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
 				if (value != null && go != null && go.activeInHierarchy) Host.AwakeTree(go);
 			}
 		}
@@ -57,42 +57,23 @@ namespace UnityEngine {
 
 		internal Vector3 lossyScale {
 			get {
-				Vector3 p = m_parent == null ? V(1f, 1f, 1f) : m_parent.lossyScale;
-				return V(p.x * m_scale.x, p.y * m_scale.y, p.z * m_scale.z);
+				Vector3 p = m_parent == null ? new Vector3(1f, 1f, 1f) : m_parent.lossyScale;
+				return new Vector3(p.x * m_scale.x, p.y * m_scale.y, p.z * m_scale.z);
 			}
 		}
 
 		internal Vector3 TransformPoint(Vector3 p) {
-			Vector3 q = Rotate(m_rot, V(p.x * m_scale.x, p.y * m_scale.y, p.z * m_scale.z));
-			q = V(q.x + m_pos.x, q.y + m_pos.y, q.z + m_pos.z);
+			Vector3 q = Quaternion.Rotate(m_rot, new Vector3(p.x * m_scale.x, p.y * m_scale.y, p.z * m_scale.z));
+			q = new Vector3(q.x + m_pos.x, q.y + m_pos.y, q.z + m_pos.z);
 			return m_parent == null ? q : m_parent.TransformPoint(q);
 		}
 
 		internal Vector3 InverseTransformPoint(Vector3 p) {
 			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
-			Vector3 q = Rotate(Inverse(m_rot), V(p.x - m_pos.x, p.y - m_pos.y, p.z - m_pos.z));
-			return V(Div(q.x, m_scale.x), Div(q.y, m_scale.y), Div(q.z, m_scale.z));
+			Vector3 q = Quaternion.Rotate(Quaternion.Inverse(m_rot), new Vector3(p.x - m_pos.x, p.y - m_pos.y, p.z - m_pos.z));
+			return new Vector3(Div(q.x, m_scale.x), Div(q.y, m_scale.y), Div(q.z, m_scale.z));
 		}
 
-		internal static Vector3 V(float x, float y, float z) { Vector3 v = new Vector3(); v.x = x; v.y = y; v.z = z; return v; }
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-
-		internal static Quaternion Inverse(Quaternion q) {
-			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-			if (n == 0f) return Quaternion.identity;
-			Quaternion r = new Quaternion();
-			r.x = -q.x / n; r.y = -q.y / n; r.z = -q.z / n; r.w = q.w / n;
-			return r;
-		}
-
-		// q * v through the rotation matrix of the unit quaternion.
-		internal static Vector3 Rotate(Quaternion q, Vector3 v) {
-			float xx = q.x * q.x, yy = q.y * q.y, zz = q.z * q.z;
-			float xy = q.x * q.y, xz = q.x * q.z, yz = q.y * q.z;
-			float wx = q.w * q.x, wy = q.w * q.y, wz = q.w * q.z;
-			return V((1f - 2f * (yy + zz)) * v.x + 2f * (xy - wz) * v.y + 2f * (xz + wy) * v.z,
-				2f * (xy + wz) * v.x + (1f - 2f * (xx + zz)) * v.y + 2f * (yz - wx) * v.z,
-				2f * (xz - wy) * v.x + 2f * (yz + wx) * v.y + (1f - 2f * (xx + yy)) * v.z);
-		}
 	}
 }
