@@ -1,5 +1,7 @@
 /* Shared helper of the native stand-ins for the vendor's ttscore.dll and ttscaller (AquesTalk2 wrapper):
    synthesises UTF-8 text to 16-bit mono PCM with espeak-ng (synchronous output, samples collected by callback). */
+#include <errno.h>
+#include <iconv.h>
 #include <stdlib.h>
 #include <string.h>
 #include <pthread.h>
@@ -120,4 +122,25 @@ int epcm_synth(const char *utf8, const char *voice, int rate, int pitch, int ran
 	}
 	pthread_mutex_unlock(&lock);
 	return rc;
+}
+
+char *epcm_to_utf8(const char *charset, const char *in, size_t inlen)
+{
+	size_t cap = inlen * 3 + 1, outleft = cap - 1;
+	char *out = malloc(cap), *o = out, *i = (char *)in;
+	if (out == NULL)
+		return NULL;
+	iconv_t cd = iconv_open("UTF-8", charset);
+	if (cd == (iconv_t)-1) {
+		free(out);
+		return NULL;
+	}
+	if (iconv(cd, &i, &inlen, &o, &outleft) == (size_t)-1 && errno == E2BIG) {
+		iconv_close(cd);
+		free(out);
+		return NULL;
+	}
+	iconv_close(cd);
+	*o = '\0';
+	return out;
 }

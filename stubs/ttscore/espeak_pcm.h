@@ -20,4 +20,8 @@ EPCM_HIDDEN int epcm_synth(const char *utf8, const char *voice, int rate, int pi
 
 EPCM_HIDDEN int epcm_clamp(int v, int lo, int hi);
 
+/* inlen bytes in charset (an iconv name) to a malloc'ed UTF-8 string; stops at the first invalid sequence.
+   NULL on failure. */
+EPCM_HIDDEN char *epcm_to_utf8(const char *charset, const char *in, size_t inlen);
+
 #endif

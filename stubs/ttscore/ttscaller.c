@@ -1,8 +1,6 @@
 /* Stand-in for the vendor's ttscaller (AquesTalk2 wrapper used by TTS.cs); plain, not the real engine:
-   converts the Shift_JIS text to UTF-8 with iconv, synthesises with espeak-ng and keeps one RIFF WAV
+   converts the Shift_JIS text to UTF-8 (iconv), synthesises with espeak-ng and keeps one RIFF WAV
    (16-bit mono PCM) in memory for copyAquestalk. The voice name arrives as an ANSI (UTF-8 on Mono) string. */
-#include <errno.h>
-#include <iconv.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -28,29 +26,6 @@ static size_t text_length(const unsigned char *s)
 	while (n < MAX_TEXT && s[n] != 0)
 		n++;
 	return n;
-}
-
-/* Shift_JIS to a malloc'ed UTF-8 string; stops at the first invalid sequence (end of the real text) */
-static char *sjis_to_utf8(const unsigned char *sjis)
-{
-	size_t inleft = text_length(sjis);
-	size_t cap = inleft * 3 + 1, outleft = cap - 1;
-	char *out = malloc(cap), *o = out, *in = (char *)sjis;
-	if (out == NULL)
-		return NULL;
-	iconv_t cd = iconv_open("UTF-8", "SHIFT_JIS");
-	if (cd == (iconv_t)-1) {
-		free(out);
-		return NULL;
-	}
-	if (iconv(cd, &in, &inleft, &o, &outleft) == (size_t)-1 && errno == E2BIG) {
-		iconv_close(cd);
-		free(out);
-		return NULL;
-	}
-	iconv_close(cd);
-	*o = '\0';
-	return out;
 }
 
 static void put16(unsigned char *p, uint16_t v)
@@ -104,7 +79,7 @@ static int calc(const unsigned char *sjis, const char *voice, int speed)
 	int rate = epcm_init();
 	if (pitch < 0 || rate <= 0)
 		return -1;
-	char *text = sjis_to_utf8(sjis);
+	char *text = epcm_to_utf8("SHIFT_JIS", (const char *)sjis, text_length(sjis));	/* stops at the end of the real text */
 	if (text == NULL)
 		return -1;
 	short *pcm;

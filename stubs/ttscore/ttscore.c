@@ -27,35 +27,7 @@ static char *utf16_to_utf8(const uint16_t *w)
 		return NULL;
 	while (w[n])
 		n++;
-	char *out = malloc(n * 3 + 1), *o = out;
-	if (out == NULL)
-		return NULL;
-	for (size_t i = 0; i < n; i++) {
-		uint32_t c = w[i];
-		if (c >= 0xD800 && c <= 0xDBFF && i + 1 < n && w[i + 1] >= 0xDC00 && w[i + 1] <= 0xDFFF) {
-			c = 0x10000 + ((c - 0xD800) << 10) + (w[i + 1] - 0xDC00);
-			i++;
-		} else if (c >= 0xD800 && c <= 0xDFFF) {
-			c = 0xFFFD;	/* lone surrogate */
-		}
-		if (c < 0x80) {
-			*o++ = (char)c;
-		} else if (c < 0x800) {
-			*o++ = (char)(0xC0 | (c >> 6));
-			*o++ = (char)(0x80 | (c & 0x3F));
-		} else if (c < 0x10000) {
-			*o++ = (char)(0xE0 | (c >> 12));
-			*o++ = (char)(0x80 | ((c >> 6) & 0x3F));
-			*o++ = (char)(0x80 | (c & 0x3F));
-		} else {
-			*o++ = (char)(0xF0 | (c >> 18));
-			*o++ = (char)(0x80 | ((c >> 12) & 0x3F));
-			*o++ = (char)(0x80 | ((c >> 6) & 0x3F));
-			*o++ = (char)(0x80 | (c & 0x3F));
-		}
-	}
-	*o = '\0';
-	return out;
+	return epcm_to_utf8("UTF-16LE", (const char *)w, n * 2);
 }
 
 static void set_params(tts_t *t, float speed, float pitch, float intonation, float volume)
