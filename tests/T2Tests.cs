@@ -28,8 +28,6 @@ public class T2Tests
 		return t == null ? null : t.GetComponentInChildren<Camera>();
 	}
 
-	static string Log() { return File.ReadAllText(TestScene.LogFile); }
-
 	// the script's camera stands where position put it and move with wait=yes holds the next line for its time
 	[Fact]
 	public void CameraPositionThenMoveWithWait()
@@ -40,8 +38,8 @@ public class T2Tests
 		Assert.True(c.enabled);
 		Assert.Equal(5f, c.transform.position.z, 2);
 		Assert.Equal(180f, c.transform.rotation.eulerAngles.y, 1);
-		Assert.DoesNotContain("nosuch", Log());
-		float t = TestScene.RunUntil(() => Log().Contains("nosuch"), 3);
+		Assert.DoesNotContain("nosuch", TestScene.Log);
+		float t = TestScene.RunUntil(() => TestScene.Log.Contains("nosuch"), 3);
 		Assert.InRange(t, 0.6f, 1.5f);
 		Assert.Equal(2f, c.transform.position.x, 1);
 		Assert.False(e.getStatusPlay());
@@ -69,7 +67,7 @@ public class T2Tests
 		Assert.True(CamOf("c1").orthographic);
 		TestScene.PlayToEnd(Cam + "camera: position(name=c2, x=9)\ncamera: switch(name=c2)\ncamera: delete(name=c1)\n");
 		TestScene.Run(0.1f);
-		Assert.Equal("", Log());
+		Assert.Equal("", TestScene.Log);
 		Assert.Null(TestScene.Find("c1"));
 		Assert.True(CamOf("c2").enabled);
 		Assert.Equal(9f, CamOf("c2").transform.position.x, 2);
@@ -103,7 +101,7 @@ public class T2Tests
 			"set: openmodel(name=s2, filename=Setprops/newnormal/newnormal)\nset: position(name=s2, x=0, y=0, z=-4)\n" +
 			"set: change(name=s2)\nset: action(name=s2, action=none, speed=1, wait=yes)\n");
 		TestScene.Run(0.1f);
-		Assert.Equal("", Log());
+		Assert.Equal("", TestScene.Log);
 		Assert.False(TestScene.Find("s1").GetComponent<TSet>().m_setData.isVisible);
 		Assert.True(TestScene.Find("s2").GetComponent<TSet>().m_setData.isVisible);
 		Assert.Equal(-4f, TestScene.Find("s2").position.z, 2);
@@ -124,7 +122,7 @@ public class T2Tests
 		Assert.InRange(TestScene.RunUntil(() => !e.getStatusPlay(), 3), 0.4f, 1.5f);
 		TestScene.Run(0.1f);
 		Assert.Null(TestScene.Find("box"));
-		Assert.Equal("", Log());
+		Assert.Equal("", TestScene.Log);
 	}
 
 	// image plate from a PNG (and hidden by visible=off) and animation plate from a JSON list of PNGs
@@ -140,7 +138,7 @@ public class T2Tests
 			"prop: openanimationplate(name=anim, jsonfile=" + json + ", hsize=1, vsize=1, fps=10)\n" +
 			"prop: animationplay(name=anim, switch=on)\n");
 		TestScene.Run(0.1f);
-		Assert.Equal("", Log());
+		Assert.Equal("", TestScene.Log);
 		Renderer r = TestScene.Find("img").GetComponentInChildren<Renderer>();
 		Assert.True(r.enabled);
 		Assert.Equal(4, r.material.mainTexture.width);
@@ -181,7 +179,7 @@ public class T2Tests
 		TestScene.Run(0.2f);
 		Transform b = TestScene.Find("box");
 		Assert.True(b.position.x > 0.1f && b.position.y < 2f);
-		Assert.DoesNotContain("nosuch", Log());
+		Assert.DoesNotContain("nosuch", TestScene.Log);
 		Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 3) > 0.2f);
 		Assert.Equal(0f, b.position.y, 2);
 		Assert.True(b.position.x > 0.8f);
@@ -193,7 +191,7 @@ public class T2Tests
 	{
 		TestScene.Play(Cam + "camera: move(name=c1, x=2, speed=2s, type=uniform, wait=no)\nprop: position(name=nosuch)\n");
 		TestScene.Run(0.1f);
-		Assert.Contains("nosuch", Log());
+		Assert.Contains("nosuch", TestScene.Log);
 		Assert.True(CamOf("c1").transform.position.x < 1f);
 	}
 
@@ -233,7 +231,7 @@ public class T2Tests
 		TestScene.PlayToEnd(Box + line + "prop: position(name=nosuch)\n");
 		TestScene.Run(0.1f);
 		Assert.Equal(line == "end()\n", TestScene.Find("box") != null);
-		Assert.Equal(line == "reset()\n", Log().Contains("nosuch"));
+		Assert.Equal(line == "reset()\n", TestScene.Log.Contains("nosuch"));
 	}
 
 	// pop goes back to the line after push once
@@ -241,7 +239,7 @@ public class T2Tests
 	public void PushPop()
 	{
 		TestScene.PlayToEnd("push()\nprop: position(name=nosuch)\npop()\n");
-		Assert.Equal(3, Log().Split(new[] { "name=nosuch" }, StringSplitOptions.None).Length);
+		Assert.Equal(3, TestScene.Log.Split(new[] { "name=nosuch" }, StringSplitOptions.None).Length);
 	}
 
 	// FF gives up the current wait and the next line runs
@@ -252,7 +250,7 @@ public class T2Tests
 		TestScene.Run(0.1f);
 		e.stepForwardLine();
 		TestScene.Run(0.05f);
-		Assert.Contains("nosuch", Log());
+		Assert.Contains("nosuch", TestScene.Log);
 	}
 
 	// an interrupt runs to its end while the main script waits, then the main script goes on
@@ -263,10 +261,10 @@ public class T2Tests
 		TestScene.Run(0.1f);
 		e.interruptScriptThenReturnToMain("prop: position(name=irq)\ndirect: wait(time=0.3)\nprop: position(name=irq2)\n");
 		TestScene.Run(0.1f);
-		Assert.Contains("irq", Log());
-		Assert.DoesNotContain("irq2", Log());
+		Assert.Contains("irq", TestScene.Log);
+		Assert.DoesNotContain("irq2", TestScene.Log);
 		Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 3) > 0);
-		string log = Log();
+		string log = TestScene.Log;
 		Assert.True(log.IndexOf("irq2") < log.IndexOf("\"main\""));
 	}
 
@@ -280,7 +278,7 @@ public class T2Tests
 	{
 		TestScene.PlayToEnd("prop: position(name=first)\n" + line + "\nlight: point(name=q, x=2)\n");
 		TestScene.Run(0.1f);
-		string log = Log();
+		string log = TestScene.Log;
 		Assert.Equal(2, log.Split(new[] { "name=first" }, StringSplitOptions.None).Length);
 		if (error != null) Assert.Contains("tvml: " + line + "\r\n row : 1", log);
 		if (error != null) Assert.Contains(error, log);

@@ -27,8 +27,6 @@ public class T3Tests
 
 	static float Heading(string n) { return Bone(n, "Hips").rotation.eulerAngles.y; }
 
-	static string Log() { return File.ReadAllText(TestScene.LogFile); }
-
 	static void End(string script, float seconds = 20)
 	{
 		Assert.True(TestScene.PlayToEnd(script, seconds) >= 0, "the script did not end");
@@ -293,6 +291,6 @@ public class T3Tests
 		TestScene.Run(0.1f);
 		Assert.Equal(3f, Root("A").x, 2);
 		Assert.Null(Chara("C"));
-		if (error != null) Assert.Contains(error, Log());
+		if (error != null) Assert.Contains(error, TestScene.Log);
 	}
 }

@@ -41,7 +41,6 @@ public class T4Tests
 
 	static TMovie Mov(string name) { return GameObject.Find("tvml").GetComponent<TMovieDB>().getMovieByname(name); }
 
-	static string Log { get { return File.ReadAllText(TestScene.LogFile); } }
 
 	// A play after a from/to play plays the whole clip.
 	[Theory]
@@ -116,7 +115,7 @@ public class T4Tests
 		float t = TestScene.PlayToEnd("sound: open(name=X, filename=\"/nonexistent/x.wav\")\nsound: play(name=X, wait=yes)\n"
 			+ "sound: open(name=Z, filename=z.wav)\n", 5);
 		Assert.True(t >= 0);
-		Assert.Contains("\"X\"", Log);
+		Assert.Contains("\"X\"", TestScene.Log);
 		Assert.NotNull(Sound("Z"));
 	}
 
@@ -127,7 +126,7 @@ public class T4Tests
 	public void UnknownNameIsLogged(string line, string message)
 	{
 		Assert.True(TestScene.PlayToEnd(line + "\nsound: open(name=Z, filename=z.wav)\n", 5) >= 0);
-		Assert.Contains(message, Log);
+		Assert.Contains(message, TestScene.Log);
 		Assert.NotNull(Sound("Z"));
 	}
 

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -205,7 +204,7 @@ public class T5Tests
 	public void ErrorIsLoggedAndTheScriptGoesOn(string line, string message)
 	{
 		Assert.True(TestScene.PlayToEnd(line + "\nsuper: on(text=after)\n", 3) >= 0);
-		Assert.Contains(message, File.ReadAllText(TestScene.LogFile));
+		Assert.Contains(message, TestScene.Log);
 		Assert.Equal("after", Gt("SuperObj").text);
 	}
 

@@ -62,13 +62,13 @@ public class T6Tests
 	{
 		File.WriteAllText(TestScene.LogFile, "old run\r\n");
 		Player();
-		Assert.Equal("", File.ReadAllText(TestScene.LogFile));
+		Assert.Equal("", TestScene.Log);
 		Assert.Equal(883, Screen.width);
 		Assert.Equal(534, Screen.height);
 		Load("prop: openimageplate(name=pic, filename=pic.png)\ncharacter: bogus(name=A)\n");
 		TestScene.Run(0.5f);
 		Assert.NotNull(GameObject.Find("tvml").GetComponent<TPropDB>().getPropByname("pic"));
-		string log = File.ReadAllText(TestScene.LogFile);
+		string log = TestScene.Log;
 		Assert.Contains("bogus", log);
 		Assert.DoesNotContain("pic", log);
 	}
@@ -161,7 +161,7 @@ public class T6Tests
 			Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 20) >= 0);
 			Assert.NotNull(cdb.getCharacterByname("A"));
 			Assert.Null(pdb.getPropByname("Imgplt" + items));
-			Assert.Equal("", File.ReadAllText(TestScene.LogFile));
+			Assert.Equal("", TestScene.Log);
 		} finally {
 			Environment.SetEnvironmentVariable("http_proxy", old);
 			l.Stop();
@@ -232,6 +232,6 @@ public class T6Tests
 		Receiver r = new GameObject("receiver").AddComponent<Receiver>();
 		Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 2) >= 0);
 		Assert.Equal(1, r.calls);
-		Assert.Contains("\"nobody\" is not found", File.ReadAllText(TestScene.LogFile));
+		Assert.Contains("\"nobody\" is not found", TestScene.Log);
 	}
 }

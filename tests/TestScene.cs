@@ -9,6 +9,8 @@ static class TestScene
 
 	public static string LogFile { get { return Path.GetTempPath() + "\\tvmlplayerLog.txt"; } }
 
+	public static string Log { get { return File.ReadAllText(LogFile); } }
+
 	public static tvmlengine Engine { get { return GameObject.Find("tvml").GetComponent<tvmlengine>(); } }
 
 	// The interative scene with the given script as its text, started and PLAY pressed.

@@ -2,6 +2,5 @@
 namespace UnityEngine {
 	public sealed class Font : Object {
 		internal Font() {}
-		internal Font(string name) { this.name = name; }
 	}
 }

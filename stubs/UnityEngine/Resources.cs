@@ -62,7 +62,7 @@ namespace UnityEngine {
 				else if (Array.IndexOf(imageExt, ext) >= 0) o = Texture2D.FromImage(File.ReadAllBytes(file), name);
 				else if (Array.IndexOf(movieExt, ext) >= 0) o = MovieTexture.FromFile(file);
 				else if (ext == ".mat") o = new Material();
-				else if (ext == ".ttf" || ext == ".otf" || ext == ".font") o = (Object)Activator.CreateInstance(typeof(Font), true);
+				else if (ext == ".ttf" || ext == ".otf" || ext == ".font") o = new Font();
 			} catch (IOException e) {
 				Debug.LogError("Resources: " + file + ": " + e.Message);
 			}
