@@ -73,14 +73,29 @@ public class T2Tests
 		Assert.Equal(9f, CamOf("c2").transform.position.x, 2);
 	}
 
-	// each light command sets the Light it names, made on first use
+	// stop ends a revolve where it is; a tracking catch applies its adjustment once and ends
+	[Fact]
+	public void CameraStopEndsARevolveAndACatchAdjustsOnce()
+	{
+		TestScene.PlayToEnd(Cam + Box + "camera: revolve(name=c1, target=box, ry=360, speed=1, wait=no)\nwait(time=0.3)\ncamera: stop(name=c1)\n");
+		Vector3 p = CamOf("c1").transform.position;
+		TestScene.Run(0.5f);
+		Assert.Equal(p, CamOf("c1").transform.position);
+		Assert.True(TestScene.PlayToEnd(Cam + Box + "camera: catch(name=c1, target=box, adjy=0.5, wait=yes)\n", 10) >= 0);
+		Assert.Equal(1.5f, CamOf("c1").transform.position.y, 2);
+	}
+
+	// each light command sets the Light it names, made on first use; switch does not make one
 	[Fact]
 	public void Lights()
 	{
 		TestScene.PlayToEnd("light: flat(name=f, r=1, g=0, b=0, vx=0, vy=-1, vz=0, intensity=0.5)\n" +
 			"light: point(name=p, r=0, g=1, b=0, x=1, y=2, z=3, intensity=2, range=7)\n" +
 			"light: spot(name=s, r=0, g=0, b=1, x=0, y=3, z=0, vx=0, vy=-1, vz=0, spotangle=20)\n" +
-			"light: ambient(name=a, r=0.3, g=0.3, b=0.3)\nlight: switch(name=f, switch=off)\nlight: delete(name=p)\n");
+			"light: ambient(name=a, r=0.3, g=0.3, b=0.3)\nlight: switch(name=f, switch=off)\nlight: delete(name=p)\n" +
+			"light: switch(name=nolamp, switch=on)\n");
+		Assert.Contains("light \"nolamp\" is not found", TestScene.Log);
+		Assert.Null(TestScene.Find("nolamp"));
 		Light f = TestScene.Find("f").GetComponent<Light>();
 		Assert.Equal(LightType.Directional, f.type);
 		Assert.Equal(new Color(1, 0, 0, 1), f.color);
@@ -118,6 +133,7 @@ public class T2Tests
 		Assert.Equal(2f, b.position.z, 2);
 		Assert.Equal(90f, b.rotation.eulerAngles.y, 1);
 		Assert.Equal(2f, b.localScale.x, 2);
+		Assert.Equal(1f, b.GetComponentInChildren<Renderer>().transform.parent.localScale.x, 2);	// the model's copy, not shrunk to 1/2
 		Assert.True(b.position.x > 1f && b.position.x < 3f);
 		Assert.InRange(TestScene.RunUntil(() => !e.getStatusPlay(), 3), 0.4f, 1.5f);
 		TestScene.Run(0.1f);
@@ -157,12 +173,14 @@ public class T2Tests
 			"prop: openmodel(name=hat, filename=Setprops/newnormal/newnormal)\n" +
 			"character: openmodel(model=bob, filename=Characters/Bob/Bob)\ncharacter: casting(name=A, model=bob)\n" +
 			"prop: position(name=box, x=2)\nprop: attach(name=cup, target=box, switch=on, y=0.5)\n" +
-			"prop: attach(name=hat, target=A, joint=Head, switch=on)\n");
+			"prop: attach(name=hat, target=A, joint=Head, switch=on)\n" +
+			"prop: openmodel(name=belt, filename=Setprops/newnormal/newnormal)\nprop: attach(name=belt, target=A, joint=Hip, switch=on)\n");
 		TestScene.Run(0.1f);
 		Transform cup = TestScene.Find("cup");
 		Assert.Equal("box", cup.parent.name);
 		Assert.Equal(new Vector3(2, 0.5f, 0), cup.position);
 		Assert.Equal("Head", TestScene.Find("hat").parent.name);
+		Assert.Equal("Hips", TestScene.Find("belt").parent.name);
 		TestScene.PlayToEnd(Box + "prop: openmodel(name=cup, filename=Setprops/newnormal/newnormal)\n" +
 			"prop: attach(name=cup, target=box, switch=on)\nprop: attach(name=cup, target=box, switch=off)\n");
 		Assert.Null(TestScene.Find("cup").parent);

@@ -40,11 +40,13 @@ public class T3Tests
 		Assert.Equal(2f, Root("A").z, 1);
 	}
 
-	[Fact]
-	public void WalkByStepsGoesForward()
+	[Theory]
+	[InlineData(2, 0.5f)]
+	[InlineData(1, 0.2f)]
+	public void WalkByStepsGoesForward(int steps, float z)
 	{
-		End(CastA + "character: walk(name=A, step=2)\n");
-		Assert.True(Root("A").z > 0.5f, "z=" + Root("A").z);
+		End(CastA + "character: walk(name=A, step=" + steps + ", wait=yes)\n");
+		Assert.True(Root("A").z > z, "z=" + Root("A").z);
 		Assert.Equal(0f, Root("A").x, 2);
 	}
 
@@ -246,13 +248,15 @@ public class T3Tests
 	public void ByebyeWavesTheRaisedHandThenLowersIt()
 	{
 		tvmlengine e = TestScene.Play(CastA + "character: byebye(name=A, hand=right)\n");
-		float top = -1;
+		float top = -1, side = 1;
 		float t = TestScene.RunUntil(() => {
 			if (Chara("A") != null) top = Math.Max(top, Bone("A", "RightWrist").position.y - Bone("A", "Head").position.y);
+			if (Chara("A") != null) side = Math.Min(side, Bone("A", "RightWrist").position.x);
 			return !e.getStatusPlay();
 		}, 20);
 		Assert.True(t > 1f, "ended after " + t);
 		Assert.True(top > 0f, "the hand was not raised above the head");
+		Assert.True(side > 0f, "the right hand crossed to the left, x=" + side);
 		TestScene.Run(0.5f);
 		Assert.True(Bone("A", "RightWrist").position.y < Bone("A", "RightShoulder").position.y - 0.3f);
 	}
@@ -282,6 +286,7 @@ public class T3Tests
 	[Theory]
 	[InlineData("character: casting(name=C, model=nobody)", "model \"nobody\" is not loaded")]
 	[InlineData("character: setvoice(name=A, voicetype=Nobody:x)\ncharacter: talk(name=A, text=Hello)", "TTSの展開に失敗しました")]
+	[InlineData("character: setvoice(name=A, voicetype=AquesTalk2:aq_nobody)\ncharacter: talk(name=A, text=\"こんにちは\", wait=yes)", "AquesTalk2テキスト生成処理に失敗しました")]
 	[InlineData("character: openmocap(motion=m, filename=BVHs/none)\ncharacter: mocap(name=A, motion=m)", "motion \"BVHs/none\" could not load")]
 	[InlineData("character: pose(name=A, pose=nopose)", null)]
 	[InlineData("character: mocap(name=A, motion=nomotion)", null)]

@@ -42,11 +42,13 @@ public class T4Tests
 	static TMovie Mov(string name) { return GameObject.Find("tvml").GetComponent<TMovieDB>().getMovieByname(name); }
 
 
-	// A play after a from/to play plays the whole clip.
+	// A play after a from/to play plays the whole clip, and one after a looping play plays once.
 	[Theory]
 	[InlineData("", "", 1.0f)]
 	[InlineData("", ", from=0.25, to=0.75", 0.5f)]
 	[InlineData("", ", repeat=3", 3.0f)]
+	[InlineData("", ", from=0.25, to=0.75, repeat=2", 1.0f)]
+	[InlineData("sound: play(name=A, repeat=0, wait=no)\nsound: stop(name=A)\n", "", 1.0f)]
 	[InlineData("sound: play(name=A, from=0.25, to=0.75, wait=yes)\n", "", 1.5f)]
 	public void SoundPlayWaitsForItsLength(string before, string args, float seconds)
 	{
@@ -63,6 +65,9 @@ public class T4Tests
 		Assert.InRange(t, 1.9f, 2.2f);
 		Assert.InRange(Source("B").volume, 0.09f, 0.12f);
 		Assert.True(Source("B").isPlaying);
+		TestScene.PlayToEnd("sound: open(name=B, filename=\"" + Wav("b3", 3f) + "\")\nsound: level(name=B, level=off)\nsound: play(name=B)\n"
+			+ "sound: fade(name=B, level=on, speed=2, wait=yes)\n", 10);
+		Assert.InRange(Source("B").volume, 0.9f, 1f);	// from silence
 	}
 
 	[Theory]

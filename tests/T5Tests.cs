@@ -146,8 +146,8 @@ public class T5Tests
 		float t = TestScene.PlayToEnd(Base + Text + "drawing: move(name=B, x=-40%, y=30%, speed=1, wait=yes)\n", 5);
 		Assert.InRange(t, 1f, 1.6f);	// 60 steps of a frame
 		Rect r = Gx("B").pixelInset;
-		Assert.InRange(r.x + r.width / 2, 110f, 130f);	// centre at 640 - 512 (one step over at most)
-		Assert.InRange(r.y + r.height / 2, 570f, 590f);
+		Assert.Equal(128f, r.x + r.width / 2, 1);	// centre at 640 - 512
+		Assert.Equal(576f, r.y + r.height / 2, 1);
 		Assert.Equal(r.x + r.width / 2, Gt("T:Text").pixelOffset.x, 1);
 	}
 
@@ -160,7 +160,8 @@ public class T5Tests
 	[Fact]
 	public void DrawingStopEndsTheMoveWhereItIs()
 	{
-		TestScene.PlayToEnd(Base + "drawing: move(name=B, x=40%, speed=2)\ndirect: wait(time=0.5)\ndrawing: stop(name=B)\n", 3);
+		Assert.True(TestScene.PlayToEnd(Base + "drawing: move(name=B, x=40%, speed=2, wait=no)\ndirect: wait(time=0.5)\ndrawing: stop(name=B)\n" +
+			"drawing: wait_move(name=B)\n", 3) >= 0);
 		float x = Gx("B").pixelInset.x;
 		TestScene.Run(0.5f);
 		Assert.Equal(x, Gx("B").pixelInset.x);
@@ -170,10 +171,10 @@ public class T5Tests
 	[Fact]
 	public void DrawingFadeWithWaitEndsTransparentWithItsChildren()
 	{
-		float t = TestScene.PlayToEnd(Base + Text + "drawing: display(name=B)\ndrawing: fade(name=B, transparent=0%, speed=1)\n", 5);
-		Assert.InRange(t, 0.9f, 1.5f);
-		Assert.Equal(0, Gx("B").color.a, 2);
-		Assert.Equal(0, Gt("T:Text").color.a, 2);
+		float t = TestScene.PlayToEnd(Base + Text + "drawing: display(name=B)\ndrawing: fade(name=B, transparent=20%, speed=1)\n", 5);
+		Assert.InRange(t, 0.7f, 1.5f);
+		Assert.Equal(0.2f, Gx("B").color.a, 3);
+		Assert.Equal(0.2f, Gt("T:Text").color.a, 3);
 	}
 
 	[Fact]

@@ -96,6 +96,19 @@ public class T6Tests
 	}
 
 	[Fact]
+	public void TvmlplayerStopHaltsAWalkingCharacter()
+	{
+		Load(Bob + "character: casting(name=A, model=bob)\ncharacter: walk(name=A, x=0, z=3, wait=yes)\n");
+		TestScene.Run(1f);
+		TestScene.Press("Stop");
+		TestScene.Run(1f);
+		float z = TestScene.Find("A").position.z;
+		TestScene.Run(1f);
+		Assert.Equal(z, TestScene.Find("A").position.z, 3);
+		Assert.InRange(z, 0.5f, 2.5f);
+	}
+
+	[Fact]
 	public void TvmlplayerSliderSetsTheVolumeAndTheLabelShowsTheTooltip()
 	{
 		Player();

@@ -19,6 +19,7 @@ public class TSound : MonoBehaviour {
     private bool ForcedToStop = false;
 
     private float From;
+    private float SectionFrom;	// repeat で戻る from
     private float To;
     private float Repeat;
 
@@ -189,7 +190,7 @@ public class TSound : MonoBehaviour {
 	  	float start = AudioObject.GetComponent<AudioSource>().volume;
 	  	float end = level ;
 
-	  	float dstart = 20f * Mathf.Log10(start);
+	  	float dstart = 20f * Mathf.Log10(Mathf.Max(start, 0.001f));	// 無音 (0) からは -60dB から
 	  	float dend = 20f * Mathf.Log10(end);
 
         float i = 0.0f;
@@ -300,9 +301,11 @@ public class TSound : MonoBehaviour {
             }
             else
             {
+                this.Infiniterepeater = false;
                 this.Repeat = Repeat;
             }
             
+            this.SectionFrom = this.From;
             AudioObject.GetComponent<AudioSource>().time = this.From;
             AudioObject.GetComponent<AudioSource>().Play();
             this.From = 0;	// from は一回きり (Resume と同じ)
@@ -337,7 +340,7 @@ public class TSound : MonoBehaviour {
     {
         if (From <= 0)
         {
-            AudioObject.GetComponent<AudioSource>().time = 0;
+            AudioObject.GetComponent<AudioSource>().time = SectionFrom;
 
         }
 

@@ -2644,6 +2644,7 @@ public class TCharacter : MonoBehaviour
 					if (manmove.walk.step == 1) {
 						if (manmove.smachine.numstep == 1) {
 							manmove.smachine.command = E_SMACHINE_COMMAND.STOP;
+							manmove.smachine.flagpickupafter = 1;
 						}
 					} else if (manmove.walk.step - 1 <= manmove.smachine.numstep) {
 						manmove.smachine.command = E_SMACHINE_COMMAND.STOP;

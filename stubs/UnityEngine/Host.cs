@@ -175,7 +175,12 @@ namespace UnityEngine {
 				Report(e, co.owner.GetType().Name + " coroutine");
 				more = false;
 			}
-			if (!more || co.done) { co.Stop(); return; }
+			if (!more || co.done) {
+				co.Stop();
+				// as in Unity, a coroutine that waits on this one goes on in the same frame
+				if (!more) foreach (Coroutine waiter in coroutines.ToArray()) if (waiter.wait == co && !waiter.done) Step(waiter);
+				return;
+			}
 			object w = co.routine.Current;
 			if (w is IEnumerator) w = StartCoroutine(co.owner, (IEnumerator)w);
 			co.wait = w;

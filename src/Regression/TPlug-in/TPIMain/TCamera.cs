@@ -192,6 +192,7 @@ public class TCamera : MonoBehaviour
 		cammove.closeup.status = false;
 		cammove.scatch.status = false;
 		cammove.scatch.track = false;
+		cammove.revolve.status = false;
 	} // Stop
 
 	/// <summary>
@@ -1180,8 +1181,8 @@ public class TCamera : MonoBehaviour
 					cammove.twoshot.rz, cammove.twoshot.vangle, 0.2f);
 		}
 		if (cammove.scatch.track) {
-			CalcCatch (cammove.scatch.target, cammove.scatch.dolly, cammove.scatch.adjx, cammove.scatch.adjy, 
-					   cammove.scatch.adjz, cammove.scatch.adjrx, cammove.scatch.adjry, cammove.scatch.adjrz, cammove.scatch.adjvangle);
+			CalcCatch (cammove.scatch.target, cammove.scatch.dolly, cammove.scatch.dolly ? cammove.scatch.adjx : 0, 0, 
+					   0, cammove.scatch.adjrx, cammove.scatch.adjry, cammove.scatch.adjrz, 0);	// x y z vangle の調整は一度だけ (dolly の x は毎回計算し直す)
 			Servo (cammove.scatch.x, cammove.scatch.y, cammove.scatch.z, cammove.scatch.rx, cammove.scatch.ry,
 					cammove.scatch.rz, cammove.scatch.vangle, cammove.scatch.speed);
 			if (!status) {

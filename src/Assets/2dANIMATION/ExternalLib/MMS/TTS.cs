@@ -252,6 +252,7 @@ public class TTS : MonoBehaviour
 			}
 			if( aq_size <= 0 ){
 				TError.Log(this.gameObject, string.Format("AquesTalk2テキスト生成処理に失敗しました。"));
+				run_thread = false;
 				return -1;
 			}
 	        StartCoroutine(SpeakThreadAquestalk());

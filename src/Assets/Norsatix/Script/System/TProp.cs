@@ -753,7 +753,7 @@ public class TProp : MonoBehaviour
             }
             else if (joint == E_JOINT.Hip)
             {
-                node = E_NODE.chest;
+                node = E_NODE.hip;
             }
             else if (joint == E_JOINT.Chest)
             {

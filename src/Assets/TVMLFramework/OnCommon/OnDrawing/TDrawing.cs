@@ -546,6 +546,7 @@ public class TDrawing : MonoBehaviour
         {
             StopCoroutine(moveCoroutine);
         }
+        moveStatus = false;
         this.setMoveAsync(false);
     }
 
@@ -709,6 +710,7 @@ public class TDrawing : MonoBehaviour
                 //Xが未移動でXが移動完了していない場合
                 if (XCenter < ResultX && !XIsFinished)
                 {
+                    MoveXPixel = Mathf.Min(MoveXPixel, ResultX - XCenter);	// 最後の一歩は目標まで
                     //X・WidthはIncreasePointで増やしてく
                     DrawingInstance.GetComponent<GUITexture>().pixelInset = new Rect(DrawingInstance.GetComponent<GUITexture>().pixelInset.x + MoveXPixel,
                                                                                      DrawingInstance.GetComponent<GUITexture>().pixelInset.y,
@@ -773,6 +775,7 @@ public class TDrawing : MonoBehaviour
                 //Xが未移動でXが移動完了していない場合
                 if (XCenter > ResultX && !XIsFinished)
                 {
+                    MoveXPixel = Mathf.Min(MoveXPixel, XCenter - ResultX);	// 最後の一歩は目標まで
                     //X・WidthはDecreaseをベースに計算する
                     DrawingInstance.GetComponent<GUITexture>().pixelInset = new Rect(DrawingInstance.GetComponent<GUITexture>().pixelInset.x - MoveXPixel,
                                                                                      DrawingInstance.GetComponent<GUITexture>().pixelInset.y,
@@ -839,6 +842,7 @@ public class TDrawing : MonoBehaviour
                 //Yが未移動でYが移動完了していない場合
                 if (YCenter < ResultY && !YIsFinished)
                 {
+                    MoveYPixel = Mathf.Min(MoveYPixel, ResultY - YCenter);	// 最後の一歩は目標まで
                     //Y・HeightはIncreasePointで増やしてく
                     DrawingInstance.GetComponent<GUITexture>().pixelInset = new Rect(DrawingInstance.GetComponent<GUITexture>().pixelInset.x,
                                                                                      DrawingInstance.GetComponent<GUITexture>().pixelInset.y + MoveYPixel,
@@ -902,6 +906,7 @@ public class TDrawing : MonoBehaviour
                 //Yが未移動でYが移動完了していない場合
                 if (YCenter > ResultY && !YIsFinished)
                 {
+                    MoveYPixel = Mathf.Min(MoveYPixel, YCenter - ResultY);	// 最後の一歩は目標まで
                     //Y・HeightはDecreaseをベースに計算する
                     DrawingInstance.GetComponent<GUITexture>().pixelInset = new Rect(DrawingInstance.GetComponent<GUITexture>().pixelInset.x,
                                                                                      DrawingInstance.GetComponent<GUITexture>().pixelInset.y - MoveYPixel,
@@ -1035,7 +1040,7 @@ public class TDrawing : MonoBehaviour
                 {
                     while (transparent < DrawingText.GetComponent<GUIText>().material.color.a)
                     {
-                        DrawingText.GetComponent<GUIText>().material.color = new Color(color.r, color.g, color.b, DrawingText.GetComponent<GUIText>().material.color.a - fluctuateValue);
+                        DrawingText.GetComponent<GUIText>().material.color = new Color(color.r, color.g, color.b, Mathf.Max(transparent, DrawingText.GetComponent<GUIText>().material.color.a - fluctuateValue));
                         yield return new WaitForSeconds(0.1f);
                     }
                 }
@@ -1044,7 +1049,7 @@ public class TDrawing : MonoBehaviour
                     fluctuateValue = fluctuateValue * -1;
                     while (transparent > DrawingText.GetComponent<GUIText>().material.color.a)
                     {
-                        DrawingText.GetComponent<GUIText>().material.color = new Color(color.r, color.g, color.b, DrawingText.GetComponent<GUIText>().material.color.a + fluctuateValue);
+                        DrawingText.GetComponent<GUIText>().material.color = new Color(color.r, color.g, color.b, Mathf.Min(transparent, DrawingText.GetComponent<GUIText>().material.color.a + fluctuateValue));
                         yield return new WaitForSeconds(0.1f);
                     }
                 }
@@ -1065,7 +1070,7 @@ public class TDrawing : MonoBehaviour
                 {
                     while (transparent < DrawingInstance.GetComponent<GUITexture>().color.a)
                     {
-                        DrawingInstance.GetComponent<GUITexture>().color = new Color(color.r, color.g, color.b, DrawingInstance.GetComponent<GUITexture>().color.a - fluctuateValue);
+                        DrawingInstance.GetComponent<GUITexture>().color = new Color(color.r, color.g, color.b, Mathf.Max(transparent, DrawingInstance.GetComponent<GUITexture>().color.a - fluctuateValue));
                         yield return new WaitForSeconds(0.1f);
                     }
                 }
@@ -1074,7 +1079,7 @@ public class TDrawing : MonoBehaviour
                     fluctuateValue = fluctuateValue * -1;
                     while (transparent > DrawingInstance.GetComponent<GUITexture>().color.a)
                     {
-                        DrawingInstance.GetComponent<GUITexture>().color = new Color(color.r, color.g, color.b, DrawingInstance.GetComponent<GUITexture>().color.a + fluctuateValue);
+                        DrawingInstance.GetComponent<GUITexture>().color = new Color(color.r, color.g, color.b, Mathf.Min(transparent, DrawingInstance.GetComponent<GUITexture>().color.a + fluctuateValue));
                         yield return new WaitForSeconds(0.1f);
                     }
                 }

@@ -163,7 +163,7 @@ public class tvmlengine : MonoBehaviour
 		paused = false;
 		stack.Clear();
 		if (cur != null) { cur.waitCond = null; cur.waitRelease = null; }
-		for (int i = 0; i < characterdb.GetNumberOfCharacters(); i++) Safe(characterdb.getCharacterByid(i).clearStatus);
+		for (int i = 0; i < characterdb.GetNumberOfCharacters(); i++) { Safe(characterdb.getCharacterByid(i).clearStatus); characterdb.getCharacterByid(i).Stop(1.0f, false); }
 		for (int i = 0; i < propdb.numprop; i++) { TProp p = propdb.getPropByid(i); if (p != null) p.clearStatus(); }
 		for (int i = 0; i < setdb.numset; i++) setdb.getSetByid(i).clearStatus();
 		if (sounddb.AudioServer != null) foreach (TSound s in sounddb.AudioServer) s.clearStatus();
@@ -470,7 +470,7 @@ public class tvmlengine : MonoBehaviour
 			return Found(st, ev, n);
 		case "light":
 			if (cmd == "delete") return true;
-			if (lightdb.getLightByname(n) == null) lightdb.addLight(n);
+			if (cmd != "switch" && lightdb.getLightByname(n) == null) lightdb.addLight(n);
 			l = lightdb.getLightByname(n);
 			return Found(l, ev, n);
 		case "movie":
@@ -1153,7 +1153,7 @@ public class tvmlengine : MonoBehaviour
 	void Byebye()
 	{
 		string hand = S("hand") == "left" ? "Left" : "Right";
-		float sg = hand == "Left" ? 1f : -1f;
+		float sg = hand == "Left" ? -1f : 1f;
 		string seq = "byebye:" + hand + ":" + F("degree").ToString(CultureInfo.InvariantCulture);
 		if (c.m_pPose.getSequenceposeID(seq) == -1) {
 			for (int i = 0; i < 2; i++) {
