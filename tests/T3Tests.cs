@@ -250,8 +250,10 @@ public class T3Tests
 		tvmlengine e = TestScene.Play(CastA + "character: byebye(name=A, hand=right)\n");
 		float top = -1, side = 1;
 		float t = TestScene.RunUntil(() => {
-			if (Chara("A") != null) top = Math.Max(top, Bone("A", "RightWrist").position.y - Bone("A", "Head").position.y);
-			if (Chara("A") != null) side = Math.Min(side, Bone("A", "RightWrist").position.x);
+			if (Chara("A") != null) {
+				top = Math.Max(top, Bone("A", "RightWrist").position.y - Bone("A", "Head").position.y);
+				side = Math.Min(side, Bone("A", "RightWrist").position.x);
+			}
 			return !e.getStatusPlay();
 		}, 20);
 		Assert.True(t > 1f, "ended after " + t);
