@@ -68,6 +68,9 @@ public class T4Tests
 		TestScene.PlayToEnd("sound: open(name=B, filename=\"" + Wav("b3", 3f) + "\")\nsound: level(name=B, level=off)\nsound: play(name=B)\n"
 			+ "sound: fade(name=B, level=on, speed=2, wait=yes)\n", 10);
 		Assert.InRange(Source("B").volume, 0.9f, 1f);	// from silence
+		t = TestScene.PlayToEnd("sound: open(name=B, filename=\"" + Wav("b3", 3f) + "\")\nsound: play(name=B)\n"
+			+ "sound: fade(name=B, level=off, speed=0.5, wait=yes)\n", 10);
+		Assert.InRange(t, 0.45f, 0.6f);	// under a second
 	}
 
 	[Theory]
@@ -113,11 +116,13 @@ public class T4Tests
 		Assert.True(s == null);
 	}
 
-	// A sound that fails to load is logged and does not hold its wait; the script goes on.
-	[Fact]
-	public void MissingSoundFileIsLogged()
+	// A sound that fails to load (a file, or a resource that loads at once) is logged and does not hold its wait; the script goes on.
+	[Theory]
+	[InlineData("\"/nonexistent/x.wav\"")]
+	[InlineData("nosuchsound")]
+	public void MissingSoundFileIsLogged(string filename)
 	{
-		float t = TestScene.PlayToEnd("sound: open(name=X, filename=\"/nonexistent/x.wav\")\nsound: play(name=X, wait=yes)\n"
+		float t = TestScene.PlayToEnd("sound: open(name=X, filename=" + filename + ")\nsound: play(name=X, wait=yes)\n"
 			+ "sound: open(name=Z, filename=z.wav)\n", 5);
 		Assert.True(t >= 0);
 		Assert.Contains("\"X\"", TestScene.Log);
@@ -146,6 +151,18 @@ public class T4Tests
 		Assert.InRange(t, seconds - 0.1f, seconds + 0.2f);
 		Assert.Same(Mov("M").GetMovieTexture(), TestScene.Find("P").GetComponentInChildren<Renderer>().material.mainTexture);
 		Assert.False(Mov("M").GetMovieTexture().isPlaying);
+	}
+
+	// Each repeat, and a loop, plays the movie's sound again with its picture.
+	[Theory]
+	[InlineData("repeat=2, wait=yes", 2f)]
+	[InlineData("repeat=0", 3.5f)]
+	public void MovieRepeatPlaysItsSound(string args, float seconds)
+	{
+		TestScene.Play("movie: open(name=M, filename=\"" + Movie() + "\")\nmovie: play(name=M, " + args + ")\n");
+		TestScene.Run(seconds);
+		Assert.True(Mov("M").GetMovieTexture().isPlaying);
+		Assert.True(Mov("M").GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]

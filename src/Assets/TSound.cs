@@ -92,8 +92,8 @@ public class TSound : MonoBehaviour {
     public void Play(float From, float To, float Repeat)
     {
         IsPlaying = false;	// 読み込んで鳴らすまで前の再生の終わりで playStatus を落とさない
-        StartCoroutine(PlayAudio(From, To, Repeat));
 		playStatus=true;
+        StartCoroutine(PlayAudio(From, To, Repeat));
     }
 	public void setPlayAsync(bool wait){
 		playWait=wait;
@@ -230,8 +230,9 @@ public class TSound : MonoBehaviour {
                 AudioObject.GetComponent<AudioSource>().volume = Mathf.Pow(10f, dlevel / 20f);
             }
 			i += step * Time.deltaTime;
-            yield return new WaitForSeconds( step * Time.deltaTime);  
+            yield return null;
 		}
+		AudioObject.GetComponent<AudioSource>().volume = end;
 		fadeStatus=false;
     }	
 	
@@ -295,7 +296,7 @@ public class TSound : MonoBehaviour {
                 this.To = length;
             }
 
-            if (Repeat == 0)
+            if (Repeat <= 0)
             {
                 this.Infiniterepeater = true;
             }

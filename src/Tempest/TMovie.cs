@@ -86,7 +86,9 @@ public class TMovie : MonoBehaviour
 							if (m_repeatCount > 1) {
 								m_repeatCount--;
 								m_movieTexture.Stop ();
+								GetComponent<AudioSource>().Stop();
 								m_movieTexture.Play ();
+								GetComponent<AudioSource>().Play();
 							} else {
 								m_playCount++;
 								m_movieTexture.Stop ();
@@ -177,6 +179,7 @@ public class TMovie : MonoBehaviour
 			m_repeatCount = repeat;
 			m_movieTexture.loop = false;	// 前のループ再生を残さない
 		}
+		GetComponent<AudioSource>().loop = m_loopFlg;
 		
 		StatusManager (E_MOVIE_PLAY_STATUS.PLAY,skipscript);
 	}

@@ -20,6 +20,8 @@ namespace UnityEngine {
 
 		public float spatialBlend { get; set; }
 
+		public bool loop { get; set; }
+
 		public bool isPlaying {
 			get { Advance(); return m_playing; }
 		}
@@ -52,14 +54,17 @@ namespace UnityEngine {
 			m_pos = 0f;
 		}
 
-		// Lazily bring the position up to Time.time; the clip ends when it reaches its length.
+		// Lazily bring the position up to Time.time; the clip ends when it reaches its length, or starts over when it loops.
 		void Advance() {
 			if (!m_playing) return;
 			if (m_clip == null) { m_playing = false; m_pos = 0f; return; }
 			float now = Time.time;
 			m_pos += now - m_stamp;
 			m_stamp = now;
-			if (m_pos >= m_clip.length) { m_playing = false; m_pos = 0f; }
+			if (m_pos >= m_clip.length) {
+				if (loop && m_clip.length > 0f) m_pos %= m_clip.length;
+				else { m_playing = false; m_pos = 0f; }
+			}
 		}
 	}
 }

@@ -67,7 +67,7 @@ public class TLoadTextures : MonoBehaviour
 	        }
 		}
 
-        while ( m_movieTexture == null)
+        while ( m_movieTexture == null && movietextureloaderror == 0)
         {
 			yield return 0;
         }
@@ -150,7 +150,7 @@ public class TLoadTextures : MonoBehaviour
 	        }
 		}
 
-        while ( m_texture == null)
+        while ( m_texture == null && textureloaderror == 0)
         {
 			yield return 0;
         }
@@ -189,6 +189,7 @@ public class TLoadTextures : MonoBehaviour
 			Texture2D texture = new Texture2D(_texture.width, _texture.height);
     		texture.SetPixels(_texture.GetPixels());
     		texture.Apply(true);
+    		Destroy(_texture);
     		m_texture = texture;
         }
         else
@@ -196,5 +197,6 @@ public class TLoadTextures : MonoBehaviour
             TError.Log(gameObject,m_www.error);
 			textureloaderror = 1;
         }
+        m_www.Dispose();
     }
 }

@@ -71,7 +71,7 @@ public class TTS : MonoBehaviour
     float lipsyncLevel;          //母音指標の補正
     int tobi = 0;				 // 50fpsのajastu
     
-    float[] f_data;
+    float[] f_data = new float[0];
     public float audioLevel;
 
     
@@ -317,7 +317,7 @@ public class TTS : MonoBehaviour
             int fdata_size;
             fdata_size = (int)(m_data_size / 2);
             
-            AudioClip speechClip = AudioClip.Create("speech", fdata_size, (int)channels, Sampling_Rate, false, false);
+            AudioClip speechClip = AudioClip.Create("speech", fdata_size / channels, (int)channels, Sampling_Rate, false, false);
             
             byte[] m_pcm = new byte[m_data_size];
             result = TtsGetData(m_pVoice, m_pcm);
@@ -570,7 +570,7 @@ public class TTS : MonoBehaviour
         lipsyncLevel = lipsyncLevel_Talkfile;
 		GetComponent<AudioSource>().spatialBlend = 0.0f;
 		GetComponent<AudioSource>().Play();
-		m_bInit	= true;
+		if( !m_bInit ){ initializeTTS(); }
 		this.run_thread		= false;
 
 	}
@@ -590,10 +590,13 @@ public class TTS : MonoBehaviour
          		yield break;
       		}
       		Result(www.GetAudioClip());
+		}else{
+			Result(null);
 		}
     }
     bool CheckValidFile( string filepath ){
-		string	ext	= filepath.Substring( filepath.LastIndexOf(".") + 1,3);
+		string	ext	= filepath.Substring( filepath.LastIndexOf(".") + 1).ToLower();
+		ext	= ext.Substring( 0, Math.Min( 3, ext.Length ) );
         // Check file extention for support compression
         RuntimePlatform platform = Application.platform;
         if( ext == "wav" || ext == "ogg" || ext == "mp3"){

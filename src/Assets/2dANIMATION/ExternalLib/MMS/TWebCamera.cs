@@ -27,6 +27,10 @@ public class TWebCamera : MonoBehaviour {
 		}
 
 		if(devices.Length > 0){
+			if(webcamTexture != null){
+				webcamTexture.Stop();	// 前のカメラを離す
+				Destroy(this.GetComponent<Renderer>().material);
+			}
 			if(flag){
 				//検出成功
 				Debug.Log("Use WebCamDevice : " + devicename);
@@ -48,6 +52,9 @@ public class TWebCamera : MonoBehaviour {
 	}
 	void Update()
 	{
+		if(webcamTexture == null){
+			return;
+		}
 		if(webcamTexture != null && webcamstatus == Status.Play){
             if (webcamTexture.isPlaying == false) {
                 this.GetComponent<Renderer>().material.mainTexture = webcamTexture as Texture;
@@ -57,7 +64,7 @@ public class TWebCamera : MonoBehaviour {
                     webcamstatus = Status.Stop;
                 }
             }else{
-                webcamstatus = Status.Stop;
+                webcamstatus = Status.Playing;
 			}
 		}
 		
