@@ -85,6 +85,46 @@ public class T2Tests
 		Assert.Equal(1.5f, CamOf("c1").transform.position.y, 2);
 	}
 
+	const string Boxes = "camera: position(name=c1, x=2, y=3, z=6, ry=180)\ncamera: switch(name=c1)\n" +
+		"prop: openmodel(name=b1, filename=Setprops/newnormal/newnormal)\nprop: position(name=b1, x=1, y=1, z=0)\n" +
+		"prop: openmodel(name=b2, filename=Setprops/newnormal/newnormal)\nprop: position(name=b2, x=-1, y=1, z=0)\n";
+
+	// a tracking closeup or twoshot holds the shot with its pan adjustment; adjvangle widens a twoshot
+	[Fact]
+	public void CameraTrackingHoldsTheShotAndTwoshotTakesAdjvangle()
+	{
+		foreach (string shot in new[] { "closeup(name=c1, target=b1", "twoshot(name=c1, target1=b1, target2=b2" }) {
+			TestScene.PlayToEnd(Boxes + "camera: " + shot + ", dolly=off, adjpan=0.2, transition=immediate)\n");
+			Quaternion still = CamOf("c1").transform.rotation;
+			TestScene.PlayToEnd(Boxes + "camera: " + shot + ", dolly=off, adjpan=0.2, track=on, wait=no)\n");
+			TestScene.Run(3);
+			Assert.True(Quaternion.Angle(still, CamOf("c1").transform.rotation) < 0.1f, shot);
+		}
+		TestScene.PlayToEnd(Boxes + "camera: twoshot(name=c1, target1=b1, target2=b2, transition=immediate)\n");
+		float fov = CamOf("c1").fieldOfView;
+		TestScene.PlayToEnd(Boxes + "camera: twoshot(name=c1, target1=b1, target2=b2, adjvangle=10, transition=immediate)\n");
+		Assert.Equal(fov + 10, CamOf("c1").fieldOfView, 1);
+	}
+
+	// stop ends a tracking closeup or twoshot; a move takes the camera from a tracking twoshot to its place
+	[Fact]
+	public void CameraStopAndMoveEndTracking()
+	{
+		foreach (string shot in new[] { "closeup(name=c1, target=b1", "twoshot(name=c1, target1=b1, target2=b2" }) {
+			tvmlengine e = TestScene.Play(Boxes + "camera: " + shot + ", track=on, wait=no)\nwait(time=1)\ncamera: stop(name=c1)\n" +
+				"prop: position(name=b1, x=3, y=1, z=0)\nwait(time=1)\n");
+			Assert.True(TestScene.RunUntil(() => TestScene.Find("b1") != null && TestScene.Find("b1").position.x == 3, 5) >= 0);
+			Quaternion r = CamOf("c1").transform.rotation;
+			Assert.True(TestScene.RunUntil(() => !e.getStatusPlay(), 3) >= 0);
+			Assert.Equal(r, CamOf("c1").transform.rotation);
+		}
+		TestScene.PlayToEnd(Boxes + "camera: twoshot(name=c1, target1=b1, target2=b2, track=on, wait=no)\nwait(time=1)\n" +
+			"camera: move(name=c1, x=0, y=1, z=8, rx=0, ry=180, type=uniform, speed=1s, wait=yes)\n");
+		TestScene.Run(0.5f);
+		Assert.Equal(new Vector3(0, 1, 8), CamOf("c1").transform.position);
+		Assert.Equal(180f, CamOf("c1").transform.rotation.eulerAngles.y, 1);
+	}
+
 	// each light command sets the Light it names, made on first use; switch does not make one
 	[Fact]
 	public void Lights()

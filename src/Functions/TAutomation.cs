@@ -896,8 +896,8 @@ public class TAutomation : MonoBehaviour {
 
 			// 重要度の計算
 			for( X = 0; X < 15; X ++ ){
-				PrevUtterance += UtteranceValueArray[ CurrentCharNum-1, X ];
-				CurrUtterance += UtteranceValueArray[ PreviousCharNum-1, X ];
+				PrevUtterance += UtteranceValueArray[ PreviousCharNum-1, X ];
+				CurrUtterance += UtteranceValueArray[ CurrentCharNum-1, X ];
 			}
 
 			Y = CameraNum/100;

@@ -239,11 +239,12 @@ public class TMove : MonoBehaviour {
 		}else{
 			spx = -1.0f;
 		}
+		timer = Time.deltaTime;
 	}
 	
 	// humanlike movement
 	public void Humanlike(ref float mx, ref float my, ref float mz){
-		float timer = Time.deltaTime;
+		float timer = this.timer;
 		if(Mathf.Abs(tsx - mx)<0.7f){
 			flag = 0;
 		}else if(Mathf.Abs(ttx - mx)<0.5f){

@@ -117,6 +117,7 @@ public class TCameraDB : MonoBehaviour
         cname.Clear();
         
         numcam = 0;
+        id_ActiveCamera = 0;
     }
 
     //delete a camera

@@ -192,6 +192,8 @@ public class TCamera : MonoBehaviour
 		cammove.closeup.status = false;
 		cammove.scatch.status = false;
 		cammove.scatch.track = false;
+		cammove.closeup.track = false;
+		cammove.twoshot.track = false;
 		cammove.revolve.status = false;
 	} // Stop
 
@@ -818,7 +820,7 @@ public class TCamera : MonoBehaviour
 		cammove.twoshot.ry += adjry;
 		cammove.twoshot.rz += adjrz;
 		cammove.twoshot.vangle += adjvangle;
-		cammove.twoshot.vangle = destf = 114.59156f * Mathf.Atan2(Mathf.Tan(0.5f * Mathf.Deg2Rad * fov1) / adjzoom, 1);
+		cammove.twoshot.vangle = destf = 114.59156f * Mathf.Atan2(Mathf.Tan(0.5f * Mathf.Deg2Rad * cammove.twoshot.vangle) / adjzoom, 1);
 		cammove.twoshot.rx += cammove.twoshot.vangle * adjtilt;
 		destfh = 114.59156f * Mathf.Atan2(1.3333334f * Mathf.Tan(0.5f * Mathf.Deg2Rad * cammove.twoshot.vangle), 1);
 		cammove.twoshot.ry -= destfh * adjpan;
@@ -1057,7 +1059,13 @@ public class TCamera : MonoBehaviour
 	{
 		if (cammove.move.trigger) {
 			cammove.move.trigger = false;
+			cammove.closeup.status = false;
+			cammove.twoshot.status = false;
+			cammove.scatch.status = false;
 			cammove.closeup.track = false;
+			cammove.twoshot.track = false;
+			cammove.scatch.track = false;
+			cammove.revolve.status = false;
 			if (cammove.move.transition == E_CAMERA_TRANSITION.ECT_IMMEDIATE) {
 				camdata.x = cammove.move.x;
 				camdata.y = cammove.move.y;
@@ -1931,7 +1939,7 @@ public class TCamera : MonoBehaviour
 		cammove.closeup.rx += cammove.closeup.adjrx;
 		cammove.closeup.ry += cammove.closeup.adjry;
 		cammove.closeup.rx += cammove.closeup.vangle * cammove.closeup.adjtilt;
-		cammove.closeup.ry += destfh * cammove.closeup.adjpan;
+		cammove.closeup.ry -= destfh * cammove.closeup.adjpan;
 	} // CalcCloseuptracking
 
 	/// <summary>
@@ -2031,7 +2039,7 @@ public class TCamera : MonoBehaviour
 		czcitaY = -57.29579f * Mathf.Atan2 (tarposx - mposx, mposz - tarposz);
 		czcitaX = 57.29579f * Mathf.Asin ((mposy - tarposy) / distxz);
 		float tht, thyh, tchh;
-		tht = cammove.closeup.uuu;
+		tht = cammove.twoshot.uuu;
 		thyh = cammove.twoshot.hoseix;
 		tchh = cammove.twoshot.hoseiy;
 		if (Mathf.Abs (cammove.twoshot.prerx - czcitaX - tchh - tht) > destf * 0.1f || Mathf.Abs (cammove.twoshot.prery - czcitaY - thyh) > destfh * 0.1f) {
@@ -2043,7 +2051,7 @@ public class TCamera : MonoBehaviour
 		cammove.twoshot.rx += cammove.twoshot.adjrx;
 		cammove.twoshot.ry += cammove.twoshot.adjry;
 		cammove.twoshot.rx += destf * cammove.twoshot.adjtilt;
-		cammove.twoshot.ry += destfh * cammove.twoshot.adjpan;
+		cammove.twoshot.ry -= destfh * cammove.twoshot.adjpan;
 	} // CalcTwoshottracking
 
 	/// <summary>
