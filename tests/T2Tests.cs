@@ -165,6 +165,54 @@ public class T2Tests
 		Assert.Equal(2, a.material.mainTexture.height);
 	}
 
+	// a set model found only in StreamingAssets, its root without an Animation, stands at the set's place; an action with
+	// wait on it and on an image plate ends without an error
+	[Fact]
+	public void ModelWithoutAnimationFromStreamingAssetsAndPlateActions()
+	{
+		string root = Path.Combine(Application.dataPath, "StreamingAssets"), flat = Path.Combine(root, "t2flat");
+		Directory.CreateDirectory(root);
+		File.WriteAllText(flat, "flat pos=0,5,0\n  Base Renderer\n");
+		try {
+			TestScene.PlayToEnd("set: openmodel(name=s, filename=t2flat, assetname=flat)\nset: action(name=s, action=none, wait=yes)\n" +
+				"prop: openimageplate(name=img, filename=" + Png() + ", hsize=1, vsize=1)\nprop: action(name=img, action=none, wait=yes)\n");
+		} finally {
+			File.Delete(flat);
+			if (Directory.GetFileSystemEntries(root).Length == 0) Directory.Delete(root);
+		}
+		Assert.Equal("", TestScene.Log);
+		Assert.Equal(0f, TestScene.Find("s").GetComponentInChildren<Renderer>().transform.position.y, 2);
+	}
+
+	// an animation plate opened again plays only its new frames, and passes over a frame that did not load
+	[Fact]
+	public void AnimationPlateReopenedPlaysItsLoadedFrames()
+	{
+		string png = Png(), dot = Path.Combine(Data, "dot.png"), a = Path.Combine(Data, "a.json"), b = Path.Combine(Data, "b.json");
+		File.WriteAllBytes(dot, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+		File.WriteAllText(a, "{\"Images\": [\"" + png + "\", \"" + png + "\"]}");
+		File.WriteAllText(b, "{\"Images\": [\"" + dot + "\", \"" + Path.Combine(Data, "none.png") + "\"]}");
+		Assert.True(TestScene.PlayToEnd(Cam + "prop: openanimationplate(name=anim, jsonfile=" + a + ", hsize=1, vsize=1, fps=10)\n" +
+			"prop: openanimationplate(name=anim, jsonfile=" + b + ", hsize=1, vsize=1, fps=10, aspect=fit)\nprop: animationplay(name=anim, switch=on)\n", 15) >= 0);
+		Material m = TestScene.Find("anim").GetComponentInChildren<Renderer>().material;
+		Assert.Equal(-1, TestScene.RunUntil(() => m.mainTexture == null || m.mainTexture.width != 1, 1));
+	}
+
+	// a character looks at the middle of a tall, narrow prop of several parts, its lowest part left out
+	[Fact]
+	public void LookAtATallPropOfSeveralParts()
+	{
+		string tall = Path.Combine(Data, "tall.prefab");
+		File.WriteAllText(tall, "tall\n  P0 pos=0,0,0 Renderer\n  P1 pos=0,0.5,0 Renderer\n  P2 pos=0,6,0 Renderer\n  P3 pos=0,8,0 Renderer\n");
+		TestScene.PlayToEnd("prop: openmodel(name=tall, filename=" + tall + ", assetname=tall)\nprop: position(name=tall, z=2)\n" +
+			"character: openmodel(model=bob, filename=Characters/Bob/Bob)\ncharacter: casting(name=A, model=bob)\n" +
+			"character: look(name=A, target=tall)\n");
+		Transform head = null;
+		foreach (Transform t in TestScene.Find("A").GetComponentsInChildren<Transform>()) if (t.name == "Head") head = t;
+		double up = Math.Atan2(4.25 - head.position.y, 2 - head.position.z) * 180 / Math.PI;	// from the second part up to the top one
+		Assert.InRange(360 - head.rotation.eulerAngles.x, up - 3, up + 3);
+	}
+
 	// attach to a prop and to a character's joint, then detach
 	[Fact]
 	public void PropAttachDetach()

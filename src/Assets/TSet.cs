@@ -62,9 +62,9 @@ public class TSet : MonoBehaviour {
             m_setInstance.transform.parent = transform;
             if (m_setInstance.GetComponent<Animation>() != null){
                     m_setInstance.GetComponent<Animation>().Stop();
-                 m_setInstance.transform.localPosition = new Vector3(0, 0, 0);
-                m_isLoaded = true;
             }
+            m_setInstance.transform.localPosition = new Vector3(0, 0, 0);
+            m_isLoaded = true;
 
 			// set layer
       		int layer = LayerMask.NameToLayer(_layername) ;
@@ -179,7 +179,7 @@ public class TSet : MonoBehaviour {
 	}
 
 	public bool getStatusAction(){
-		m_setMove.action.status=m_setInstance.GetComponent<Animation>().isPlaying;
+		m_setMove.action.status=m_setInstance.GetComponent<Animation>()!=null && m_setInstance.GetComponent<Animation>().isPlaying;
 		return m_setMove.action.status; 
 	}
 

@@ -68,7 +68,7 @@ public class TLoadModels : MonoBehaviour
                 {
                     Debug.Log( m_filepath + "が内部リソースに存在しない為StreamingAssetsフォルダに検索をかけます" );
                     string url = SetStreamingAssetBundlePath(m_filepath);
-                    if (File.Exists(url))
+                    if (File.Exists(url.Substring("file:///".Length)))
                     {
                         m_filepath = url;
                     }
@@ -153,9 +153,9 @@ public class TLoadModels : MonoBehaviour
                 }
            
                 bundle.Unload(false);
-                www.Dispose();
             }
         }
+        www.Dispose();
 
         if (m_gameObject == null)
         {

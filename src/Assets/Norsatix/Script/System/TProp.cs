@@ -421,6 +421,8 @@ public class TProp : MonoBehaviour
     public void OpenAnimationPlate(string jsonfile, float hsize,float vsize,string aspect, float fps)
     {
         if (m_propInstance != null) { GameObject.Destroy(m_propInstance); }
+        foreach (TLoadTextures t in this.m_loadanimationtextures) { Destroy(t); }
+        this.m_loadanimationtextures.Clear();
 
         m_propInstance = GameObject.CreatePrimitive(PrimitiveType.Quad);
         m_modelType = PROP_MODEL_TYPE.ANIMATIONPLATE;
@@ -451,6 +453,7 @@ public class TProp : MonoBehaviour
         {
             if (m_loadanimationtextures[i].GetTexture() != null) { m_animationstextures[i] = m_loadanimationtextures[i].GetTexture(); }
         }
+        m_animationstextures = Array.FindAll(m_animationstextures, t => t != null);
 
         if (sw == false)
         {
@@ -696,7 +699,7 @@ public class TProp : MonoBehaviour
     public bool getStatusAction()
     {
         if (m_propInstance == null) { return false; }
-        this.m_propMove.action.status = m_propInstance.GetComponent<Animation>().isPlaying;
+        this.m_propMove.action.status = m_propInstance.GetComponent<Animation>() != null && m_propInstance.GetComponent<Animation>().isPlaying;
         return this.m_propMove.action.status;
     }
 
@@ -1259,7 +1262,7 @@ public class TProp : MonoBehaviour
             values_y.Sort();
             values_z.Sort();
 
-            values_y2 = values_y;
+            values_y2 = (System.Collections.ArrayList)values_y.Clone();
 
             minx = (float)values_x[0];
             miny = (float)values_y[0];
