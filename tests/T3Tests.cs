@@ -160,6 +160,14 @@ public class T3Tests
 		Assert.InRange(Bone("A", "LeftLipCorner").localPosition.y, -0.042f, -0.039f);
 	}
 
+	// a second expression while the first still morphs moves the bones the first left where they were
+	[Fact]
+	public void ASecondExpressionMovesTheBonesTheFirstLeft()
+	{
+		End(CastA + "character: expression(name=A, type=happy, wait=no)\nwait(time=0.1)\ncharacter: expression(name=A, type=surprise)\n");
+		Assert.InRange(Bone("A", "LeftInnerBrow").localPosition.y, 0.108f, 0.111f);	// surprise's 0.11, from 0.1
+	}
+
 	[Fact]
 	public void BlinkClosesTheEyes()
 	{
@@ -283,6 +291,24 @@ public class T3Tests
 			"character: setvoice(name=A, voicetype=FLite:kal)\ncharacter: setvoice(name=B, voicetype=FLite:kal)\n" +
 			"character: talk(name=A, text=Hello, wait=no)\ncharacter: talk(name=B, text=Hello)\n");
 		Assert.Equal(Chara("B").GetComponent<AudioSource>().clip.length, Chara("A").GetComponent<AudioSource>().clip.length, 3);
+	}
+
+	// a model whose property file has a word for a number and for a flag, a comment and an unknown bone in a blink and an unknown bone
+	// in an expression is cast and blinks, and the model loaded after it still gets its own properties
+	[Fact]
+	public void ModelsLoadPastFaultsInAPropertyFile()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "t3odd.bundle"), bob = Path.Combine(Application.dataPath, "Resources/Characters/Bob/Bob");
+		Directory.CreateDirectory(dir);
+		File.Copy(bob + ".prefab", Path.Combine(dir, "Bob.prefab"), true);
+		File.WriteAllText(Path.Combine(dir, "Bob.xml"), File.ReadAllText(bob + ".xml")
+			.Replace("</Bobmary>", "<item name=\"walk_updown\">none</item></Bobmary>").Replace("</Bones>", "<item name=\"t_pose\">no</item></Bones>")
+			.Replace("<Blink name=\"close\">", "<Blink name=\"close\"><!-- shut --><Bone name=\"Nose\"/>")
+			.Replace("<Expression name=\"kiai\">", "<Expression name=\"kiai\"><Bone name=\"Nose\"><P name=\"y\">1</P></Bone>"));
+		End("character: openmodel(model=odd, filename=" + dir + ", assetname=Bob)\n" + CastA +
+			"character: casting(name=O, model=odd)\ncharacter: blink(name=O, frequency=0.3)\ncharacter: expression(name=A, type=happy)\n");
+		Assert.True(TestScene.RunUntil(() => Bone("O", "LeftEyelidUpper").localPosition.y < 0.07f, 3) >= 0);
+		Assert.InRange(Bone("A", "LeftLipCorner").localPosition.y, -0.042f, -0.039f);
 	}
 
 	[Theory]

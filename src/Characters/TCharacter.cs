@@ -838,6 +838,7 @@ public class TCharacter : MonoBehaviour
         manmove.expression.degree = degree;
         manmove.expression.speed = speed;
         endMophingcount = 0;
+        expressionEnd = new bool[50];
         expressionSpeedAdj = manmove.expression.speed;
         expressionSpeedAdj = manmove.expression.speed * 0.1f;
         if (skipscript)

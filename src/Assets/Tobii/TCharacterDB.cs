@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 [RequireComponent (typeof(TLoadModels))]
 public class TCharacterDB : MonoBehaviour
@@ -132,7 +133,6 @@ public class TCharacterDB : MonoBehaviour
 			cname.RemoveAt(killnumber);
 
 			numchar--;
-			nummodel--;
 		}
 	}
 	
@@ -250,7 +250,7 @@ public class TCharacterDB : MonoBehaviour
 					UnityEngine.Object xmlasset = bundle.LoadAsset (assetname + ".xml", typeof(TextAsset));
 					yield return xmlasset;
 					TextAsset xmlObject = (TextAsset)xmlasset;
-					xml = xmlObject.text;
+					if (xmlObject != null) xml = xmlObject.text;
 				}
 				else
 				{
@@ -293,7 +293,7 @@ public class TCharacterDB : MonoBehaviour
 						XmlElement element = (XmlElement) node;
 	
 						float param = 0;
-						param = float.Parse(node.InnerText);
+						param = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						tempmodel.bobmaryparam [element.GetAttribute ("name")] = param;
 					}
 				}
@@ -302,7 +302,7 @@ public class TCharacterDB : MonoBehaviour
 					TError.Log(this.gameObject, string.Format("XMLError : \r\nXML NODE is NULL"));
 				}
 			}
-			catch (ArgumentNullException ex)
+			catch (Exception ex)
 			{
 				TError.Log(this.gameObject, string.Format("XMLError : \r\n{0}", ex.Message), ex);
 			}
@@ -345,7 +345,7 @@ public class TCharacterDB : MonoBehaviour
 					TError.Log(this.gameObject, string.Format("XMLError : \r\nXML NODE is NULL"));
 				}
 			}
-			catch (ArgumentNullException ex)
+			catch (Exception ex)
 			{
 				TError.Log(this.gameObject, string.Format("XMLError : \r\n{0}", ex.Message), ex);
 			}
@@ -479,27 +479,28 @@ public class TCharacterDB : MonoBehaviour
 					{
 						Hashtable tempNodes = new Hashtable();
 						
-						foreach (XmlNode node2 in node)
+						foreach (XmlNode node2 in node.SelectNodes("*"))
 						{
 							XmlElement element2 = (XmlElement) node2;
 							
 							string node2_name = element2.GetAttribute("name");
-							E_NODE num2 = (E_NODE)Enum.Parse(typeof(E_NODE), node2_name);
+							E_NODE num2;
+							if (!Enum.TryParse(node2_name, out num2)) continue;
 							
 							Node n;
 							n = new Node();
 							if (node2.HasChildNodes)
 							{
-								foreach (XmlNode node3 in node2.ChildNodes)
+								foreach (XmlNode node3 in node2.SelectNodes("*"))
 								{
 									XmlElement element3 = (XmlElement) node3;
 									
 									string node3_name = element3.GetAttribute("name");
 									string str = element3.InnerText;
 									float param = 0f;
-									if (float.TryParse (str, out param))
+									if (float.TryParse (str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out param))
 									{
-										param = float.Parse (str);
+										param = float.Parse (str, CultureInfo.InvariantCulture);
 										
 										switch (node3_name)
 										{
@@ -600,9 +601,9 @@ public class TCharacterDB : MonoBehaviour
 									string node3_name = element3.GetAttribute("name");
 									string str = element3.InnerText;
 									float param = 0f;
-									if (float.TryParse (str, out param))
+									if (float.TryParse (str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out param))
 									{
-										param = float.Parse (str);
+										param = float.Parse (str, CultureInfo.InvariantCulture);
 										E_NODE boneidname = (E_NODE)Enum.Parse(typeof(E_NODE), nodename);
 										
 										switch (node3_name)
@@ -681,6 +682,7 @@ public class TCharacterDB : MonoBehaviour
 	{
 		//初期化
 		tempmodel = new ModelDB ();
+		errors.Clear ();
 		
 		//モデルプレハブをロード
 		yield return StartCoroutine(LoadModelFromAssetBundle_core(model, filename, assetname));

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 
 public class mocapDb
@@ -228,9 +229,9 @@ public class TMocap : MonoBehaviour
 					line = line.Substring(startpos);
 					line.Trim();
                 	buf2 = line.Split(new char[]{' ','\t'}, StringSplitOptions.RemoveEmptyEntries);
-					bvhjoint[jointcount].offx = float.Parse(buf2[1]);
-					bvhjoint[jointcount].offy = float.Parse(buf2[2]);
-					bvhjoint[jointcount].offz = float.Parse(buf2[3]);
+					bvhjoint[jointcount].offx = float.Parse(buf2[1], CultureInfo.InvariantCulture);
+					bvhjoint[jointcount].offy = float.Parse(buf2[2], CultureInfo.InvariantCulture);
+					bvhjoint[jointcount].offz = float.Parse(buf2[3], CultureInfo.InvariantCulture);
 
 					if ( bvhjoint[jointcount].name == "LeftHip" )
 					{
@@ -373,7 +374,7 @@ public class TMocap : MonoBehaviour
 				{
 					line = line.Substring(11);
 					line.Trim();
-                	((mocapDb)mocapdb[id]).m_FrameTime = float.Parse(line);
+                	((mocapDb)mocapdb[id]).m_FrameTime = float.Parse(line, CultureInfo.InvariantCulture);
 					headstatus = 1;
 					framenow = 0;
 				}
@@ -390,27 +391,27 @@ public class TMocap : MonoBehaviour
 							{
 							if ( bvhjoint[j].channels[k] == 0 )
 							{
-								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].mx = float.Parse(buf2[val_])/scl;
+								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].mx = float.Parse(buf2[val_], CultureInfo.InvariantCulture)/scl;
 							}
 							else if ( bvhjoint[j].channels[k] == 1 )
 							{
-								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].my = float.Parse(buf2[val_])/scl;
+								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].my = float.Parse(buf2[val_], CultureInfo.InvariantCulture)/scl;
 							}
 							else if ( bvhjoint[j].channels[k] == 2 )
 							{
-								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].mz = float.Parse(buf2[val_])/scl;
+								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].mz = float.Parse(buf2[val_], CultureInfo.InvariantCulture)/scl;
 							}
 							else if ( bvhjoint[j].channels[k] == 3 )
 							{
-								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].rx = float.Parse(buf2[val_]);
+								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].rx = float.Parse(buf2[val_], CultureInfo.InvariantCulture);
 							}
 							else if ( bvhjoint[j].channels[k] == 4 )
 							{
-								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].ry = float.Parse(buf2[val_]);
+								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].ry = float.Parse(buf2[val_], CultureInfo.InvariantCulture);
 							}
 							else if ( bvhjoint[j].channels[k] == 5 )
 							{
-								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].rz = float.Parse(buf2[val_]);
+								((mocapDb)mocapdb[id]).m_pData[framenow].node[inode].rz = float.Parse(buf2[val_], CultureInfo.InvariantCulture);
 							}
 							}
 							val_++;
