@@ -133,6 +133,7 @@ public class TCharacterDB : MonoBehaviour
 			cname.RemoveAt(killnumber);
 
 			numchar--;
+			nummodel--;
 		}
 	}
 	
