@@ -252,12 +252,14 @@ public class T2Tests
 		Assert.Equal(line == "reset()\n", TestScene.Log.Contains("nosuch"));
 	}
 
-	// pop goes back to the line after push once
-	[Fact]
-	public void PushPop()
+	// pop goes back to the line after push once; a push without pop does not replay its lines at the end
+	[Theory]
+	[InlineData("pop()\n", 2)]
+	[InlineData("", 1)]
+	public void PushPop(string pop, int runs)
 	{
-		TestScene.PlayToEnd("push()\nprop: position(name=nosuch)\npop()\n");
-		Assert.Equal(3, TestScene.Log.Split(new[] { "name=nosuch" }, StringSplitOptions.None).Length);
+		TestScene.PlayToEnd("push()\nprop: position(name=nosuch)\n" + pop);
+		Assert.Equal(runs + 1, TestScene.Log.Split(new[] { "name=nosuch" }, StringSplitOptions.None).Length);
 	}
 
 	// FF gives up the current wait and the next line runs

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +8,7 @@ public class T5Tests
 	const string Bob = "character: openmodel(model=bob, filename=Characters/Bob/Bob)\ncharacter: casting(name=A, model=bob)\ncharacter: setvoice(name=A)\n";
 	const string Base = "drawing: openbase(name=B, x=0%, y=0%, height=30%, width=40%, color=#0000ff)\n";
 	const string Text = "drawing: settext(name=T, parent=B, text=\"Hello\", y=20%, height=50%, width=90%)\n";
+	const string Under = "drawing: settext(name=U, parent=B, text=\"Under\", y=-20%, height=50%, width=90%)\n";
 
 	static GUIText Gt(string name) { GameObject o = GameObject.Find(name); return o == null ? null : o.GetComponent<GUIText>(); }
 	static GUITexture Gx(string name) { GameObject o = GameObject.Find(name); return o == null ? null : o.GetComponent<GUITexture>(); }
@@ -53,6 +55,17 @@ public class T5Tests
 		Assert.InRange(t, 0.5f, 1.5f);
 		Assert.True(TestScene.Engine.getStatusPlay());
 		Assert.Null(GameObject.Find("Subtitle:outline"));
+	}
+
+	[Fact]
+	public void CaptionBorderIsMadeAgainNotAddedWhenTheViewportChanges()
+	{
+		tvmlengine e = TestScene.Play(Bob + "direct: setcaption(border=on, borderwidth=1)\n"
+			+ "character: talk(name=A, text=\"Hi.\", caption=\"Hello there.\")\ndirect: wait(time=4)\n");
+		Assert.True(TestScene.RunUntil(() => Shown("SubtitleText"), 15) >= 0);
+		e.setPlayerViewPortRect(0, 0, 0.5f, 0.5f);
+		TestScene.Run(0.1f);
+		Assert.Equal(5, Host.ScreenReport().Split(new[] { "guitext Subtitle:outline" }, StringSplitOptions.None).Length);	// 4 for width 1
 	}
 
 	// ---- super, title
@@ -152,6 +165,14 @@ public class T5Tests
 	}
 
 	[Fact]
+	public void DrawingMoveByLessThanHalfAPixelEndsOnItsTarget()
+	{
+		Assert.True(TestScene.PlayToEnd(Base + "drawing: move(name=B, x=0.03%, speed=1, wait=yes)\n", 3) >= 0);
+		Rect r = Gx("B").pixelInset;
+		Assert.Equal(640.384f, r.x + r.width / 2, 2);	// 640 + 640 * 0.03 / 50
+	}
+
+	[Fact]
 	public void DrawingWaitMoveWaitsForTheMove()
 	{
 		Assert.InRange(TestScene.PlayToEnd(Base + "drawing: move(name=B, x=40%, speed=1)\ndrawing: wait_move(name=B)\n", 5), 1f, 1.6f);
@@ -184,6 +205,37 @@ public class T5Tests
 		Assert.Null(GameObject.Find("B"));
 		Assert.Null(GameObject.Find("T:Text"));
 		Assert.Null(Dr("T"));
+	}
+
+	[Fact]
+	public void DrawingBaseMadeAgainTakesItsChildrenAway()
+	{
+		TestScene.PlayToEnd(Base + Text + Base, 2);
+		TestScene.Engine.setPlayerViewPortRect(0, 0, 1, 1);
+		Assert.Null(Dr("T"));
+		Assert.Null(GameObject.Find("T:Text"));
+	}
+
+	// a child deleted or made again leaves its base's children right: the base shows the others and moves them once
+	[Theory]
+	[InlineData("drawing: delete(name=T)\n")]
+	[InlineData(Under)]
+	public void DrawingChildDeletedOrMadeAgainLeavesTheOthersWithItsBase(string line)
+	{
+		Assert.True(TestScene.PlayToEnd(Base + Text + Under + line + "drawing: display(name=B)\ndrawing: move(name=B, x=10%, speed=0.5, wait=yes)\n", 3) >= 0);
+		Assert.True(Gt("U:Text").enabled);
+		Assert.Equal(768, Gt("U:Text").pixelOffset.x, 1);	// 640 + 1280 * 10%
+	}
+
+	// a text with <br> and no </br>, or a size in pixels, still makes its drawing
+	[Theory]
+	[InlineData("drawing: settext(name=T, text=\"Hello<br>World\", height=20%, width=50%)", "T")]
+	[InlineData("drawing: openbase(name=B, height=20%, width=50px)", "B")]
+	public void DrawingWithALoneBrOrASizeInPixelsIsMade(string line, string name)
+	{
+		TestScene.PlayToEnd(line + "\n", 2);
+		Assert.NotNull(Dr(name));
+		Assert.Equal("", TestScene.Log);
 	}
 
 	// ---- cgenv

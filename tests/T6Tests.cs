@@ -164,6 +164,7 @@ public class T6Tests
 			tvmlengine e = Scenes.Build("autonews", null).GetComponent<tvmlengine>();
 			Host.Frame(TestScene.Dt);
 			TestScene.Press("PLAY");
+			Assert.True(TestScene.RunUntil(() => e.getStatusPlay(), 5) >= 0);	// the feed is read without stopping the frames
 			TCharacterDB cdb = GameObject.Find("tvml").GetComponent<TCharacterDB>();
 			TPropDB pdb = GameObject.Find("tvml").GetComponent<TPropDB>();
 			for (int i = 0; i < items; i++) {

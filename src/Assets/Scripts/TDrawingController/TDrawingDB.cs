@@ -162,6 +162,11 @@ public class TDrawingDB : MonoBehaviour
 		
 			if(duplicated != -1)
 			{
+				//子要素も削除
+				foreach(string child in DrawingServer[duplicated].ChildList.ToArray())
+				{
+					Delete(child);
+				}
 				DestroyImmediate(DrawingServer[duplicated].DrawingInstance);
 				if(DrawingServer[duplicated].Type == DRAWING_TYPE.SETTEXT)
 				{
@@ -175,6 +180,11 @@ public class TDrawingDB : MonoBehaviour
 						DrawingServer[duplicated].BorderObjects.Clear();
 					}
 				}
+				if(DrawingServer[duplicated].Parent != null)
+				{
+					DrawingServer[duplicated].Parent.ChildList.Remove(DrawingName);
+				}
+				DestroyImmediate(DrawingServer[duplicated]);
 				DrawingServer.RemoveAt(duplicated);
 			}
 		}
@@ -404,6 +414,7 @@ public class TDrawingDB : MonoBehaviour
 					}
 				}
 			}
+			DestroyImmediate(elem);
 		}
 		
 		DrawingServer.Clear();
@@ -452,6 +463,7 @@ public class TDrawingDB : MonoBehaviour
 						}
 					}
 				}
+				DestroyImmediate(DrawingServer[index]);
 				DrawingServer[index] = null;
 			}
 			
@@ -467,6 +479,11 @@ public class TDrawingDB : MonoBehaviour
 					}
 				}
 			}
+			if(DrawingServer[deletedrawing].Parent != null)
+			{
+				DrawingServer[deletedrawing].Parent.ChildList.Remove(name);
+			}
+			DestroyImmediate(DrawingServer[deletedrawing]);
 			DrawingServer[deletedrawing] = null;		
 
 			ArrayList totallist = new ArrayList();

@@ -173,7 +173,7 @@ public class tvmlplayer : MonoBehaviour {
 			}
 		}
 
-		if (GUI.Button (new Rect (btnx + 160, btny, 70, 20), new GUIContent(btnff, "FF (right arrow key)")) || Input.GetKeyDown (KeyCode.RightArrow)) { // FF button next button
+		if (GUI.Button (new Rect (btnx + 160, btny, 70, 20), new GUIContent(btnff, "FF (right arrow key)")) || (Input.GetKeyDown (KeyCode.RightArrow) && Event.current.type == EventType.Repaint)) { // FF button next button (キーは1フレームに1回)
 			if (flagplaypause == 1) {
 				teg.stepForwardLine ();
 			}

@@ -20,11 +20,11 @@ namespace DrawingHelper {
             string strBufferWidth = string.Empty;
             string strBufferHeight = string.Empty;
 
-            if (!float.TryParse(Width, out ResultWidth)) {
+            if (!float.TryParse(Width, out ResultWidth) && Width.IndexOf('%') != -1) {
                 strBufferWidth = Width.Substring(0, Width.IndexOf('%'));
                 float.TryParse(strBufferWidth, out ResultWidth);
             }
-            if (!float.TryParse(Height, out ResultHeight)) {
+            if (!float.TryParse(Height, out ResultHeight) && Height.IndexOf('%') != -1) {
                 strBufferHeight = Height.Substring(0, Height.IndexOf('%'));
                 float.TryParse(strBufferHeight, out ResultHeight);
             }
@@ -65,7 +65,7 @@ namespace DrawingHelper {
                 DrawingText.GetComponent<GUIText>().fontSize = GetFontSize(null, DrawingInstance.GetComponent<GUITexture>().pixelInset.height);
             }
 
-            if (OverText == "fit") {
+            if (OverText == "fit" && DrawingText.GetComponent<GUIText>().text.Length > 0) {
                 while (DrawingText.GetComponent<GUIText>().GetScreenRect().width < DrawingInstance.GetComponent<GUITexture>().pixelInset.width - MarginSize) {
                     DrawingText.GetComponent<GUIText>().fontSize++;
                 }
@@ -108,7 +108,7 @@ namespace DrawingHelper {
                 DrawingText.GetComponent<GUIText>().text = settedText;
 
                 if (DrawingText.GetComponent<GUIText>().GetScreenRect().height > DrawingInstance.GetComponent<GUITexture>().pixelInset.height) {
-                    while (DrawingText.GetComponent<GUIText>().GetScreenRect().height > DrawingInstance.GetComponent<GUITexture>().pixelInset.height - MarginSize) {
+                    while (DrawingText.GetComponent<GUIText>().GetScreenRect().height > DrawingInstance.GetComponent<GUITexture>().pixelInset.height - MarginSize && DrawingText.GetComponent<GUIText>().fontSize > 0) {
                         DrawingText.GetComponent<GUIText>().fontSize--;
                     }
                 }
@@ -271,21 +271,21 @@ namespace DrawingHelper {
                         else if (SubTagRootName == "r") {
                             float dbr = 0;
                             float.TryParse(SubTagPropertyValue, out dbr);
-                            dbr = 255 * dbr / 1;
+                            dbr = 255 * Mathf.Min(dbr, 1) / 1;
                             r = (byte)dbr;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
                         else if (SubTagRootName == "g") {
                             float dbg = 0;
                             float.TryParse(SubTagPropertyValue, out dbg);
-                            dbg = 255 * dbg / 1;
+                            dbg = 255 * Mathf.Min(dbg, 1) / 1;
                             g = (byte)dbg;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
                         else if (SubTagRootName == "b") {
                             float dbb = 0;
                             float.TryParse(SubTagPropertyValue, out dbb);
-                            dbb = 255 * dbb / 1;
+                            dbb = 255 * Mathf.Min(dbb, 1) / 1;
                             b = (byte)dbb;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
@@ -515,7 +515,7 @@ namespace DrawingHelper {
                     g = (byte)dbg;
                     ResultColor = new Color32(r, g, b, 225);
                 }
-                if (forcount == 3) {
+                if (forcount == 2) {
                     float dbb = float.Parse(B);
                     dbb = 255 * dbb / 1;
                     b = (byte)dbb;
@@ -541,8 +541,9 @@ namespace DrawingHelper {
                         TextWithString = TextWithString.Remove(index, 4);
                         TextWithString = TextWithString.Insert(index, "\n");
 
-                        index = TextWithString.IndexOf("</br>");
-                        TextWithString = TextWithString.Remove(index, 5);
+                        if ((index = TextWithString.IndexOf("</br>")) != -1) {
+                            TextWithString = TextWithString.Remove(index, 5);
+                        }
                     }
                 }
             }

@@ -669,13 +669,13 @@ public class TDrawing : MonoBehaviour
         //移動値（ピクセル/SkipScript : <break/>指定の際本来の移動値を超えてしまうのを修正）
         if (SkipScript)
         {
-            MoveXPixel = Mathf.RoundToInt(TargetX);
-            MoveYPixel = Mathf.RoundToInt(TargetY);
+            MoveXPixel = TargetX;
+            MoveYPixel = TargetY;
         }
         else
         {
-            MoveXPixel = Mathf.RoundToInt(TargetX) / Speed;
-            MoveYPixel = Mathf.RoundToInt(TargetY) / Speed;
+            MoveXPixel = TargetX / Speed;
+            MoveYPixel = TargetY / Speed;
         }
         //フラグを設定
         if (XCenter < ResultX)

@@ -10,8 +10,8 @@ public class TSubtitle : MonoBehaviour
         private CalculatedAtrributeValue CalculatedSubtitleAttributeValue;
 		[SerializeField]
 		private List<GameObject> Border;
-		private float ScreenWidth = Screen.width;
-		private float ScreenHeight = Screen.height;
+		private float ScreenWidth;
+		private float ScreenHeight;
 		private float DisplayTime;
 		private float TextAreaWidth;
 		private float TextAreaHeight;
@@ -100,6 +100,8 @@ public class TSubtitle : MonoBehaviour
 		}
 
 		void Start(){
+			ScreenWidth = Screen.width;
+			ScreenHeight = Screen.height;
 		}
 
 		public void Initialize(){
@@ -185,6 +187,11 @@ public class TSubtitle : MonoBehaviour
 			SubtitleContainer.GetComponent<GUITexture>().pixelInset			=	SubtitleText.GetComponent<GUIText>().GetScreenRect();
 			
 			if (SubtitleAttribute.Border.Trim() == "on"){
+				if (Border	!=	null){
+					foreach (GameObject o in Border){
+						DestroyImmediate(o);
+					}
+				}
 				Border 					=	DrawingHelper.DrawingAccessories.CreateBorderObject(System.Convert.ToInt16(SubtitleAttribute.BorderWidth),
 																				"Subtitle", CalculatedSubtitleAttributeValue.X, 
 																				CalculatedSubtitleAttributeValue.Y, CalculatedSubtitleAttributeValue.BorderColor);

@@ -15,8 +15,13 @@ public class TSuper : MonoBehaviour {
   //változók
   private GUIText guiTextComp = new GUIText();
 
-  private float screenWidth = Screen.width;
-  private float screenHeight = Screen.height;
+  private float screenWidth;
+  private float screenHeight;
+
+  void Awake() {
+    this.screenWidth = Screen.width;
+    this.screenHeight = Screen.height;
+  }
 
   /**
    * 初期化用メソッド

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Text.RegularExpressions;
 
 public class autonews : MonoBehaviour {
@@ -29,18 +30,24 @@ public class autonews : MonoBehaviour {
 	{
 		if( GUI.Button( new Rect( 10, 10, 50, 20 ), "PLAY" ) ) 
 		{	
-			WWW www = new WWW( "http://rss.rssad.jp/rss/zakzak/flash-n.xml");
-			while( www.isDone == false );
-			
-			string s = www.text;
-			
-			readHtml(s);
-
-			string tvml = makeTvml();
-
-			teg.playScript( tvml );
-
+			StartCoroutine( playnews() );
 		}
+	}
+
+	// フィードの読み込みは画面を止めずに待つ
+	IEnumerator playnews()
+	{
+		WWW www = new WWW( "http://rss.rssad.jp/rss/zakzak/flash-n.xml");
+		yield return www;
+		
+		string s = www.text;
+		
+		readHtml(s);
+
+		string tvml = makeTvml();
+
+		teg.playScript( tvml );
+
 	}
 
 	void readHtml(string intext)

@@ -230,6 +230,7 @@ public class tvmlengine : MonoBehaviour
 				cur.waitRelease = null;
 			}
 			if (cur.index >= cur.lines.Length) {
+				while (stack.Count > 0 && stack.Peek().lines == cur.lines) stack.Pop();	// pop されなかった push の印は捨てる
 				if (stack.Count > 0) { Use(stack.Pop()); continue; }
 				playing = false;
 				break;
@@ -251,7 +252,7 @@ public class tvmlengine : MonoBehaviour
 		TError.SetPlayRow(row);
 		if (captionLines >= 0) captionLines++;
 
-		// コメントはここで読み飛ばす (パーサは1行の /* */ の後をずっとコメント扱いにするため)
+		// コメントはここで読み飛ばす (/* */ の中かどうかは再生状態ごとに持つ)
 		if (cur.comment) { cur.comment = !text.EndsWith("*/"); return; }
 		if (text.StartsWith("//")) return;
 		if (text.StartsWith("/*")) { cur.comment = !(text.Length >= 4 && text.EndsWith("*/")); return; }
@@ -259,8 +260,7 @@ public class tvmlengine : MonoBehaviour
 		d = parser.Parser(cur.lines[row]);
 		if (d == null) return;
 
-		// パーサと同じ切り方でイベント名とコマンド名を取り、返ってきた命令と照合する
-		// (組にならないイベントとコマンドでは前の行の命令がそのまま返るため)
+		// パーサと同じ切り方でイベント名とコマンド名を取り、そのテンプレートを探して返ってきた命令と照合する
 		string ev = "direct", rest = text;
 		int pos = rest.IndexOf(':');
 		if (pos != -1) { ev = rest.Substring(0, pos).Trim(); rest = rest.Substring(pos + 1).Trim(); }

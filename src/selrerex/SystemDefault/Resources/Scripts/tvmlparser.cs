@@ -250,7 +250,7 @@ public class tvmlparser : MonoBehaviour
         }
         if (tvml.StartsWith("/*")) //コメント行がはじまり
         {
-            counter = 1;
+            counter = (tvml.Length >= 4 && tvml.EndsWith("*/")) ? 0 : 1; //同じ行で終わるときはそこまで
             return true;
         }
  
@@ -459,7 +459,7 @@ public class tvmlparser : MonoBehaviour
             }
         }
 
-        i = 0;
+        i = -1;
         for (j = 0; j < TvmlSpecText.Length; j++)
         {
             //doittmpl添字と,今あるイベント名、コマンド名と等しいか
@@ -516,6 +516,12 @@ public class tvmlparser : MonoBehaviour
             }
 
             break;
+        }
+
+        if (i == -1) //イベント名とコマンド名の組がテンプレートにない
+        {
+            TError.Log(gameObject, string.Format("Parse Error : \r\ntvml:{0}\r\nError : \r\nCommand Name「{1}」 is not a command of Event Name「{2}」.", tvml, commandname, eventname));
+            return null;
         }
 
         if (eventname == "direct" && string.IsNullOrEmpty(onelinetvml))
