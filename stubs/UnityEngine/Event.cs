@@ -2,7 +2,7 @@
 // a frame, and that pass is the frame's repaint.
 namespace UnityEngine {
 	public enum EventType {
-		Repaint = 7
+		Repaint
 	}
 
 	public class Event {
