@@ -233,7 +233,6 @@ public class TTS : MonoBehaviour
 			string		text2	= text.Trim();
 			if( text2.StartsWith("<aquestalk>",StringComparison.OrdinalIgnoreCase) && text2.EndsWith("</aquestalk>",StringComparison.OrdinalIgnoreCase) ){
 				kigou	= true;
-				int		startIndex		= text2.IndexOf("<aquestalk>", StringComparison.OrdinalIgnoreCase);
 				int		lastIndexEnd	= text2.LastIndexOf("</aquestalk>", StringComparison.OrdinalIgnoreCase);
 				text2	= text2.Substring(11,lastIndexEnd-11);
 			}else{
@@ -287,7 +286,6 @@ public class TTS : MonoBehaviour
 		run_thread = true;
         int result = TtsSetText(m_pVoice, (string)speakData["text"], (int)speakData["textType"]);
 		if(result != 0){
-			string Msg = string.Format("[error] TtsSetText {0}", result.ToString());
 			TError.Log(this.gameObject, string.Format("テキスト生成処理に失敗しました。"));
 		}
 
