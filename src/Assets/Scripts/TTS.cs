@@ -315,12 +315,11 @@ public class TTS : MonoBehaviour
             int fdata_size;
             fdata_size = (int)(m_data_size / 2);
             
-            AudioClip speechClip = AudioClip.Create("speech", fdata_size / channels, (int)channels, Sampling_Rate, false, false);
+            AudioClip speechClip = AudioClip.Create("speech", fdata_size / channels, channels, Sampling_Rate, false, false);
             
             byte[] m_pcm = new byte[m_data_size];
             result = TtsGetData(m_pVoice, m_pcm);
             
-            f_data = new float[fdata_size];
             f_data = bytesToFloats(m_pcm);
             
             speechClip.SetData(f_data, 0);
