@@ -317,10 +317,10 @@ public class TTS : MonoBehaviour
             
             AudioClip speechClip = AudioClip.Create("speech", fdata_size / channels, channels, Sampling_Rate, false, false);
             
-            byte[] m_pcm = new byte[m_data_size];
-            result = TtsGetData(m_pVoice, m_pcm);
+            byte[] pcm = new byte[m_data_size];
+            result = TtsGetData(m_pVoice, pcm);
             
-            f_data = bytesToFloats(m_pcm);
+            f_data = bytesToFloats(pcm);
             
             speechClip.SetData(f_data, 0);
             
