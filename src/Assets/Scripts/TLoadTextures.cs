@@ -75,7 +75,7 @@ public class TLoadTextures : MonoBehaviour
 
     IEnumerator LoadMovieFromResource(string filepath)
     {
-		m_movieTexture = (MovieTexture) Resources.Load(filepath, typeof(MovieTexture)) as MovieTexture;
+		m_movieTexture = (MovieTexture) Resources.Load(filepath, typeof(MovieTexture));
         if (m_movieTexture == null)
         {
 			movietextureloaderror = 1;
@@ -158,7 +158,7 @@ public class TLoadTextures : MonoBehaviour
 
     IEnumerator LoadImageFromResource(string filepath)
     {
-        m_texture = (Texture)Resources.Load(filepath, typeof(Texture)) as Texture;
+        m_texture = (Texture)Resources.Load(filepath, typeof(Texture));
         if (m_texture == null)
         {
             TError.Log(gameObject,"ERROR: faild loading texture from Resource!");
