@@ -87,25 +87,25 @@ public class TLoadTextures : MonoBehaviour
 
     IEnumerator LoadMovieTextureFromURL(string url)
     {
-        WWW m_www = new WWW(url);
+        WWW www = new WWW(url);
 
-        while(m_www.isDone==false)
+        while(www.isDone==false)
         {
             yield return 0;
         }
 
         // ダウンロード(or ロード)が終わるまで待つ
-        yield return m_www;
+        yield return www;
 
         // エラーチェック
-        if (m_www.error != null)
+        if (www.error != null)
         {
 			movietextureloaderror = 1;
-			TError.Log(gameObject,m_www.error);
+			TError.Log(gameObject,www.error);
         }
         else
         {
-			m_movieTexture = m_www.GetMovieTexture();
+			m_movieTexture = www.GetMovieTexture();
             if (m_movieTexture == null)
             {
 				movietextureloaderror = 1;
@@ -170,22 +170,22 @@ public class TLoadTextures : MonoBehaviour
 
     IEnumerator LoadImageTextureFromURL(string url)
     {
-        WWW m_www = new WWW(url);
+        WWW www = new WWW(url);
 
 		// ダウンロード(or ロード)が終わるまで待つ
-        while(m_www.isDone==false)
+        while(www.isDone==false)
         {
             yield return new WaitForSeconds(0.1f);
         }
 
         // ダウンロード(or ロード)が終わるまで待つ
-        yield return m_www;
+        yield return www;
 
         // エラーチェック
-        if (string.IsNullOrEmpty(m_www.error))
+        if (string.IsNullOrEmpty(www.error))
         {
 			// Texture初期化
-			Texture2D _texture = m_www.texture;
+			Texture2D _texture = www.texture;
 			Texture2D texture = new Texture2D(_texture.width, _texture.height);
     		texture.SetPixels(_texture.GetPixels());
     		texture.Apply(true);
@@ -194,9 +194,9 @@ public class TLoadTextures : MonoBehaviour
         }
         else
         {
-            TError.Log(gameObject,m_www.error);
+            TError.Log(gameObject,www.error);
 			textureloaderror = 1;
         }
-        m_www.Dispose();
+        www.Dispose();
     }
 }
