@@ -57,7 +57,7 @@ public class TWebCamera : MonoBehaviour {
 		}
 		if(webcamTexture != null && webcamstatus == Status.Play){
             if (webcamTexture.isPlaying == false) {
-                this.GetComponent<Renderer>().material.mainTexture = webcamTexture as Texture;
+                this.GetComponent<Renderer>().material.mainTexture = webcamTexture;
                 webcamTexture.Play();
                 webcamstatus = Status.Playing;
                 if (webcamTexture.isPlaying == false){
