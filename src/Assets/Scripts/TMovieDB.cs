@@ -44,16 +44,16 @@ public class TMovieDB : MonoBehaviour {
 	}
 	
 	public void Delete(string name){
-		int temp;
-		temp = mname.IndexOf(name);
-		if(temp!=-1){
-			Destroy((GameObject)movieobject[temp]);
+		int index;
+		index = mname.IndexOf(name);
+		if(index!=-1){
+			Destroy((GameObject)movieobject[index]);
 			
-			movieinstance[temp]= null;
-			mname[temp] = null;
-			movieobject.RemoveAt(temp);
-			movieinstance.RemoveAt(temp);
-			mname.RemoveAt(temp);
+			movieinstance[index]= null;
+			mname[index] = null;
+			movieobject.RemoveAt(index);
+			movieinstance.RemoveAt(index);
+			mname.RemoveAt(index);
 			nummovie--;
 		}
 	}
