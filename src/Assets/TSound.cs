@@ -58,8 +58,7 @@ public class TSound : MonoBehaviour {
 
 		if (layer != LayerMask.LayerToName(0))
 		{      		
-            int ulayer = LayerMask.NameToLayer(layer);
-            AudioObject.layer = ulayer;
+            AudioObject.layer = LayerMask.NameToLayer(layer);
 		}
         return this;
 
