@@ -3618,7 +3618,7 @@ public class TCharacter : MonoBehaviour
 				mocapplay[0].status = false;
 				mocapplay[0].status2 = 0;
 				if (manmove.mocap.stopmode == "reset") {
-					mixmocapdata777(ref comp.qmocaps7, mocapplay[0].mdat, 1.0f);
+					mixmocapdataToZero(ref comp.qmocaps7, mocapplay[0].mdat, 1.0f);
 					comp.pmocap.mx = 0.0f;
 					comp.pmocap.my = 0.0f;
 					comp.pmocap.mz = 0.0f;	
@@ -3663,7 +3663,7 @@ public class TCharacter : MonoBehaviour
 				mocapplay[1].status = false;
 				mocapplay[1].status2 = 0;
 				if (manmove.mocap.stopmode == "reset") {
-					mixmocapdata777(ref comp.qmocaps7, mocapplay[1].mdat, 1.0f);
+					mixmocapdataToZero(ref comp.qmocaps7, mocapplay[1].mdat, 1.0f);
 					comp.pmocap.mx = 0.0f;
 					comp.pmocap.my = 0.0f;
 					comp.pmocap.mz = 0.0f;	
@@ -3715,7 +3715,7 @@ public class TCharacter : MonoBehaviour
 				comp.pmocap.mz = mocapplay[0].diffz;
 			} else {
 				rr = (mocapplay[0].t - (mocapplay[0].totaltime - manmove.mocap.resettime)) / manmove.mocap.resettime;
-				mixmocapdata777(ref comp.qmocaps7, mocapplay[0].mdat, rr);
+				mixmocapdataToZero(ref comp.qmocaps7, mocapplay[0].mdat, rr);
 				comp.pmocap.mx = (1.0f - rr) * mocapplay[0].diffx + rr * 0.0f;
 				comp.pmocap.my = (1.0f - rr) * mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = (1.0f - rr) * mocapplay[0].diffz + rr * 0.0f;
@@ -3763,7 +3763,7 @@ public class TCharacter : MonoBehaviour
 			} else {
 
 				rr = (mocapplay[1].t - (mocapplay[1].totaltime - manmove.mocap.resettime)) / manmove.mocap.resettime;
-				mixmocapdata777(ref comp.qmocaps7, mocapplay[1].mdat, rr);
+				mixmocapdataToZero(ref comp.qmocaps7, mocapplay[1].mdat, rr);
 				comp.pmocap.mx = (1.0f - rr) * mocapplay[1].diffx + rr * 0.0f;
 				comp.pmocap.my = (1.0f - rr) * mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = (1.0f - rr) * mocapplay[1].diffz + rr * 0.0f;
@@ -3794,7 +3794,7 @@ public class TCharacter : MonoBehaviour
 		}
 	}
 
-	public void mixmocapdata777(ref Quaternion[] result, ManData src, float rr)
+	public void mixmocapdataToZero(ref Quaternion[] result, ManData src, float rr)
 	{
 		Quaternion qq0, qq1;
 		for(int i=0;i<40;i++){
