@@ -269,7 +269,7 @@ public class TCamera : MonoBehaviour
 				trgtdist = 1.65f;
 				TCharacter tc1;
 				tc1 = (TCharacter)target;	// キャラ
-				tc1.getHeadAlignment2 (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref h1rotX);
+				tc1.getHeadAlignment (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref h1rotX);
 				break;
 			case E_CAMERA_TARGET.ECT_PROP:
 				trbase = 2;
@@ -539,7 +539,7 @@ public class TCamera : MonoBehaviour
 			case E_CAMERA_TARGET.ECT_CHARACTER:
 				TCharacter tc1;
 				tc1 = (TCharacter)target1;	// キャラ
-				tc1.getHeadAlignment2 (ref lBase1, ref rBase1, ref zTgt1, ref nBase1, ref tlf1, ref brt1, ref h1rotX);
+				tc1.getHeadAlignment (ref lBase1, ref rBase1, ref zTgt1, ref nBase1, ref tlf1, ref brt1, ref h1rotX);
 				break;
 			case E_CAMERA_TARGET.ECT_PROP:
 				TProp tp1;
@@ -571,7 +571,7 @@ public class TCamera : MonoBehaviour
 			case E_CAMERA_TARGET.ECT_CHARACTER:
 				TCharacter tc2;
 				tc2 = (TCharacter)target2;	// キャラ
-				tc2.getHeadAlignment2 (ref lBase2, ref rBase2, ref zTgt2, ref nBase2, ref tlf2, ref brt2, ref h2rotX);
+				tc2.getHeadAlignment (ref lBase2, ref rBase2, ref zTgt2, ref nBase2, ref tlf2, ref brt2, ref h2rotX);
 				break;
 			case E_CAMERA_TARGET.ECT_PROP:
 				TProp tp2;
@@ -966,7 +966,7 @@ public class TCamera : MonoBehaviour
 			case E_CAMERA_TARGET.ECT_CHARACTER:
 				TCharacter tc;
 				tc = (TCharacter)target;	// キャラ
-				tc.getHeadAlignment2 (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref rotX);
+				tc.getHeadAlignment (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref rotX);
 				break;
 			case E_CAMERA_TARGET.ECT_PROP:
 				TProp tp;
@@ -1907,7 +1907,7 @@ public class TCamera : MonoBehaviour
 		if(cammove.closeup.targettype == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)cammove.closeup.target;	// キャラ
-			tc.getHeadAlignment2 (ref lBase3, ref rBase3, ref zTgt3, ref nBase3, ref tlf3, ref brt3, ref h3rotX);
+			tc.getHeadAlignment (ref lBase3, ref rBase3, ref zTgt3, ref nBase3, ref tlf3, ref brt3, ref h3rotX);
 		} else if (cammove.closeup.targettype == E_CAMERA_TARGET.ECT_PROP) {
 			TProp tp;
 			tp = (TProp)cammove.closeup.target;	// プロップ
@@ -1972,7 +1972,7 @@ public class TCamera : MonoBehaviour
 		if(cammove.twoshot.targettype1 == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)cammove.twoshot.target1;	// キャラ
-			tc.getHeadAlignment2 (ref lBase3, ref rBase3, ref zTgt3, ref nBase3, ref tlf3, ref brt3, ref h3rotX);
+			tc.getHeadAlignment (ref lBase3, ref rBase3, ref zTgt3, ref nBase3, ref tlf3, ref brt3, ref h3rotX);
 		} else if (cammove.twoshot.targettype1 == E_CAMERA_TARGET.ECT_PROP) {
 			TProp tp;
 			tp = (TProp)cammove.twoshot.target1;	// プロップ
@@ -1999,7 +1999,7 @@ public class TCamera : MonoBehaviour
 		if(cammove.twoshot.targettype2 == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)cammove.twoshot.target2;	// キャラ
-			tc.getHeadAlignment2 (ref lBase4, ref rBase4, ref zTgt4, ref nBase4, ref tlf4, ref brt4, ref h4rotX);
+			tc.getHeadAlignment (ref lBase4, ref rBase4, ref zTgt4, ref nBase4, ref tlf4, ref brt4, ref h4rotX);
 		} else if (cammove.twoshot.targettype2 == E_CAMERA_TARGET.ECT_PROP) {
 			TProp tp;
 			tp = (TProp)cammove.twoshot.target2;	// プロップ
@@ -2070,7 +2070,7 @@ public class TCamera : MonoBehaviour
 			Vector3 nBase = Vector3.zero;
 			Vector3 tlf = Vector3.zero;
 			Vector3 brt = Vector3.zero;
-			tc.getHeadAlignment2 (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref scsy);
+			tc.getHeadAlignment (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref scsy);
 		} else if (cammove.scatch.targettype == E_CAMERA_TARGET.ECT_PROP) {
 			TProp tp;
 			tp = (TProp)target;
@@ -2104,7 +2104,7 @@ public class TCamera : MonoBehaviour
 		if(cammove.scatch.targettype == E_CAMERA_TARGET.ECT_CHARACTER){
 			TCharacter tc;
 			tc = (TCharacter)target;
-			tc.getHeadAlignment2 (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref vrotX);
+			tc.getHeadAlignment (ref lBase, ref rBase, ref zTgt, ref nBase, ref tlf, ref brt, ref vrotX);
 			trgtposx = (lBase.x + brt.x) * 0.5f;
 			trgtposy = (lBase.y + brt.y) * 0.5f;
 			trgtposz = (lBase.z + brt.z) * 0.5f;

@@ -2170,7 +2170,7 @@ public class TCharacter : MonoBehaviour
         }
     }
 
-	public void getHeadAlignment2(ref Vector3 v0, ref Vector3 v1, ref Vector3 v2, ref Vector3 v3, ref Vector3 v4, ref Vector3 v5, ref float ry)
+	public void getHeadAlignment(ref Vector3 v0, ref Vector3 v1, ref Vector3 v2, ref Vector3 v3, ref Vector3 v4, ref Vector3 v5, ref float ry)
 	{
         Vector3 pos;
         pos.x = transform.position.x;
