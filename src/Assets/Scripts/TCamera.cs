@@ -948,7 +948,7 @@ public class TCamera : MonoBehaviour
 
 	} // Revolve
 
-	public void Revolve2(object target, E_CAMERA_TARGET targettype, float ry, float speed, bool m_SkipScript)
+	public void Revolve(object target, E_CAMERA_TARGET targettype, float ry, float speed, bool m_SkipScript)
 	{
 		float tlfx = 0, tlfy = 0, tlfz = 0, brtx = 0, brty = 0, brtz = 0, rotX = 0;
 		Vector3 lBase = Vector3.zero;
@@ -998,7 +998,7 @@ public class TCamera : MonoBehaviour
 		cammove.revolve.y = (lBase.y + brt.y) * 0.5f;
 		cammove.revolve.z = (lBase.z + brt.z) * 0.5f;
 
-	} // Revolve2
+	} // Revolve
 
 	public void setRevolveAsync(bool wait) {
 		cammove.revolve.wait = wait;

@@ -738,7 +738,7 @@ public class tvmlengine : MonoBehaviour
 		case "camera:revolve":
 			if (Spec("target")) {
 				if ((tg = Target(S("target"), out tt)) == null) break;
-				cam.Revolve2(tg, tt, F("ry"), F("speed"), sk);
+				cam.Revolve(tg, tt, F("ry"), F("speed"), sk);
 			} else {
 				cam.Revolve(F("x"), F("y"), F("z"), F("ry"), F("speed"), sk);
 			}
