@@ -679,7 +679,7 @@ public class TCharacterDB : MonoBehaviour
 		yield return null;
 	}
 		
-	IEnumerator addModel_ (string model, string filename, string assetname)
+	IEnumerator addModel_core (string model, string filename, string assetname)
 	{
 		//初期化
 		tempmodel = new ModelDB ();
@@ -709,7 +709,7 @@ public class TCharacterDB : MonoBehaviour
 		loadWait = true;
 		loadStatus = true;
 		
-		StartCoroutine(addModel_ (model, filename, assetname));
+		StartCoroutine(addModel_core (model, filename, assetname));
 		
 		return true;
 	}
