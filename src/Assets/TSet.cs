@@ -138,7 +138,7 @@ public class TSet : MonoBehaviour {
 	// SetVisible temporary
 	// execute event will wake up component of this game object!
 	//
-	public IEnumerator SetVisible_(bool onoff)
+	public IEnumerator SetVisible_IE(bool onoff)
 	{
 		SetVisible(onoff);
 		yield return new WaitForSeconds(100f);		
