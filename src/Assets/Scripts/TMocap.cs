@@ -436,8 +436,8 @@ public class TMocap : MonoBehaviour
 		startframe = (int)(fcnt)+from;
         int endframe = to;
 
-		float basey = mocap.m_pData[from].node[0].mx;
-		float basex = mocap.m_pData[from].node[0].my;
+		float basex = mocap.m_pData[from].node[0].mx;
+		float basey = mocap.m_pData[from].node[0].my;
 		float basez = mocap.m_pData[from].node[0].mz;
 
     	if ( startframe < endframe -1 )
@@ -447,7 +447,7 @@ public class TMocap : MonoBehaviour
 		else
 		{
 			startframe = endframe-1;
-			mdat.node[0].mx = mocap.m_pData[startframe].node[0].mx - basey;
+			mdat.node[0].mx = mocap.m_pData[startframe].node[0].mx - basex;
 			mdat.node[0].my = mocap.m_pData[startframe].node[0].my;
 			mdat.node[0].mz = mocap.m_pData[startframe].node[0].mz - basez;
 			mdat.node[0].rx = mocap.m_pData[startframe].node[0].rx;
@@ -464,11 +464,11 @@ public class TMocap : MonoBehaviour
 
 		alpha = fcnt + from - startframe;
 		belta = 1.0f-alpha;
-		mdat.node[0].mx = belta*mocap.m_pData[startframe].node[0].mx + alpha*mocap.m_pData[endframe].node[0].mx - basey;
+		mdat.node[0].mx = belta*mocap.m_pData[startframe].node[0].mx + alpha*mocap.m_pData[endframe].node[0].mx - basex;
 		if ( ydiff == false )
 			mdat.node[0].my = belta*mocap.m_pData[startframe].node[0].my + alpha*mocap.m_pData[endframe].node[0].my;
 		else
-			mdat.node[0].my = belta*mocap.m_pData[startframe].node[0].my + alpha*mocap.m_pData[endframe].node[0].my - basex;
+			mdat.node[0].my = belta*mocap.m_pData[startframe].node[0].my + alpha*mocap.m_pData[endframe].node[0].my - basey;
 		mdat.node[0].mz = belta*mocap.m_pData[startframe].node[0].mz + alpha*mocap.m_pData[endframe].node[0].mz - basez;
 
         for(int i=0; i<40; i++)
