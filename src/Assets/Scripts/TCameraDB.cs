@@ -75,15 +75,15 @@ public class TCameraDB : MonoBehaviour
             return;
         }
 
-        TCamera from = getCameraByid(target);
-        TCamera to = getActiveCamera();
+        TCamera to = getCameraByid(target);
+        TCamera from = getActiveCamera();
 
         if (!skipscript)
         {
-            from.GetComponent<Camera>().enabled = true;
+            to.GetComponent<Camera>().enabled = true;
         }
 
-        to.GetComponent<Camera>().enabled = false;
+        from.GetComponent<Camera>().enabled = false;
         
         id_ActiveCamera = target;
 
