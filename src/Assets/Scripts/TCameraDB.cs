@@ -128,8 +128,6 @@ public class TCameraDB : MonoBehaviour
         //active camera cant be deleted here
         if (id != -1 && id_ActiveCamera != id)
         {
-            var cameraName = cname[id_ActiveCamera];
-
             if(camobject[id].transform.parent.gameObject != null)
             {
                 Destroy(camobject[id].transform.parent.gameObject);
