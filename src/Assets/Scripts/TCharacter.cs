@@ -1941,30 +1941,30 @@ public class TCharacter : MonoBehaviour
 		}
 		
 		if(manmove.look.track || manmove.look.firsttime){
-			float dyy = 0.0f; float dxx = dyy; float dzz = dxx;
+			float targetz = 0.0f; float targety = targetz; float targetx = targety;
 			if(manmove.look.targettype == E_LOOK_TARGETTYPE.LOOKFORWARD){
 				manmove.watch.rx = 0.0f;
 				manmove.watch.ry = 0.0f;
 				manmove.watch.rz = 0.0f;
 			}else{
                 if (manmove.look.target == null) {
-                    dzz = 0.0f;
-                    dxx = 0.0f;
-                    dyy = 0.0f;
+                    targetx = 0.0f;
+                    targety = 0.0f;
+                    targetz = 0.0f;
                 } else if (manmove.look.targettype == E_LOOK_TARGETTYPE.PROP) {
-                    ((TProp)manmove.look.target).getPosition(ref dzz, ref dxx, ref dyy);
+                    ((TProp)manmove.look.target).getPosition(ref targetx, ref targety, ref targetz);
                 } else if (manmove.look.targettype == E_LOOK_TARGETTYPE.CAMERA) {
-                    ((TCamera)manmove.look.target).getPosition(ref dzz, ref dxx, ref dyy);
-                    dxx = dxx - 0.15f;
+                    ((TCamera)manmove.look.target).getPosition(ref targetx, ref targety, ref targetz);
+                    targety = targety - 0.15f;
                 } else if (manmove.look.targettype == E_LOOK_TARGETTYPE.CHARACTER) {
                     TCharacter target = (TCharacter)manmove.look.target;
-                    target.getPosition(E_NODE.head, ref dzz, ref dxx, ref dyy);
+                    target.getPosition(E_NODE.head, ref targetx, ref targety, ref targetz);
                 }
-                float d = 0.0f; float e = d; float f = e;
-				getPosition(E_NODE.head, ref f, ref e, ref d);
-				float dx = dzz - f;
-				float dy = dxx - e;
-				float dz = dyy - d;
+                float headz = 0.0f; float heady = headz; float headx = heady;
+				getPosition(E_NODE.head, ref headx, ref heady, ref headz);
+				float dx = targetx - headx;
+				float dy = targety - heady;
+				float dz = targetz - headz;
 				float ry = RADTODEG * (Mathf.Atan2(dx, dz))-mandata.node[0].ry;
 				if(ry >= 180.0f) ry = ry - 360.0f;
 				if(ry <= -180.0f) ry = ry + 360.0f;
