@@ -3445,7 +3445,7 @@ public class TCharacter : MonoBehaviour
 
 	public void calcpose ()
 	{
-		int ax;
+		int poseid;
 		if (manmove.sequencepose.trigger) {
 			manmove.sequencepose.trigger = false;
 			manmove.sequencepose.status = true;
@@ -3485,74 +3485,74 @@ public class TCharacter : MonoBehaviour
         if (manmove.pose.trigger) {
 			manmove.pose.trigger = false;
 			manmove.pose.status = true;
-			ax = manmove.pose.poseid;
-			m_pPose.storePose(ax, mandata);
+			poseid = manmove.pose.poseid;
+			m_pPose.storePose(poseid, mandata);
 			if (manmove.watch.type == "normal")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.chest) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.chest) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.head) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.head) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
             else if (manmove.watch.type == "faceonly")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.head) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.head) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
             else if (manmove.watch.type == "witheye")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.chest) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.chest) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.head) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.head) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.leye) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.leye) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.reye) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.reye) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
             else if (manmove.watch.type == "eyeonly")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.leye) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.leye) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
 			if (manmove.pose.type == "uniform") {
-				m_pPose.initMoveUniform(ax, manmove.pose.mandata, manmove.pose.speed);
-				m_pPose.initMoveUniformRootNode(ax, mandata.node[0], manmove.pose.speed);
+				m_pPose.initMoveUniform(poseid, manmove.pose.mandata, manmove.pose.speed);
+				m_pPose.initMoveUniformRootNode(poseid, mandata.node[0], manmove.pose.speed);
 			} else if (manmove.pose.type == "gravity") {
-				m_pPose.initMoveGravity(ax, manmove.pose.mandata, manmove.pose.speed);
-				m_pPose.initMoveGravityRootNode(ax, mandata.node[0], manmove.pose.speed);
+				m_pPose.initMoveGravity(poseid, manmove.pose.mandata, manmove.pose.speed);
+				m_pPose.initMoveGravityRootNode(poseid, mandata.node[0], manmove.pose.speed);
 			}
         }
 
         if (manmove.pose.status) {
-            ax = manmove.pose.poseid;
+            poseid = manmove.pose.poseid;
             if(manmove.pose.type == "servo"){
-				bool kk = m_pPose.MoveRootNode(ax, ref mandata.node[0], kp);
-				bool dd = m_pPose.Move(ax, ref manmove.pose.mandata, kp);
+				bool kk = m_pPose.MoveRootNode(poseid, ref mandata.node[0], kp);
+				bool dd = m_pPose.Move(poseid, ref manmove.pose.mandata, kp);
 				manmove.pose.status = kk || dd;
 			}else if (manmove.pose.type == "uniform") {
-				bool kk = m_pPose.MoveUniformRootNode(ax, ref mandata.node[0], manmove.pose.speed);
-				bool dd = m_pPose.MoveUniform(ax, ref manmove.pose.mandata, manmove.pose.speed);
+				bool kk = m_pPose.MoveUniformRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
+				bool dd = m_pPose.MoveUniform(poseid, ref manmove.pose.mandata, manmove.pose.speed);
 				manmove.pose.status = kk || dd;
 			} else if (manmove.pose.type == "gravity") {
-				bool kk = m_pPose.MoveGravityRootNode(ax, ref mandata.node[0], manmove.pose.speed);
-				bool dd = m_pPose.MoveGravity(ax, ref manmove.pose.mandata, manmove.pose.speed);
+				bool kk = m_pPose.MoveGravityRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
+				bool dd = m_pPose.MoveGravity(poseid, ref manmove.pose.mandata, manmove.pose.speed);
 				manmove.pose.status = kk || dd;
 			}
         }
