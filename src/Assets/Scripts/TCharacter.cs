@@ -3543,17 +3543,17 @@ public class TCharacter : MonoBehaviour
         if (manmove.pose.status) {
             poseid = manmove.pose.poseid;
             if(manmove.pose.type == "servo"){
-				bool kk = m_pPose.MoveRootNode(poseid, ref mandata.node[0], kp);
-				bool dd = m_pPose.Move(poseid, ref manmove.pose.mandata, kp);
-				manmove.pose.status = kk || dd;
+				bool rootmoving = m_pPose.MoveRootNode(poseid, ref mandata.node[0], kp);
+				bool jointsmoving = m_pPose.Move(poseid, ref manmove.pose.mandata, kp);
+				manmove.pose.status = rootmoving || jointsmoving;
 			}else if (manmove.pose.type == "uniform") {
-				bool kk = m_pPose.MoveUniformRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
-				bool dd = m_pPose.MoveUniform(poseid, ref manmove.pose.mandata, manmove.pose.speed);
-				manmove.pose.status = kk || dd;
+				bool rootmoving = m_pPose.MoveUniformRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
+				bool jointsmoving = m_pPose.MoveUniform(poseid, ref manmove.pose.mandata, manmove.pose.speed);
+				manmove.pose.status = rootmoving || jointsmoving;
 			} else if (manmove.pose.type == "gravity") {
-				bool kk = m_pPose.MoveGravityRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
-				bool dd = m_pPose.MoveGravity(poseid, ref manmove.pose.mandata, manmove.pose.speed);
-				manmove.pose.status = kk || dd;
+				bool rootmoving = m_pPose.MoveGravityRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
+				bool jointsmoving = m_pPose.MoveGravity(poseid, ref manmove.pose.mandata, manmove.pose.speed);
+				manmove.pose.status = rootmoving || jointsmoving;
 			}
         }
     }
