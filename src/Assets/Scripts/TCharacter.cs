@@ -2745,8 +2745,8 @@ public class TCharacter : MonoBehaviour
 		tw = manmove.smachine.speed;
 		fr = manmove.smachine.raise;
 		ttmz = manmove.smachine.stride;
-		const float bbb = (Mathf.PI / 1.0f);
-		const float ccc = (Mathf.PI / 2.0f);
+		const float pi = (Mathf.PI / 1.0f);
+		const float halfpi = (Mathf.PI / 2.0f);
 		sithiplevel = manmove.sit.hiplevel;
 		sithipposition = manmove.sit.hipposition;
         float uppdown, bodyswingamplitude, armswingamplitude, hipswingamplitude, headswingamplitude;
@@ -2796,12 +2796,12 @@ public class TCharacter : MonoBehaviour
 		}
 		xmove = f = 0.0f;
 		float ab = (float)1.3;
-		float cb = -1.0f / (Mathf.Sin(ccc / ab));
+		float cb = -1.0f / (Mathf.Sin(halfpi / ab));
 		switch (manmove.smachine.state) {
 		case E_SMACHINE_STATE.WALKING:
 			dmz = hm;
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -ttmz / 2.0f * (cb * Mathf.Sin((t - 0.5f) * bbb / ab));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -ttmz / 2.0f * (cb * Mathf.Sin((t - 0.5f) * pi / ab));
 			dxw = 0.0f;
 			if (t < 0.5) {
 				dff = dmz * (1.0f + uppdown * 2.0f * t);
@@ -2819,9 +2819,9 @@ public class TCharacter : MonoBehaviour
 			ry = headswingamplitude * (0.5f - t);
 			break;
 		case E_SMACHINE_STATE.STARTWALKING:
-			dmz = hr + (hm - hr) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = 0.25f * ttmz * (1.0f - Mathf.Cos(t * bbb));
+			dmz = hr + (hm - hr) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = 0.25f * ttmz * (1.0f - Mathf.Cos(t * pi));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2835,9 +2835,9 @@ public class TCharacter : MonoBehaviour
 			ry = -headswingamplitude * 0.5f * (t);
 			break;
 		case E_SMACHINE_STATE.STOPWALKING:
-			dmz = hm + (hr - hm) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -0.25f * ttmz * (1.0f + Mathf.Cos(t * bbb));
+			dmz = hm + (hr - hm) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -0.25f * ttmz * (1.0f + Mathf.Cos(t * pi));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2852,11 +2852,11 @@ public class TCharacter : MonoBehaviour
 			break;
 		case E_SMACHINE_STATE.STOPWALKINGABOUTTOREACH:
 			dmz = hm;
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -ttmz / 2.0f + 0.5f * totalzmove * (1.0f - Mathf.Cos(t * bbb));
-			xmove = 0.5f * totalxmove * (1.0f - Mathf.Cos(t * bbb));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -ttmz / 2.0f + 0.5f * totalzmove * (1.0f - Mathf.Cos(t * pi));
+			xmove = 0.5f * totalxmove * (1.0f - Mathf.Cos(t * pi));
 			dxw = 0.0f;
-			dff = dmz * (1.0f + uppdown * (Mathf.Sin(t * bbb)));
+			dff = dmz * (1.0f + uppdown * (Mathf.Sin(t * pi)));
 			dfk = 0.5f * dzl;
 			f = 0.5f * xmove;
 			dzm = armswingamplitude * (0.5f - t);
@@ -2869,10 +2869,10 @@ public class TCharacter : MonoBehaviour
 			ry = headswingamplitude * (0.5f - t);
 			break;
 		case E_SMACHINE_STATE.STOPWALKINGREACH:
-			dmz = hm + (hr - hm) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -(totalzmove - ttmz / 2.0f) * (1.0f + Mathf.Cos(t * bbb)) / 2.0f;
-			xmove = -0.5f * totalxmove * (1.0f + Mathf.Cos(t * bbb));
+			dmz = hm + (hr - hm) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -(totalzmove - ttmz / 2.0f) * (1.0f + Mathf.Cos(t * pi)) / 2.0f;
+			xmove = -0.5f * totalxmove * (1.0f + Mathf.Cos(t * pi));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2887,10 +2887,10 @@ public class TCharacter : MonoBehaviour
 			ry = headswingamplitude * 0.5f * (1.0f - t);
 			break;
 		case E_SMACHINE_STATE.STEPPING:
-			dmz = hr + (hm - hr) * Mathf.Sin(t * bbb * 0.5f);
-			e = fr * Mathf.Sin(t * bbb);
-			dzl = 0.5f * (zstep * (1.0f - Mathf.Cos(t * bbb)));
-			xmove = 0.5f * (xstep * (1.0f - Mathf.Cos(t * bbb)));
+			dmz = hr + (hm - hr) * Mathf.Sin(t * pi * 0.5f);
+			e = fr * Mathf.Sin(t * pi);
+			dzl = 0.5f * (zstep * (1.0f - Mathf.Cos(t * pi)));
+			xmove = 0.5f * (xstep * (1.0f - Mathf.Cos(t * pi)));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2905,10 +2905,10 @@ public class TCharacter : MonoBehaviour
 			ry = -headswingamplitude * 0.5f * (t);
 			break;
 		case E_SMACHINE_STATE.STOPSTTEPING:
-			dmz = hm + (hr - hm) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * Mathf.Sin(t * bbb);
-			dzl = -0.5f * (zstep * (1.0f + Mathf.Cos(t * bbb)));
-			xmove = -0.5f * (xstep * (1.0f + Mathf.Cos(t * bbb)));
+			dmz = hm + (hr - hm) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * Mathf.Sin(t * pi);
+			dzl = -0.5f * (zstep * (1.0f + Mathf.Cos(t * pi)));
+			xmove = -0.5f * (xstep * (1.0f + Mathf.Cos(t * pi)));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -3004,9 +3004,9 @@ public class TCharacter : MonoBehaviour
 			dtt = 0.0f;
 			ry = 0.0f;
 			if (t < 0.5f) {
-				glevel = manmove.smachine.preglevel + manmove.jump.height * (Mathf.Sin(t * bbb));
+				glevel = manmove.smachine.preglevel + manmove.jump.height * (Mathf.Sin(t * pi));
 			} else {
-				glevel = manmove.jump.y + (manmove.smachine.preglevel + manmove.jump.height - manmove.jump.y) * (Mathf.Sin(t * bbb));
+				glevel = manmove.jump.y + (manmove.smachine.preglevel + manmove.jump.height - manmove.jump.y) * (Mathf.Sin(t * pi));
 			}
 			x = t * manmove.jump.x + (1.0f - t) * manmove.jump.fromx;
 			z = t * manmove.jump.z + (1.0f - t) * manmove.jump.fromz;
