@@ -2795,7 +2795,7 @@ public class TCharacter : MonoBehaviour
 			manmove.smachine.state = E_SMACHINE_STATE.STARTSTANDING;
 		}
 		xmove = f = 0.0f;
-		float ab = (float)1.3;
+		float ab = 1.3f;
 		float cb = -1.0f / (Mathf.Sin(halfpi / ab));
 		switch (manmove.smachine.state) {
 		case E_SMACHINE_STATE.WALKING:
@@ -4411,7 +4411,7 @@ public class TCharacter : MonoBehaviour
     {
         try
         {
-            if ((object)blinkNode[0].bonename != null && (object)blinkNode[1].bonename != null)
+            if (blinkNode[0].bonename != null && blinkNode[1].bonename != null)
             {
                 int blinkNodeIndex = 0;
                 if (mandata.blink == 1) { blinkNodeIndex = 1; } else { blinkNodeIndex = 0; }
@@ -4438,7 +4438,7 @@ public class TCharacter : MonoBehaviour
 	{
 		for (int i=0;i<noise_length;i++){
 			noise_pp[i] = 0;
-			noise_vv[i] = (float) (2.0f*TMath.Rand() - 1.0f);
+			noise_vv[i] = 2.0f*TMath.Rand() - 1.0f;
 		}
 	}
 

@@ -63,7 +63,7 @@ public class TLoadModels : MonoBehaviour
         switch ( m_filetype )
         {
             case TFILE_TYPE.RESOURCE:
-				m_gameObject = (GameObject) Resources.Load(m_filepath, typeof(GameObject)) as GameObject;
+				m_gameObject = Resources.Load(m_filepath, typeof(GameObject)) as GameObject;
                 if (m_gameObject == null)
                 {
                     Debug.Log( m_filepath + "が内部リソースに存在しない為StreamingAssetsフォルダに検索をかけます" );
