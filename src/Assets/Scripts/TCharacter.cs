@@ -1695,8 +1695,6 @@ public class TCharacter : MonoBehaviour
 
 	public void calctalk ()
 	{	
-		const bool kt = true;
-
 		if(GetComponent<AudioSource>().isPlaying){
 			tts.GetLipsync();
 		}
@@ -1760,7 +1758,7 @@ public class TCharacter : MonoBehaviour
 				}
 				if (manmove.gesture.talking == false & talkingnow == true) {
 					manmove.gesture.dstress = manmove.gesture.degreestress;
-				} else if (manmove.gesture.talking == kt & talkingnow == false) {
+				} else if (manmove.gesture.talking == true & talkingnow == false) {
 					manmove.gesture.dstress = 0.0f;
 				}
 				manmove.gesture.talking = talkingnow;
@@ -1782,7 +1780,7 @@ public class TCharacter : MonoBehaviour
 				}
 				if (manmove.gesture.talking == false & talkingnow == true) {
 					manmove.gesture.dstress = manmove.gesture.degreestress;
-				} else if (manmove.gesture.talking == kt & talkingnow == false) {
+				} else if (manmove.gesture.talking == true & talkingnow == false) {
 					manmove.gesture.dstress = 0.0f;
 				}
 				manmove.gesture.talking = talkingnow;
@@ -1802,7 +1800,7 @@ public class TCharacter : MonoBehaviour
 				}
 				if (manmove.gesture.talking == false & talkingnow == true) {
 					manmove.gesture.dstress = manmove.gesture.degreestress;
-				} else if (manmove.gesture.talking == kt & talkingnow == false) {
+				} else if (manmove.gesture.talking == true & talkingnow == false) {
 					manmove.gesture.dstress = 0.0f;
 				}
 				manmove.gesture.talking = talkingnow;
