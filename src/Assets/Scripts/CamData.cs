@@ -522,7 +522,7 @@ public struct SCloseup{
 	public float prerx;
 	public float prery;
 	public float prerz;
-	public float uuu;
+	public float rxoffset;
 	public float tx;
 	public float ty;
 	public float tz;

@@ -35,7 +35,7 @@ public struct STwoshot {
 	public float    prerx;
 	public float    prery;
 	public float    prerz;
-	public float    uuu;
+	public float    rxoffset;
 	public float    hoseix;
 	public float    hoseiy;
 	public bool     wait;       // self trigger only

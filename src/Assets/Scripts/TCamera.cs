@@ -410,7 +410,7 @@ public class TCamera : MonoBehaviour
 		dhalf *= trgtdist;
 		trgtdist2 = 57.29579f * Mathf.Atan2 (1, dhalf) * 2;
 		tht = 57.29579f * Mathf.Atan2 (dhalf * hldirX, 1);
-		cammove.closeup.uuu = tht;
+		cammove.closeup.rxoffset = tht;
 		cammove.closeup.rx = czcitaX + tht;
 		cammove.closeup.ry = czcitaY;
 		cammove.closeup.rz = 0;
@@ -802,7 +802,7 @@ public class TCamera : MonoBehaviour
 		fov1 = 114.59156f * Mathf.Atan2 (Mathf.Tan (0.5f * Mathf.Deg2Rad * fov1) / 0.75f, 1);
 		float tetaXkei;
 		tetaXkei = fov1 * 0.13f;
-		cammove.twoshot.uuu = tetaXkei;
+		cammove.twoshot.rxoffset = tetaXkei;
 		cammove.twoshot.hoseix = tetaX;
 		cammove.twoshot.hoseiy = ctrltxa;
 		cammove.twoshot.rx = czcitaX + ctrltxa + tetaXkei;
@@ -1929,7 +1929,7 @@ public class TCamera : MonoBehaviour
 		czcitaY = -57.29579f * Mathf.Atan2 (tarposx - mposx, mposz - tarposz);
 		czcitaX = 57.29579f * Mathf.Asin ((mposy - tarposy) / distxz);
 		float tht;
-		tht = cammove.closeup.uuu;
+		tht = cammove.closeup.rxoffset;
 		if (Mathf.Abs (cammove.closeup.prerx - czcitaX - tht) > destf * 0.1f || Mathf.Abs (cammove.closeup.prery - czcitaY) > destfh * 0.1f) {
 			cammove.closeup.prerx = czcitaX + tht;
 			cammove.closeup.prery = czcitaY;
@@ -2039,7 +2039,7 @@ public class TCamera : MonoBehaviour
 		czcitaY = -57.29579f * Mathf.Atan2 (tarposx - mposx, mposz - tarposz);
 		czcitaX = 57.29579f * Mathf.Asin ((mposy - tarposy) / distxz);
 		float tht, thyh, tchh;
-		tht = cammove.twoshot.uuu;
+		tht = cammove.twoshot.rxoffset;
 		thyh = cammove.twoshot.hoseix;
 		tchh = cammove.twoshot.hoseiy;
 		if (Mathf.Abs (cammove.twoshot.prerx - czcitaX - tchh - tht) > destf * 0.1f || Mathf.Abs (cammove.twoshot.prery - czcitaY - thyh) > destfh * 0.1f) {
