@@ -531,8 +531,8 @@ public struct SCloseup{
 };
 
 public struct SComp{
-	public Quaternion[] qmocaps7;
-	public Quaternion[] qtvmls7;
+	public Quaternion[] qmocaps;
+	public Quaternion[] qtvmls;
 	public float r0,r1,r2;
 	public Node pmocap;
 	public Node psmachine;

@@ -130,13 +130,13 @@ public class TCharacter : MonoBehaviour
 			mocapplay[i].mdat.node = new Node[50];
 		}
 		comp = new SComp();
-		comp.qmocaps7 = new Quaternion[50];
+		comp.qmocaps = new Quaternion[50];
 		for (int i=0;i<50;i++){
-			comp.qmocaps7[i] = Quaternion.identity;
+			comp.qmocaps[i] = Quaternion.identity;
 		}
-		comp.qtvmls7 = new Quaternion[50];
+		comp.qtvmls = new Quaternion[50];
 		for (int i=0;i<50;i++){
-			comp.qtvmls7[i] = Quaternion.identity;
+			comp.qtvmls[i] = Quaternion.identity;
 		}
 		comp.pmocap = new Node();
 		comp.psmachine = new Node();
@@ -3616,7 +3616,7 @@ public class TCharacter : MonoBehaviour
 				mocapplay[0].status = false;
 				mocapplay[0].status2 = 0;
 				if (manmove.mocap.stopmode == "reset") {
-					mixmocapdataToZero(ref comp.qmocaps7, mocapplay[0].mdat, 1.0f);
+					mixmocapdataToZero(ref comp.qmocaps, mocapplay[0].mdat, 1.0f);
 					comp.pmocap.mx = 0.0f;
 					comp.pmocap.my = 0.0f;
 					comp.pmocap.mz = 0.0f;	
@@ -3661,7 +3661,7 @@ public class TCharacter : MonoBehaviour
 				mocapplay[1].status = false;
 				mocapplay[1].status2 = 0;
 				if (manmove.mocap.stopmode == "reset") {
-					mixmocapdataToZero(ref comp.qmocaps7, mocapplay[1].mdat, 1.0f);
+					mixmocapdataToZero(ref comp.qmocaps, mocapplay[1].mdat, 1.0f);
 					comp.pmocap.mx = 0.0f;
 					comp.pmocap.my = 0.0f;
 					comp.pmocap.mz = 0.0f;	
@@ -3697,23 +3697,23 @@ public class TCharacter : MonoBehaviour
 					mocapplay[0].overlap = 0;
 					rr = 1.0f;
 				}
-				mixmocapdata(ref comp.qmocaps7, mocapplay[0].mdat, mocapplay[1].mdat, 1.0f - rr);
+				mixmocapdata(ref comp.qmocaps, mocapplay[0].mdat, mocapplay[1].mdat, 1.0f - rr);
 				comp.pmocap.mx = rr * mocapplay[0].diffx + (1.0f - rr)*mocapplay[1].diffx;
 				comp.pmocap.my = rr * mocapplay[0].mdat.node[0].my + (1.0f - rr)*mocapplay[1].memylevel;
 				comp.pmocap.mz = rr * mocapplay[0].diffz + (1.0f - rr)*mocapplay[1].diffz;
 			} else if (manmove.mocap.stopmode == "remain") {
-				putmocapdata(ref comp.qmocaps7, mocapplay[0].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[0].mdat);
 				comp.pmocap.mx = mocapplay[0].diffx;
 				comp.pmocap.my = mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[0].diffz;
 			} else if (mocapplay[0].t < mocapplay[0].totaltime - manmove.mocap.resettime) {
-				putmocapdata(ref comp.qmocaps7, mocapplay[0].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[0].mdat);
 				comp.pmocap.mx = mocapplay[0].diffx;
 				comp.pmocap.my = mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[0].diffz;
 			} else {
 				rr = (mocapplay[0].t - (mocapplay[0].totaltime - manmove.mocap.resettime)) / manmove.mocap.resettime;
-				mixmocapdataToZero(ref comp.qmocaps7, mocapplay[0].mdat, rr);
+				mixmocapdataToZero(ref comp.qmocaps, mocapplay[0].mdat, rr);
 				comp.pmocap.mx = (1.0f - rr) * mocapplay[0].diffx + rr * 0.0f;
 				comp.pmocap.my = (1.0f - rr) * mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = (1.0f - rr) * mocapplay[0].diffz + rr * 0.0f;
@@ -3742,18 +3742,18 @@ public class TCharacter : MonoBehaviour
 					mocapplay[1].overlap = 0;
 					rr = 1.0f;
 				}
-				mixmocapdata(ref comp.qmocaps7, mocapplay[1].mdat, mocapplay[0].mdat, 1.0f - rr);
+				mixmocapdata(ref comp.qmocaps, mocapplay[1].mdat, mocapplay[0].mdat, 1.0f - rr);
 				comp.pmocap.mx = rr * mocapplay[1].diffx + (1.0f - rr)*mocapplay[0].diffx;
 				comp.pmocap.my = rr * mocapplay[1].mdat.node[0].my + (1.0f - rr)*mocapplay[0].memylevel;
 				comp.pmocap.mz = rr * mocapplay[1].diffz + (1.0f - rr)*mocapplay[0].diffz;
 			} else if (manmove.mocap.stopmode == "remain") {
-				putmocapdata(ref comp.qmocaps7, mocapplay[1].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[1].mdat);
 				comp.pmocap.mx = mocapplay[1].diffx;
 				comp.pmocap.my = mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[1].diffz;
 			} else if (mocapplay[1].t < mocapplay[1].totaltime - manmove.mocap.resettime) {
 
-				putmocapdata(ref comp.qmocaps7, mocapplay[1].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[1].mdat);
 				comp.pmocap.mx = mocapplay[1].diffx;
 				comp.pmocap.my = mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[1].diffz;
@@ -3761,7 +3761,7 @@ public class TCharacter : MonoBehaviour
 			} else {
 
 				rr = (mocapplay[1].t - (mocapplay[1].totaltime - manmove.mocap.resettime)) / manmove.mocap.resettime;
-				mixmocapdataToZero(ref comp.qmocaps7, mocapplay[1].mdat, rr);
+				mixmocapdataToZero(ref comp.qmocaps, mocapplay[1].mdat, rr);
 				comp.pmocap.mx = (1.0f - rr) * mocapplay[1].diffx + rr * 0.0f;
 				comp.pmocap.my = (1.0f - rr) * mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = (1.0f - rr) * mocapplay[1].diffz + rr * 0.0f;
@@ -3874,12 +3874,12 @@ public class TCharacter : MonoBehaviour
 
         for (int i = 0; i < 40; i++)
         {
-			comp.qtvmls7[i] = Quaternion.AngleAxis(mandata.node[i].ry, new Vector3(0, 1, 0)) * Quaternion.AngleAxis(mandata.node[i].rx, new Vector3(1, 0, 0)) * Quaternion.AngleAxis(mandata.node[i].rz, new Vector3(0, 0, 1));
+			comp.qtvmls[i] = Quaternion.AngleAxis(mandata.node[i].ry, new Vector3(0, 1, 0)) * Quaternion.AngleAxis(mandata.node[i].rx, new Vector3(1, 0, 0)) * Quaternion.AngleAxis(mandata.node[i].rz, new Vector3(0, 0, 1));
         }
 
         for (int i = 0; i < 40; i++)
         {
-            mandata.node[i].q = comp.qtvmls7[i] * comp.qmocaps7[i];
+            mandata.node[i].q = comp.qtvmls[i] * comp.qmocaps[i];
         }
 
         float recovertime = 0.5f;
