@@ -211,25 +211,25 @@ public class TPose : MonoBehaviour {
 	public void addData(int id,string joint,float rx,float ry,float rz,float mx,float my,float mz,int flagrx,int flagry,int flagrz,int flagmx,int flagmy,int flagmz,ManData mandata,bool relative)
 	{
 		int jid;
-		if(joint == "Root") jid = 0;
-		else if(joint == "LeftThigh") jid = 11;
-		else if(joint == "LeftShin") jid = 12;
-		else if(joint == "LeftFoot") jid = 13;
-		else if(joint == "RightThigh") jid = 15;
-		else if(joint == "RightShin") jid = 16;
-		else if(joint == "RightFoot") jid = 17;
-		else if(joint == "Chest") jid = 2;
-		else if(joint == "LeftUpperArm") jid = 4;
-		else if(joint == "LeftLowerArm") jid = 5;
-		else if(joint == "LeftHand") jid = 6;
-		else if(joint == "RightUpperArm") jid = 8;
-		else if(joint == "RightLowerArm") jid = 9;
-		else if(joint == "RightHand") jid = 10;
-		else if(joint == "Neck") jid = 20;
-		else if(joint == "Head") jid = 21;
-		else if(joint == "Jaw") jid = 22;
-		else if(joint == "LeftEye") jid = 23;
-		else if(joint == "RightEye") jid = 24;
+		if(joint == "Root") jid = (int)E_NODE.root;
+		else if(joint == "LeftThigh") jid = (int)E_NODE.lhip;
+		else if(joint == "LeftShin") jid = (int)E_NODE.lknee;
+		else if(joint == "LeftFoot") jid = (int)E_NODE.lankle;
+		else if(joint == "RightThigh") jid = (int)E_NODE.rhip;
+		else if(joint == "RightShin") jid = (int)E_NODE.rknee;
+		else if(joint == "RightFoot") jid = (int)E_NODE.rankle;
+		else if(joint == "Chest") jid = (int)E_NODE.chest;
+		else if(joint == "LeftUpperArm") jid = (int)E_NODE.lshoulder;
+		else if(joint == "LeftLowerArm") jid = (int)E_NODE.lelbow;
+		else if(joint == "LeftHand") jid = (int)E_NODE.lwrist;
+		else if(joint == "RightUpperArm") jid = (int)E_NODE.rshoulder;
+		else if(joint == "RightLowerArm") jid = (int)E_NODE.relbow;
+		else if(joint == "RightHand") jid = (int)E_NODE.rwrist;
+		else if(joint == "Neck") jid = (int)E_NODE.neck;
+		else if(joint == "Head") jid = (int)E_NODE.head;
+		else if(joint == "Jaw") jid = (int)E_NODE.jaw;
+		else if(joint == "LeftEye") jid = (int)E_NODE.leye;
+		else if(joint == "RightEye") jid = (int)E_NODE.reye;
 		else {
 			if(joint == "RestOfAll"){ 
 				for(int i = 0;i <= 40;i++){	
