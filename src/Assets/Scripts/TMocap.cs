@@ -288,75 +288,75 @@ public class TMocap : MonoBehaviour
 					bvhjoint[j].inode = -1;
 					if ( bvhjoint[j].name == "Hips" )
 					{
-						bvhjoint[j].inode = 0;
+						bvhjoint[j].inode = (int)E_NODE.root;
 					}
 					else if ( bvhjoint[j].name == "LeftHip" )
 					{
-						bvhjoint[j].inode = 11;
+						bvhjoint[j].inode = (int)E_NODE.lhip;
 					}
 					else if ( bvhjoint[j].name == "LeftKnee" )
 					{
-						bvhjoint[j].inode = 12;
+						bvhjoint[j].inode = (int)E_NODE.lknee;
 					}
 					else if ( bvhjoint[j].name == "LeftAnkle" )
 					{
-						bvhjoint[j].inode = 13;
+						bvhjoint[j].inode = (int)E_NODE.lankle;
 					}
 					else if ( bvhjoint[j].name == "RightHip" )
 					{
-						bvhjoint[j].inode = 15;
+						bvhjoint[j].inode = (int)E_NODE.rhip;
 					}
 					else if ( bvhjoint[j].name == "RightKnee" )
 					{
-						bvhjoint[j].inode = 16;
+						bvhjoint[j].inode = (int)E_NODE.rknee;
 					}
 					else if ( bvhjoint[j].name == "RightAnkle" )
 					{
-						bvhjoint[j].inode = 17;
+						bvhjoint[j].inode = (int)E_NODE.rankle;
 					}
 					else if ( bvhjoint[j].name == "Chest" )
 					{
-						bvhjoint[j].inode = 2;
+						bvhjoint[j].inode = (int)E_NODE.chest;
 					}
 					else if ( bvhjoint[j].name == "LeftCollar" )
 					{
-						bvhjoint[j].inode = 3;
+						bvhjoint[j].inode = (int)E_NODE.lcollar;
 					}
 					else if ( bvhjoint[j].name == "LeftShoulder" )
 					{
-						bvhjoint[j].inode = 4;
+						bvhjoint[j].inode = (int)E_NODE.lshoulder;
 					}
 					else if ( bvhjoint[j].name == "LeftElbow" )
 					{
-						bvhjoint[j].inode = 5;
+						bvhjoint[j].inode = (int)E_NODE.lelbow;
 					}
 					else if ( bvhjoint[j].name == "LeftWrist" )
 					{
-						bvhjoint[j].inode = 6;
+						bvhjoint[j].inode = (int)E_NODE.lwrist;
 					}
 					else if ( bvhjoint[j].name == "RightCollar" )
 					{
-						bvhjoint[j].inode = 7;
+						bvhjoint[j].inode = (int)E_NODE.rcollar;
 					}
 					else if ( bvhjoint[j].name == "RightShoulder" )
 					{
-						bvhjoint[j].inode = 8;
+						bvhjoint[j].inode = (int)E_NODE.rshoulder;
 					}
 					else if ( bvhjoint[j].name == "RightElbow" )
 					{
-						bvhjoint[j].inode = 9;
+						bvhjoint[j].inode = (int)E_NODE.relbow;
 					}
 					else if ( bvhjoint[j].name == "RightWrist" )
 					{
-						bvhjoint[j].inode = 10;
+						bvhjoint[j].inode = (int)E_NODE.rwrist;
 					}
 					else if ( bvhjoint[j].name == "Neck" )
 					{
-						bvhjoint[j].inode = 20;
+						bvhjoint[j].inode = (int)E_NODE.neck;
 					}
 					else if ( bvhjoint[j].name == "Head" )
 					{
-						bvhjoint[j].inode = 21;
+						bvhjoint[j].inode = (int)E_NODE.head;
 					}
 				}
 				status = 3;
