@@ -1602,31 +1602,31 @@ public class TCharacter : MonoBehaviour
 			for (int i=0;i<40;i++){
 				manmove.mocap.jointignored[i] = false;
 			}
-			if (jointignored == "Root") manmove.mocap.jointignored[0] = true;
-			if (jointignored == "LeftThigh") manmove.mocap.jointignored[11] = true;
-			if (jointignored == "LeftShin") manmove.mocap.jointignored[12] = true;
-			if (jointignored == "LeftFoot") manmove.mocap.jointignored[13] = true;
-			if (jointignored == "RightThigh") manmove.mocap.jointignored[15] = true;
-			if (jointignored == "RightShin") manmove.mocap.jointignored[16] = true;
-			if (jointignored == "RightFoot") manmove.mocap.jointignored[17] = true;
-			if (jointignored == "Chest") manmove.mocap.jointignored[2] = true;
-			if (jointignored == "LeftUpperArm") manmove.mocap.jointignored[4] = true;
-			if (jointignored == "LeftLowerArm") manmove.mocap.jointignored[5] = true;
-			if (jointignored == "LeftHand") manmove.mocap.jointignored[6] = true;
-			if (jointignored == "RightUpperArm") manmove.mocap.jointignored[8] = true;
-			if (jointignored == "RightLowerArm") manmove.mocap.jointignored[9] = true;
-			if (jointignored == "RightHand") manmove.mocap.jointignored[10] = true;
-			if (jointignored == "Neck") manmove.mocap.jointignored[20] = true;
-			if (jointignored == "Head") manmove.mocap.jointignored[21] = true;
-			if (jointignored == "Jaw") manmove.mocap.jointignored[22] = true;
+			if (jointignored == "Root") manmove.mocap.jointignored[(int)E_NODE.root] = true;
+			if (jointignored == "LeftThigh") manmove.mocap.jointignored[(int)E_NODE.lhip] = true;
+			if (jointignored == "LeftShin") manmove.mocap.jointignored[(int)E_NODE.lknee] = true;
+			if (jointignored == "LeftFoot") manmove.mocap.jointignored[(int)E_NODE.lankle] = true;
+			if (jointignored == "RightThigh") manmove.mocap.jointignored[(int)E_NODE.rhip] = true;
+			if (jointignored == "RightShin") manmove.mocap.jointignored[(int)E_NODE.rknee] = true;
+			if (jointignored == "RightFoot") manmove.mocap.jointignored[(int)E_NODE.rankle] = true;
+			if (jointignored == "Chest") manmove.mocap.jointignored[(int)E_NODE.chest] = true;
+			if (jointignored == "LeftUpperArm") manmove.mocap.jointignored[(int)E_NODE.lshoulder] = true;
+			if (jointignored == "LeftLowerArm") manmove.mocap.jointignored[(int)E_NODE.lelbow] = true;
+			if (jointignored == "LeftHand") manmove.mocap.jointignored[(int)E_NODE.lwrist] = true;
+			if (jointignored == "RightUpperArm") manmove.mocap.jointignored[(int)E_NODE.rshoulder] = true;
+			if (jointignored == "RightLowerArm") manmove.mocap.jointignored[(int)E_NODE.relbow] = true;
+			if (jointignored == "RightHand") manmove.mocap.jointignored[(int)E_NODE.rwrist] = true;
+			if (jointignored == "Neck") manmove.mocap.jointignored[(int)E_NODE.neck] = true;
+			if (jointignored == "Head") manmove.mocap.jointignored[(int)E_NODE.head] = true;
+			if (jointignored == "Jaw") manmove.mocap.jointignored[(int)E_NODE.jaw] = true;
 			if (jointignored == "LowerBody") {
-				manmove.mocap.jointignored[0] = true;
-				manmove.mocap.jointignored[11] = true;
-				manmove.mocap.jointignored[12] = true;
-				manmove.mocap.jointignored[13] = true;
-				manmove.mocap.jointignored[15] = true;
-				manmove.mocap.jointignored[16] = true;
-				manmove.mocap.jointignored[17] = true;
+				manmove.mocap.jointignored[(int)E_NODE.root] = true;
+				manmove.mocap.jointignored[(int)E_NODE.lhip] = true;
+				manmove.mocap.jointignored[(int)E_NODE.lknee] = true;
+				manmove.mocap.jointignored[(int)E_NODE.lankle] = true;
+				manmove.mocap.jointignored[(int)E_NODE.rhip] = true;
+				manmove.mocap.jointignored[(int)E_NODE.rknee] = true;
+				manmove.mocap.jointignored[(int)E_NODE.rankle] = true;
 			}
 		}else{
 			return;
