@@ -542,43 +542,43 @@ public class TCharacterDB : MonoBehaviour
 					switch (node_name)
 					{
 					case "neutral" :
-						num = 0;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_NEUTRAL;
 						break;
 					case "happy" :
-						num = 1;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_HAPPY;
 						break;
 					case "fear" :
-						num = 2;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_FEAR;
 						break;
 					case "sad" :
-						num = 4;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_SAD;
 						break;
 					case "angry" :
-						num = 3;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_ANGRY;
 						break;
 					case "surprise" :
-						num = 5;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_SURPRISE;
 						break;
 					case "disgust" :
-						num = 6;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_DISGUST;
 						break;
 					case "hatena" :
-						num = 7;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_HATENA;
 						break;
 					case "komatta" :
-						num = 8;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_KOMATTA;
 						break;
 					case "maitta" :
-						num = 9;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_MAITTA;
 						break;
 					case "laugh" :
-						num = 10;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_LAUGH;
 						break;
 					case "cool" :
-						num = 11;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_COOL;
 						break;
 					case "kiai" :
-						num = 12;
+						num = (int)E_CHARACTER_EXPRESSION_TYPE.ECET_KIAI;
 						break;
 					default :
 						break;
