@@ -75,15 +75,15 @@ public class TCameraDB : MonoBehaviour
             return;
         }
 
-        TCamera from = getCameraByid(target);
-        TCamera to = getActiveCamera();
+        TCamera to = getCameraByid(target);
+        TCamera from = getActiveCamera();
 
         if (!skipscript)
         {
-            from.GetComponent<Camera>().enabled = true;
+            to.GetComponent<Camera>().enabled = true;
         }
 
-        to.GetComponent<Camera>().enabled = false;
+        from.GetComponent<Camera>().enabled = false;
         
         id_ActiveCamera = target;
 
@@ -128,8 +128,6 @@ public class TCameraDB : MonoBehaviour
         //active camera cant be deleted here
         if (id != -1 && id_ActiveCamera != id)
         {
-            var cameraName = cname[id_ActiveCamera];
-
             if(camobject[id].transform.parent.gameObject != null)
             {
                 Destroy(camobject[id].transform.parent.gameObject);

@@ -130,13 +130,13 @@ public class TCharacter : MonoBehaviour
 			mocapplay[i].mdat.node = new Node[50];
 		}
 		comp = new SComp();
-		comp.qmocaps7 = new Quaternion[50];
+		comp.qmocaps = new Quaternion[50];
 		for (int i=0;i<50;i++){
-			comp.qmocaps7[i] = Quaternion.identity;
+			comp.qmocaps[i] = Quaternion.identity;
 		}
-		comp.qtvmls7 = new Quaternion[50];
+		comp.qtvmls = new Quaternion[50];
 		for (int i=0;i<50;i++){
-			comp.qtvmls7[i] = Quaternion.identity;
+			comp.qtvmls[i] = Quaternion.identity;
 		}
 		comp.pmocap = new Node();
 		comp.psmachine = new Node();
@@ -1602,31 +1602,31 @@ public class TCharacter : MonoBehaviour
 			for (int i=0;i<40;i++){
 				manmove.mocap.jointignored[i] = false;
 			}
-			if (jointignored == "Root") manmove.mocap.jointignored[0] = true;
-			if (jointignored == "LeftThigh") manmove.mocap.jointignored[11] = true;
-			if (jointignored == "LeftShin") manmove.mocap.jointignored[12] = true;
-			if (jointignored == "LeftFoot") manmove.mocap.jointignored[13] = true;
-			if (jointignored == "RightThigh") manmove.mocap.jointignored[15] = true;
-			if (jointignored == "RightShin") manmove.mocap.jointignored[16] = true;
-			if (jointignored == "RightFoot") manmove.mocap.jointignored[17] = true;
-			if (jointignored == "Chest") manmove.mocap.jointignored[2] = true;
-			if (jointignored == "LeftUpperArm") manmove.mocap.jointignored[4] = true;
-			if (jointignored == "LeftLowerArm") manmove.mocap.jointignored[5] = true;
-			if (jointignored == "LeftHand") manmove.mocap.jointignored[6] = true;
-			if (jointignored == "RightUpperArm") manmove.mocap.jointignored[8] = true;
-			if (jointignored == "RightLowerArm") manmove.mocap.jointignored[9] = true;
-			if (jointignored == "RightHand") manmove.mocap.jointignored[10] = true;
-			if (jointignored == "Neck") manmove.mocap.jointignored[20] = true;
-			if (jointignored == "Head") manmove.mocap.jointignored[21] = true;
-			if (jointignored == "Jaw") manmove.mocap.jointignored[22] = true;
+			if (jointignored == "Root") manmove.mocap.jointignored[(int)E_NODE.root] = true;
+			if (jointignored == "LeftThigh") manmove.mocap.jointignored[(int)E_NODE.lhip] = true;
+			if (jointignored == "LeftShin") manmove.mocap.jointignored[(int)E_NODE.lknee] = true;
+			if (jointignored == "LeftFoot") manmove.mocap.jointignored[(int)E_NODE.lankle] = true;
+			if (jointignored == "RightThigh") manmove.mocap.jointignored[(int)E_NODE.rhip] = true;
+			if (jointignored == "RightShin") manmove.mocap.jointignored[(int)E_NODE.rknee] = true;
+			if (jointignored == "RightFoot") manmove.mocap.jointignored[(int)E_NODE.rankle] = true;
+			if (jointignored == "Chest") manmove.mocap.jointignored[(int)E_NODE.chest] = true;
+			if (jointignored == "LeftUpperArm") manmove.mocap.jointignored[(int)E_NODE.lshoulder] = true;
+			if (jointignored == "LeftLowerArm") manmove.mocap.jointignored[(int)E_NODE.lelbow] = true;
+			if (jointignored == "LeftHand") manmove.mocap.jointignored[(int)E_NODE.lwrist] = true;
+			if (jointignored == "RightUpperArm") manmove.mocap.jointignored[(int)E_NODE.rshoulder] = true;
+			if (jointignored == "RightLowerArm") manmove.mocap.jointignored[(int)E_NODE.relbow] = true;
+			if (jointignored == "RightHand") manmove.mocap.jointignored[(int)E_NODE.rwrist] = true;
+			if (jointignored == "Neck") manmove.mocap.jointignored[(int)E_NODE.neck] = true;
+			if (jointignored == "Head") manmove.mocap.jointignored[(int)E_NODE.head] = true;
+			if (jointignored == "Jaw") manmove.mocap.jointignored[(int)E_NODE.jaw] = true;
 			if (jointignored == "LowerBody") {
-				manmove.mocap.jointignored[0] = true;
-				manmove.mocap.jointignored[11] = true;
-				manmove.mocap.jointignored[12] = true;
-				manmove.mocap.jointignored[13] = true;
-				manmove.mocap.jointignored[15] = true;
-				manmove.mocap.jointignored[16] = true;
-				manmove.mocap.jointignored[17] = true;
+				manmove.mocap.jointignored[(int)E_NODE.root] = true;
+				manmove.mocap.jointignored[(int)E_NODE.lhip] = true;
+				manmove.mocap.jointignored[(int)E_NODE.lknee] = true;
+				manmove.mocap.jointignored[(int)E_NODE.lankle] = true;
+				manmove.mocap.jointignored[(int)E_NODE.rhip] = true;
+				manmove.mocap.jointignored[(int)E_NODE.rknee] = true;
+				manmove.mocap.jointignored[(int)E_NODE.rankle] = true;
 			}
 		}else{
 			return;
@@ -1695,8 +1695,6 @@ public class TCharacter : MonoBehaviour
 
 	public void calctalk ()
 	{	
-		const bool kt = true;
-
 		if(GetComponent<AudioSource>().isPlaying){
 			tts.GetLipsync();
 		}
@@ -1760,7 +1758,7 @@ public class TCharacter : MonoBehaviour
 				}
 				if (manmove.gesture.talking == false & talkingnow == true) {
 					manmove.gesture.dstress = manmove.gesture.degreestress;
-				} else if (manmove.gesture.talking == kt & talkingnow == false) {
+				} else if (manmove.gesture.talking == true & talkingnow == false) {
 					manmove.gesture.dstress = 0.0f;
 				}
 				manmove.gesture.talking = talkingnow;
@@ -1782,7 +1780,7 @@ public class TCharacter : MonoBehaviour
 				}
 				if (manmove.gesture.talking == false & talkingnow == true) {
 					manmove.gesture.dstress = manmove.gesture.degreestress;
-				} else if (manmove.gesture.talking == kt & talkingnow == false) {
+				} else if (manmove.gesture.talking == true & talkingnow == false) {
 					manmove.gesture.dstress = 0.0f;
 				}
 				manmove.gesture.talking = talkingnow;
@@ -1802,7 +1800,7 @@ public class TCharacter : MonoBehaviour
 				}
 				if (manmove.gesture.talking == false & talkingnow == true) {
 					manmove.gesture.dstress = manmove.gesture.degreestress;
-				} else if (manmove.gesture.talking == kt & talkingnow == false) {
+				} else if (manmove.gesture.talking == true & talkingnow == false) {
 					manmove.gesture.dstress = 0.0f;
 				}
 				manmove.gesture.talking = talkingnow;
@@ -1941,30 +1939,30 @@ public class TCharacter : MonoBehaviour
 		}
 		
 		if(manmove.look.track || manmove.look.firsttime){
-			float dyy = 0.0f; float dxx = dyy; float dzz = dxx;
+			float targetz = 0.0f; float targety = targetz; float targetx = targety;
 			if(manmove.look.targettype == E_LOOK_TARGETTYPE.LOOKFORWARD){
 				manmove.watch.rx = 0.0f;
 				manmove.watch.ry = 0.0f;
 				manmove.watch.rz = 0.0f;
 			}else{
                 if (manmove.look.target == null) {
-                    dzz = 0.0f;
-                    dxx = 0.0f;
-                    dyy = 0.0f;
+                    targetx = 0.0f;
+                    targety = 0.0f;
+                    targetz = 0.0f;
                 } else if (manmove.look.targettype == E_LOOK_TARGETTYPE.PROP) {
-                    ((TProp)manmove.look.target).getPosition(ref dzz, ref dxx, ref dyy);
+                    ((TProp)manmove.look.target).getPosition(ref targetx, ref targety, ref targetz);
                 } else if (manmove.look.targettype == E_LOOK_TARGETTYPE.CAMERA) {
-                    ((TCamera)manmove.look.target).getPosition(ref dzz, ref dxx, ref dyy);
-                    dxx = dxx - 0.15f;
+                    ((TCamera)manmove.look.target).getPosition(ref targetx, ref targety, ref targetz);
+                    targety = targety - 0.15f;
                 } else if (manmove.look.targettype == E_LOOK_TARGETTYPE.CHARACTER) {
                     TCharacter target = (TCharacter)manmove.look.target;
-                    target.getPosition(E_NODE.head, ref dzz, ref dxx, ref dyy);
+                    target.getPosition(E_NODE.head, ref targetx, ref targety, ref targetz);
                 }
-                float d = 0.0f; float e = d; float f = e;
-				getPosition(E_NODE.head, ref f, ref e, ref d);
-				float dx = dzz - f;
-				float dy = dxx - e;
-				float dz = dyy - d;
+                float headz = 0.0f; float heady = headz; float headx = heady;
+				getPosition(E_NODE.head, ref headx, ref heady, ref headz);
+				float dx = targetx - headx;
+				float dy = targety - heady;
+				float dz = targetz - headz;
 				float ry = RADTODEG * (Mathf.Atan2(dx, dz))-mandata.node[0].ry;
 				if(ry >= 180.0f) ry = ry - 360.0f;
 				if(ry <= -180.0f) ry = ry + 360.0f;
@@ -2170,7 +2168,7 @@ public class TCharacter : MonoBehaviour
         }
     }
 
-	public void getHeadAlignment2(ref Vector3 v0, ref Vector3 v1, ref Vector3 v2, ref Vector3 v3, ref Vector3 v4, ref Vector3 v5, ref float ry)
+	public void getHeadAlignment(ref Vector3 v0, ref Vector3 v1, ref Vector3 v2, ref Vector3 v3, ref Vector3 v4, ref Vector3 v5, ref float ry)
 	{
         Vector3 pos;
         pos.x = transform.position.x;
@@ -2745,8 +2743,8 @@ public class TCharacter : MonoBehaviour
 		tw = manmove.smachine.speed;
 		fr = manmove.smachine.raise;
 		ttmz = manmove.smachine.stride;
-		const float bbb = (Mathf.PI / 1.0f);
-		const float ccc = (Mathf.PI / 2.0f);
+		const float pi = (Mathf.PI / 1.0f);
+		const float halfpi = (Mathf.PI / 2.0f);
 		sithiplevel = manmove.sit.hiplevel;
 		sithipposition = manmove.sit.hipposition;
         float uppdown, bodyswingamplitude, armswingamplitude, hipswingamplitude, headswingamplitude;
@@ -2795,13 +2793,13 @@ public class TCharacter : MonoBehaviour
 			manmove.smachine.state = E_SMACHINE_STATE.STARTSTANDING;
 		}
 		xmove = f = 0.0f;
-		float ab = (float)1.3;
-		float cb = -1.0f / (Mathf.Sin(ccc / ab));
+		float ab = 1.3f;
+		float cb = -1.0f / (Mathf.Sin(halfpi / ab));
 		switch (manmove.smachine.state) {
 		case E_SMACHINE_STATE.WALKING:
 			dmz = hm;
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -ttmz / 2.0f * (cb * Mathf.Sin((t - 0.5f) * bbb / ab));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -ttmz / 2.0f * (cb * Mathf.Sin((t - 0.5f) * pi / ab));
 			dxw = 0.0f;
 			if (t < 0.5) {
 				dff = dmz * (1.0f + uppdown * 2.0f * t);
@@ -2819,9 +2817,9 @@ public class TCharacter : MonoBehaviour
 			ry = headswingamplitude * (0.5f - t);
 			break;
 		case E_SMACHINE_STATE.STARTWALKING:
-			dmz = hr + (hm - hr) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = 0.25f * ttmz * (1.0f - Mathf.Cos(t * bbb));
+			dmz = hr + (hm - hr) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = 0.25f * ttmz * (1.0f - Mathf.Cos(t * pi));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2835,9 +2833,9 @@ public class TCharacter : MonoBehaviour
 			ry = -headswingamplitude * 0.5f * (t);
 			break;
 		case E_SMACHINE_STATE.STOPWALKING:
-			dmz = hm + (hr - hm) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -0.25f * ttmz * (1.0f + Mathf.Cos(t * bbb));
+			dmz = hm + (hr - hm) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -0.25f * ttmz * (1.0f + Mathf.Cos(t * pi));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2852,11 +2850,11 @@ public class TCharacter : MonoBehaviour
 			break;
 		case E_SMACHINE_STATE.STOPWALKINGABOUTTOREACH:
 			dmz = hm;
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -ttmz / 2.0f + 0.5f * totalzmove * (1.0f - Mathf.Cos(t * bbb));
-			xmove = 0.5f * totalxmove * (1.0f - Mathf.Cos(t * bbb));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -ttmz / 2.0f + 0.5f * totalzmove * (1.0f - Mathf.Cos(t * pi));
+			xmove = 0.5f * totalxmove * (1.0f - Mathf.Cos(t * pi));
 			dxw = 0.0f;
-			dff = dmz * (1.0f + uppdown * (Mathf.Sin(t * bbb)));
+			dff = dmz * (1.0f + uppdown * (Mathf.Sin(t * pi)));
 			dfk = 0.5f * dzl;
 			f = 0.5f * xmove;
 			dzm = armswingamplitude * (0.5f - t);
@@ -2869,10 +2867,10 @@ public class TCharacter : MonoBehaviour
 			ry = headswingamplitude * (0.5f - t);
 			break;
 		case E_SMACHINE_STATE.STOPWALKINGREACH:
-			dmz = hm + (hr - hm) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * (Mathf.Sin(t * bbb));
-			dzl = -(totalzmove - ttmz / 2.0f) * (1.0f + Mathf.Cos(t * bbb)) / 2.0f;
-			xmove = -0.5f * totalxmove * (1.0f + Mathf.Cos(t * bbb));
+			dmz = hm + (hr - hm) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * (Mathf.Sin(t * pi));
+			dzl = -(totalzmove - ttmz / 2.0f) * (1.0f + Mathf.Cos(t * pi)) / 2.0f;
+			xmove = -0.5f * totalxmove * (1.0f + Mathf.Cos(t * pi));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2887,10 +2885,10 @@ public class TCharacter : MonoBehaviour
 			ry = headswingamplitude * 0.5f * (1.0f - t);
 			break;
 		case E_SMACHINE_STATE.STEPPING:
-			dmz = hr + (hm - hr) * Mathf.Sin(t * bbb * 0.5f);
-			e = fr * Mathf.Sin(t * bbb);
-			dzl = 0.5f * (zstep * (1.0f - Mathf.Cos(t * bbb)));
-			xmove = 0.5f * (xstep * (1.0f - Mathf.Cos(t * bbb)));
+			dmz = hr + (hm - hr) * Mathf.Sin(t * pi * 0.5f);
+			e = fr * Mathf.Sin(t * pi);
+			dzl = 0.5f * (zstep * (1.0f - Mathf.Cos(t * pi)));
+			xmove = 0.5f * (xstep * (1.0f - Mathf.Cos(t * pi)));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -2905,10 +2903,10 @@ public class TCharacter : MonoBehaviour
 			ry = -headswingamplitude * 0.5f * (t);
 			break;
 		case E_SMACHINE_STATE.STOPSTTEPING:
-			dmz = hm + (hr - hm) * (Mathf.Sin(t * bbb * 0.5f));
-			e = fr * Mathf.Sin(t * bbb);
-			dzl = -0.5f * (zstep * (1.0f + Mathf.Cos(t * bbb)));
-			xmove = -0.5f * (xstep * (1.0f + Mathf.Cos(t * bbb)));
+			dmz = hm + (hr - hm) * (Mathf.Sin(t * pi * 0.5f));
+			e = fr * Mathf.Sin(t * pi);
+			dzl = -0.5f * (zstep * (1.0f + Mathf.Cos(t * pi)));
+			xmove = -0.5f * (xstep * (1.0f + Mathf.Cos(t * pi)));
 			dxw = 0.0f;
 			dff = dmz;
 			dfk = 0.5f * dzl;
@@ -3004,9 +3002,9 @@ public class TCharacter : MonoBehaviour
 			dtt = 0.0f;
 			ry = 0.0f;
 			if (t < 0.5f) {
-				glevel = manmove.smachine.preglevel + manmove.jump.height * (Mathf.Sin(t * bbb));
+				glevel = manmove.smachine.preglevel + manmove.jump.height * (Mathf.Sin(t * pi));
 			} else {
-				glevel = manmove.jump.y + (manmove.smachine.preglevel + manmove.jump.height - manmove.jump.y) * (Mathf.Sin(t * bbb));
+				glevel = manmove.jump.y + (manmove.smachine.preglevel + manmove.jump.height - manmove.jump.y) * (Mathf.Sin(t * pi));
 			}
 			x = t * manmove.jump.x + (1.0f - t) * manmove.jump.fromx;
 			z = t * manmove.jump.z + (1.0f - t) * manmove.jump.fromz;
@@ -3445,7 +3443,7 @@ public class TCharacter : MonoBehaviour
 
 	public void calcpose ()
 	{
-		int ax;
+		int poseid;
 		if (manmove.sequencepose.trigger) {
 			manmove.sequencepose.trigger = false;
 			manmove.sequencepose.status = true;
@@ -3485,75 +3483,75 @@ public class TCharacter : MonoBehaviour
         if (manmove.pose.trigger) {
 			manmove.pose.trigger = false;
 			manmove.pose.status = true;
-			ax = manmove.pose.poseid;
-			m_pPose.storePose(ax, mandata);
+			poseid = manmove.pose.poseid;
+			m_pPose.storePose(poseid, mandata);
 			if (manmove.watch.type == "normal")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.chest) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.chest) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.head) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.head) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
             else if (manmove.watch.type == "faceonly")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.head) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.head) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
             else if (manmove.watch.type == "witheye")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.chest) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.chest) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.head) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.head) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.leye) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.leye) == 1)
                 {
                     manmove.watch.status = false;
                 }
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.reye) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.reye) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
             else if (manmove.watch.type == "eyeonly")
             {
-                if (m_pPose.getPoseMove(ax, (int)E_NODE.leye) == 1)
+                if (m_pPose.getPoseMove(poseid, (int)E_NODE.leye) == 1)
                 {
                     manmove.watch.status = false;
                 }
             }
 			if (manmove.pose.type == "uniform") {
-				m_pPose.initMoveUniform(ax, manmove.pose.mandata, manmove.pose.speed);
-				m_pPose.initMoveUniformRootNode(ax, mandata.node[0], manmove.pose.speed);
+				m_pPose.initMoveUniform(poseid, manmove.pose.mandata, manmove.pose.speed);
+				m_pPose.initMoveUniformRootNode(poseid, mandata.node[0], manmove.pose.speed);
 			} else if (manmove.pose.type == "gravity") {
-				m_pPose.initMoveGravity(ax, manmove.pose.mandata, manmove.pose.speed);
-				m_pPose.initMoveGravityRootNode(ax, mandata.node[0], manmove.pose.speed);
+				m_pPose.initMoveGravity(poseid, manmove.pose.mandata, manmove.pose.speed);
+				m_pPose.initMoveGravityRootNode(poseid, mandata.node[0], manmove.pose.speed);
 			}
         }
 
         if (manmove.pose.status) {
-            ax = manmove.pose.poseid;
+            poseid = manmove.pose.poseid;
             if(manmove.pose.type == "servo"){
-				bool kk = m_pPose.MoveRootNode(ax, ref mandata.node[0], kp);
-				bool dd = m_pPose.Move(ax, ref manmove.pose.mandata, kp);
-				manmove.pose.status = kk || dd;
+				bool rootmoving = m_pPose.MoveRootNode(poseid, ref mandata.node[0], kp);
+				bool jointsmoving = m_pPose.Move(poseid, ref manmove.pose.mandata, kp);
+				manmove.pose.status = rootmoving || jointsmoving;
 			}else if (manmove.pose.type == "uniform") {
-				bool kk = m_pPose.MoveUniformRootNode(ax, ref mandata.node[0], manmove.pose.speed);
-				bool dd = m_pPose.MoveUniform(ax, ref manmove.pose.mandata, manmove.pose.speed);
-				manmove.pose.status = kk || dd;
+				bool rootmoving = m_pPose.MoveUniformRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
+				bool jointsmoving = m_pPose.MoveUniform(poseid, ref manmove.pose.mandata, manmove.pose.speed);
+				manmove.pose.status = rootmoving || jointsmoving;
 			} else if (manmove.pose.type == "gravity") {
-				bool kk = m_pPose.MoveGravityRootNode(ax, ref mandata.node[0], manmove.pose.speed);
-				bool dd = m_pPose.MoveGravity(ax, ref manmove.pose.mandata, manmove.pose.speed);
-				manmove.pose.status = kk || dd;
+				bool rootmoving = m_pPose.MoveGravityRootNode(poseid, ref mandata.node[0], manmove.pose.speed);
+				bool jointsmoving = m_pPose.MoveGravity(poseid, ref manmove.pose.mandata, manmove.pose.speed);
+				manmove.pose.status = rootmoving || jointsmoving;
 			}
         }
     }
@@ -3618,7 +3616,7 @@ public class TCharacter : MonoBehaviour
 				mocapplay[0].status = false;
 				mocapplay[0].status2 = 0;
 				if (manmove.mocap.stopmode == "reset") {
-					mixmocapdata777(ref comp.qmocaps7, mocapplay[0].mdat, 1.0f);
+					mixmocapdataToZero(ref comp.qmocaps, mocapplay[0].mdat, 1.0f);
 					comp.pmocap.mx = 0.0f;
 					comp.pmocap.my = 0.0f;
 					comp.pmocap.mz = 0.0f;	
@@ -3663,7 +3661,7 @@ public class TCharacter : MonoBehaviour
 				mocapplay[1].status = false;
 				mocapplay[1].status2 = 0;
 				if (manmove.mocap.stopmode == "reset") {
-					mixmocapdata777(ref comp.qmocaps7, mocapplay[1].mdat, 1.0f);
+					mixmocapdataToZero(ref comp.qmocaps, mocapplay[1].mdat, 1.0f);
 					comp.pmocap.mx = 0.0f;
 					comp.pmocap.my = 0.0f;
 					comp.pmocap.mz = 0.0f;	
@@ -3699,23 +3697,23 @@ public class TCharacter : MonoBehaviour
 					mocapplay[0].overlap = 0;
 					rr = 1.0f;
 				}
-				mixmocapdata(ref comp.qmocaps7, mocapplay[0].mdat, mocapplay[1].mdat, 1.0f - rr);
+				mixmocapdata(ref comp.qmocaps, mocapplay[0].mdat, mocapplay[1].mdat, 1.0f - rr);
 				comp.pmocap.mx = rr * mocapplay[0].diffx + (1.0f - rr)*mocapplay[1].diffx;
 				comp.pmocap.my = rr * mocapplay[0].mdat.node[0].my + (1.0f - rr)*mocapplay[1].memylevel;
 				comp.pmocap.mz = rr * mocapplay[0].diffz + (1.0f - rr)*mocapplay[1].diffz;
 			} else if (manmove.mocap.stopmode == "remain") {
-				putmocapdata(ref comp.qmocaps7, mocapplay[0].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[0].mdat);
 				comp.pmocap.mx = mocapplay[0].diffx;
 				comp.pmocap.my = mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[0].diffz;
 			} else if (mocapplay[0].t < mocapplay[0].totaltime - manmove.mocap.resettime) {
-				putmocapdata(ref comp.qmocaps7, mocapplay[0].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[0].mdat);
 				comp.pmocap.mx = mocapplay[0].diffx;
 				comp.pmocap.my = mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[0].diffz;
 			} else {
 				rr = (mocapplay[0].t - (mocapplay[0].totaltime - manmove.mocap.resettime)) / manmove.mocap.resettime;
-				mixmocapdata777(ref comp.qmocaps7, mocapplay[0].mdat, rr);
+				mixmocapdataToZero(ref comp.qmocaps, mocapplay[0].mdat, rr);
 				comp.pmocap.mx = (1.0f - rr) * mocapplay[0].diffx + rr * 0.0f;
 				comp.pmocap.my = (1.0f - rr) * mocapplay[0].mdat.node[0].my;
 				comp.pmocap.mz = (1.0f - rr) * mocapplay[0].diffz + rr * 0.0f;
@@ -3744,18 +3742,18 @@ public class TCharacter : MonoBehaviour
 					mocapplay[1].overlap = 0;
 					rr = 1.0f;
 				}
-				mixmocapdata(ref comp.qmocaps7, mocapplay[1].mdat, mocapplay[0].mdat, 1.0f - rr);
+				mixmocapdata(ref comp.qmocaps, mocapplay[1].mdat, mocapplay[0].mdat, 1.0f - rr);
 				comp.pmocap.mx = rr * mocapplay[1].diffx + (1.0f - rr)*mocapplay[0].diffx;
 				comp.pmocap.my = rr * mocapplay[1].mdat.node[0].my + (1.0f - rr)*mocapplay[0].memylevel;
 				comp.pmocap.mz = rr * mocapplay[1].diffz + (1.0f - rr)*mocapplay[0].diffz;
 			} else if (manmove.mocap.stopmode == "remain") {
-				putmocapdata(ref comp.qmocaps7, mocapplay[1].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[1].mdat);
 				comp.pmocap.mx = mocapplay[1].diffx;
 				comp.pmocap.my = mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[1].diffz;
 			} else if (mocapplay[1].t < mocapplay[1].totaltime - manmove.mocap.resettime) {
 
-				putmocapdata(ref comp.qmocaps7, mocapplay[1].mdat);
+				putmocapdata(ref comp.qmocaps, mocapplay[1].mdat);
 				comp.pmocap.mx = mocapplay[1].diffx;
 				comp.pmocap.my = mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = mocapplay[1].diffz;
@@ -3763,7 +3761,7 @@ public class TCharacter : MonoBehaviour
 			} else {
 
 				rr = (mocapplay[1].t - (mocapplay[1].totaltime - manmove.mocap.resettime)) / manmove.mocap.resettime;
-				mixmocapdata777(ref comp.qmocaps7, mocapplay[1].mdat, rr);
+				mixmocapdataToZero(ref comp.qmocaps, mocapplay[1].mdat, rr);
 				comp.pmocap.mx = (1.0f - rr) * mocapplay[1].diffx + rr * 0.0f;
 				comp.pmocap.my = (1.0f - rr) * mocapplay[1].mdat.node[0].my;
 				comp.pmocap.mz = (1.0f - rr) * mocapplay[1].diffz + rr * 0.0f;
@@ -3794,7 +3792,7 @@ public class TCharacter : MonoBehaviour
 		}
 	}
 
-	public void mixmocapdata777(ref Quaternion[] result, ManData src, float rr)
+	public void mixmocapdataToZero(ref Quaternion[] result, ManData src, float rr)
 	{
 		Quaternion qq0, qq1;
 		for(int i=0;i<40;i++){
@@ -3876,12 +3874,12 @@ public class TCharacter : MonoBehaviour
 
         for (int i = 0; i < 40; i++)
         {
-			comp.qtvmls7[i] = Quaternion.AngleAxis(mandata.node[i].ry, new Vector3(0, 1, 0)) * Quaternion.AngleAxis(mandata.node[i].rx, new Vector3(1, 0, 0)) * Quaternion.AngleAxis(mandata.node[i].rz, new Vector3(0, 0, 1));
+			comp.qtvmls[i] = Quaternion.AngleAxis(mandata.node[i].ry, new Vector3(0, 1, 0)) * Quaternion.AngleAxis(mandata.node[i].rx, new Vector3(1, 0, 0)) * Quaternion.AngleAxis(mandata.node[i].rz, new Vector3(0, 0, 1));
         }
 
         for (int i = 0; i < 40; i++)
         {
-            mandata.node[i].q = comp.qtvmls7[i] * comp.qmocaps7[i];
+            mandata.node[i].q = comp.qtvmls[i] * comp.qmocaps[i];
         }
 
         float recovertime = 0.5f;
@@ -4411,7 +4409,7 @@ public class TCharacter : MonoBehaviour
     {
         try
         {
-            if ((object)blinkNode[0].bonename != null && (object)blinkNode[1].bonename != null)
+            if (blinkNode[0].bonename != null && blinkNode[1].bonename != null)
             {
                 int blinkNodeIndex = 0;
                 if (mandata.blink == 1) { blinkNodeIndex = 1; } else { blinkNodeIndex = 0; }
@@ -4438,7 +4436,7 @@ public class TCharacter : MonoBehaviour
 	{
 		for (int i=0;i<noise_length;i++){
 			noise_pp[i] = 0;
-			noise_vv[i] = (float) (2.0f*TMath.Rand() - 1.0f);
+			noise_vv[i] = 2.0f*TMath.Rand() - 1.0f;
 		}
 	}
 

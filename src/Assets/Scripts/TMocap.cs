@@ -288,75 +288,75 @@ public class TMocap : MonoBehaviour
 					bvhjoint[j].inode = -1;
 					if ( bvhjoint[j].name == "Hips" )
 					{
-						bvhjoint[j].inode = 0;
+						bvhjoint[j].inode = (int)E_NODE.root;
 					}
 					else if ( bvhjoint[j].name == "LeftHip" )
 					{
-						bvhjoint[j].inode = 11;
+						bvhjoint[j].inode = (int)E_NODE.lhip;
 					}
 					else if ( bvhjoint[j].name == "LeftKnee" )
 					{
-						bvhjoint[j].inode = 12;
+						bvhjoint[j].inode = (int)E_NODE.lknee;
 					}
 					else if ( bvhjoint[j].name == "LeftAnkle" )
 					{
-						bvhjoint[j].inode = 13;
+						bvhjoint[j].inode = (int)E_NODE.lankle;
 					}
 					else if ( bvhjoint[j].name == "RightHip" )
 					{
-						bvhjoint[j].inode = 15;
+						bvhjoint[j].inode = (int)E_NODE.rhip;
 					}
 					else if ( bvhjoint[j].name == "RightKnee" )
 					{
-						bvhjoint[j].inode = 16;
+						bvhjoint[j].inode = (int)E_NODE.rknee;
 					}
 					else if ( bvhjoint[j].name == "RightAnkle" )
 					{
-						bvhjoint[j].inode = 17;
+						bvhjoint[j].inode = (int)E_NODE.rankle;
 					}
 					else if ( bvhjoint[j].name == "Chest" )
 					{
-						bvhjoint[j].inode = 2;
+						bvhjoint[j].inode = (int)E_NODE.chest;
 					}
 					else if ( bvhjoint[j].name == "LeftCollar" )
 					{
-						bvhjoint[j].inode = 3;
+						bvhjoint[j].inode = (int)E_NODE.lcollar;
 					}
 					else if ( bvhjoint[j].name == "LeftShoulder" )
 					{
-						bvhjoint[j].inode = 4;
+						bvhjoint[j].inode = (int)E_NODE.lshoulder;
 					}
 					else if ( bvhjoint[j].name == "LeftElbow" )
 					{
-						bvhjoint[j].inode = 5;
+						bvhjoint[j].inode = (int)E_NODE.lelbow;
 					}
 					else if ( bvhjoint[j].name == "LeftWrist" )
 					{
-						bvhjoint[j].inode = 6;
+						bvhjoint[j].inode = (int)E_NODE.lwrist;
 					}
 					else if ( bvhjoint[j].name == "RightCollar" )
 					{
-						bvhjoint[j].inode = 7;
+						bvhjoint[j].inode = (int)E_NODE.rcollar;
 					}
 					else if ( bvhjoint[j].name == "RightShoulder" )
 					{
-						bvhjoint[j].inode = 8;
+						bvhjoint[j].inode = (int)E_NODE.rshoulder;
 					}
 					else if ( bvhjoint[j].name == "RightElbow" )
 					{
-						bvhjoint[j].inode = 9;
+						bvhjoint[j].inode = (int)E_NODE.relbow;
 					}
 					else if ( bvhjoint[j].name == "RightWrist" )
 					{
-						bvhjoint[j].inode = 10;
+						bvhjoint[j].inode = (int)E_NODE.rwrist;
 					}
 					else if ( bvhjoint[j].name == "Neck" )
 					{
-						bvhjoint[j].inode = 20;
+						bvhjoint[j].inode = (int)E_NODE.neck;
 					}
 					else if ( bvhjoint[j].name == "Head" )
 					{
-						bvhjoint[j].inode = 21;
+						bvhjoint[j].inode = (int)E_NODE.head;
 					}
 				}
 				status = 3;
@@ -436,8 +436,8 @@ public class TMocap : MonoBehaviour
 		startframe = (int)(fcnt)+from;
         int endframe = to;
 
-		float basey = mocap.m_pData[from].node[0].mx;
-		float basex = mocap.m_pData[from].node[0].my;
+		float basex = mocap.m_pData[from].node[0].mx;
+		float basey = mocap.m_pData[from].node[0].my;
 		float basez = mocap.m_pData[from].node[0].mz;
 
     	if ( startframe < endframe -1 )
@@ -447,7 +447,7 @@ public class TMocap : MonoBehaviour
 		else
 		{
 			startframe = endframe-1;
-			mdat.node[0].mx = mocap.m_pData[startframe].node[0].mx - basey;
+			mdat.node[0].mx = mocap.m_pData[startframe].node[0].mx - basex;
 			mdat.node[0].my = mocap.m_pData[startframe].node[0].my;
 			mdat.node[0].mz = mocap.m_pData[startframe].node[0].mz - basez;
 			mdat.node[0].rx = mocap.m_pData[startframe].node[0].rx;
@@ -464,11 +464,11 @@ public class TMocap : MonoBehaviour
 
 		alpha = fcnt + from - startframe;
 		belta = 1.0f-alpha;
-		mdat.node[0].mx = belta*mocap.m_pData[startframe].node[0].mx + alpha*mocap.m_pData[endframe].node[0].mx - basey;
+		mdat.node[0].mx = belta*mocap.m_pData[startframe].node[0].mx + alpha*mocap.m_pData[endframe].node[0].mx - basex;
 		if ( ydiff == false )
 			mdat.node[0].my = belta*mocap.m_pData[startframe].node[0].my + alpha*mocap.m_pData[endframe].node[0].my;
 		else
-			mdat.node[0].my = belta*mocap.m_pData[startframe].node[0].my + alpha*mocap.m_pData[endframe].node[0].my - basex;
+			mdat.node[0].my = belta*mocap.m_pData[startframe].node[0].my + alpha*mocap.m_pData[endframe].node[0].my - basey;
 		mdat.node[0].mz = belta*mocap.m_pData[startframe].node[0].mz + alpha*mocap.m_pData[endframe].node[0].mz - basez;
 
         for(int i=0; i<40; i++)
