@@ -14,7 +14,7 @@ public class tvmlparser : MonoBehaviour
     private const int NUMSPECLINE = 200;
     private const int NUMMAXPARAMETER = 50;
 
-    private int counter;
+    private int inBlockComment;
     private float tmpfval;
     private string[] TvmlSpecText = new string[]
     {
@@ -250,15 +250,15 @@ public class tvmlparser : MonoBehaviour
         }
         if (tvml.StartsWith("/*")) //コメント行がはじまり
         {
-            counter = (tvml.Length >= 4 && tvml.EndsWith("*/")) ? 0 : 1; //同じ行で終わるときはそこまで
+            inBlockComment = (tvml.Length >= 4 && tvml.EndsWith("*/")) ? 0 : 1; //同じ行で終わるときはそこまで
             return true;
         }
  
-        if (counter == 1) //コメント行だとスクリプト文ではないので、returnで返却
+        if (inBlockComment == 1) //コメント行だとスクリプト文ではないので、returnで返却
         {
             if (tvml.EndsWith("*/")) //コメント行が終わり
             {
-                counter = 0;
+                inBlockComment = 0;
                 return true;
             }
             return true;
