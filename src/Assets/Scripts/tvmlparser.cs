@@ -661,48 +661,48 @@ public class tvmlparser : MonoBehaviour
     void ParseSpec()
     {
         string[] r = new string[2];
-        string[] testList = new string[NUMMAXPARAMETER];
+        string[] parameterSpecs = new string[NUMMAXPARAMETER];
         {
             int i;
-            string TvmlSpecText1;
+            string specPart;
             for (i = 0; i < TvmlSpecText.Length; i++)
             {
 
-                string tmpstr = TvmlSpecText[i];
+                string specLine = TvmlSpecText[i];
 
-                r = tmpstr.Split(':');
+                r = specLine.Split(':');
                 if (r.Length == 1) //「:」(半角のコロン)が1つもなかった時、
                 {
                     doittmpl[i].eventname = "direct";
-                    TvmlSpecText1 = r[0];
+                    specPart = r[0];
                 }
                 else //2つ以上あった時
                 {
                     doittmpl[i].eventname = r[0];
-                    TvmlSpecText1 = r[1];
+                    specPart = r[1];
 
                     
                 }
 
                 // callback, codeによる分岐はなしとして
-                r = TvmlSpecText1.Split('(');
+                r = specPart.Split('(');
                 doittmpl[i].commandname = r[0];//1行目の時は"openmodel"/r[0]<r[1]
 
-                TvmlSpecText1 = r[1];
+                specPart = r[1];
 
-                // TvmlSpecText1内の「)」を分割して、指定文字数以外を除去
-                r = TvmlSpecText1.Split(')');
-                TvmlSpecText1 = r[0];
-                testList = TvmlSpecText1.Split(',');
+                // specPart内の「)」を分割して、指定文字数以外を除去
+                r = specPart.Split(')');
+                specPart = r[0];
+                parameterSpecs = specPart.Split(',');
 
-                if (testList[0] == string.Empty)
+                if (parameterSpecs[0] == string.Empty)
                 {
 
                     doittmpl[i].numparameter = 0;
                 }
                 else
                 {
-                    doittmpl[i].numparameter = testList.Length;
+                    doittmpl[i].numparameter = parameterSpecs.Length;
                 }
 
                 int j = 0;
@@ -714,43 +714,43 @@ public class tvmlparser : MonoBehaviour
                     }
 
                     // "=" で区切ってプロパティ名と判定型
-                    TvmlSpecText1 = testList[j];
+                    specPart = parameterSpecs[j];
 
-                    r = TvmlSpecText1.Split('=');
-                    TvmlSpecText1 = r[0];
+                    r = specPart.Split('=');
+                    specPart = r[0];
 
-                    doittmpl[i].parameter[j].name = TvmlSpecText1;
-                    TvmlSpecText1 = r[1];
+                    doittmpl[i].parameter[j].name = specPart;
+                    specPart = r[1];
 
-                    if (float.TryParse(TvmlSpecText1, out tmpfval))
+                    if (float.TryParse(specPart, out tmpfval))
                     {
                         //   StringからFloatに変換可能
                         float fl;
-                        float.TryParse(TvmlSpecText1,out fl);
+                        float.TryParse(specPart,out fl);
                         doittmpl[i].parameter[j].fval = fl;
 
                         doittmpl[i].parameter[j].type = E_PARSER_PARAMETER_TYPE.EPPT_NUMBER;
                     }
-                    else if (TvmlSpecText1 == "*")
+                    else if (specPart == "*")
                     {
 
                         doittmpl[i].parameter[j].cval = string.Empty;
                         doittmpl[i].parameter[j].type = E_PARSER_PARAMETER_TYPE.EPPT_NUMBER_SYSTEM;
 
                     }
-                    else if (TvmlSpecText1 == "&") //many names and character design etc...
+                    else if (specPart == "&") //many names and character design etc...
                     {
                         doittmpl[i].parameter[j].cval = string.Empty;
                         doittmpl[i].parameter[j].type = E_PARSER_PARAMETER_TYPE.EPPT_STRING_SYSTEM;
                     }
-                    else if (TvmlSpecText1 == "$")//many contents TVML content
+                    else if (specPart == "$")//many contents TVML content
                     {
                         doittmpl[i].parameter[j].cval = string.Empty;
                         doittmpl[i].parameter[j].type = E_PARSER_PARAMETER_TYPE.EPPT_STRING;
                     }
                     else// standing
                     {
-                        doittmpl[i].parameter[j].cval = TvmlSpecText1;
+                        doittmpl[i].parameter[j].cval = specPart;
                         doittmpl[i].parameter[j].type = E_PARSER_PARAMETER_TYPE.EPPT_STRING;
                     }
 
