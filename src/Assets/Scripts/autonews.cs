@@ -60,11 +60,11 @@ public class autonews : MonoBehaviour {
 		foreach (Match m in Regex.Matches(intext, "<item>(.*?)</item>", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
 			if (i >= title.Length) break;
 
-			string tmpstr1 = m.Groups[1].Value; //<item></item>のそれぞれの中に収められている<item>～</item>を抜き出す
+			string item = m.Groups[1].Value; //<item></item>のそれぞれの中に収められている<item>～</item>を抜き出す
 
-			Match t = Regex.Match(tmpstr1, "<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase); //<title>*</title>を取り出す
+			Match t = Regex.Match(item, "<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase); //<title>*</title>を取り出す
 
-			Match img = Regex.Match(tmpstr1, "<media:content(.*?)url\\s*=\\s*\"(.*?)\"\\s*.*?>", RegexOptions.Singleline | RegexOptions.IgnoreCase); //<media:content url="11"
+			Match img = Regex.Match(item, "<media:content(.*?)url\\s*=\\s*\"(.*?)\"\\s*.*?>", RegexOptions.Singleline | RegexOptions.IgnoreCase); //<media:content url="11"
 
 			title[i] = escapeTvml(t.Groups[1].Value);
 			image[i] = escapeTvml(img.Groups[2].Value);
