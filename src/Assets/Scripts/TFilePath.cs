@@ -58,26 +58,25 @@ public class TFilePath : MonoBehaviour
 		
 		
 		case TFILE_TYPE.LOCALFILE:
-			string newpath2 = Regex.Replace(filepath, @"\\", "/");
-			if (!Path.IsPathRooted(newpath2))
+			string localpath = Regex.Replace(filepath, @"\\", "/");
+			if (!Path.IsPathRooted(localpath))
 			{
-				string tmppath = Path.GetFullPath(newpath2);
-				if (!File.Exists(tmppath))
+				string fullpath = Path.GetFullPath(localpath);
+				if (!File.Exists(fullpath))
 				{
-					newpath2 = datasearchpath + "/" + newpath2;
+					localpath = datasearchpath + "/" + localpath;
 				}
 				else
 				{
-					newpath2 = tmppath;
+					localpath = fullpath;
 				}
 			}
-			filename = "file:///" + newpath2;
+			filename = "file:///" + localpath;
 			break;
 		
 		
 		case TFILE_TYPE.RESOURCE:
-			string newpath3 = Regex.Replace(filepath, @"\\", "/");
-			filename = newpath3;
+			filename = Regex.Replace(filepath, @"\\", "/");
 			break;
 		}
 		
