@@ -84,7 +84,7 @@ public class tvmlplayer : MonoBehaviour {
 		teg.initialize ();
 
 		float frw = wwidth - 30;
-		teg.setPlayerViewPortRect (15 / (float)wwidth, 40 / (float)wheight, frw / wwidth, (float)frw * 9 / 16 / wheight); // フレームの座標とサイズ　正規化座標
+		teg.setPlayerViewPortRect (15 / (float)wwidth, 40 / (float)wheight, frw / wwidth, frw * 9 / 16 / wheight); // フレームの座標とサイズ　正規化座標
 
 		btnx = 15;
 		btny = wheight - 30;
