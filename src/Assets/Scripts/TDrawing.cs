@@ -146,8 +146,8 @@ public class TDrawing : MonoBehaviour
         DrawingInstance.AddComponent<GUITexture>();
         DrawingInstance.GetComponent<GUITexture>().texture = BaseTexture;
 
-        float directio;
-        float height;
+        float offsetX;
+        float offsetY;
         Color color;
         TextAnchor align;
 
@@ -388,10 +388,10 @@ public class TDrawing : MonoBehaviour
                 //border,offsetを算出
                 DrawingHelper.DrawingAccessories.GetAlign(DA.align,
                                         X, Y, Width, Height,
-                                        out directio, out height, out align);
+                                        out offsetX, out offsetY, out align);
 
                 DrawingText.GetComponent<GUIText>().anchor = align;
-                DrawingText.GetComponent<GUIText>().pixelOffset = new Vector2(directio, height);
+                DrawingText.GetComponent<GUIText>().pixelOffset = new Vector2(offsetX, offsetY);
 
                 //Colorを算出する //Tone=HalfTone
                 DrawingHelper.DrawingAccessories.GetColorWithTone(DA.basecolor, DA.halftone,
