@@ -1161,15 +1161,15 @@ public class TDrawing : MonoBehaviour
         TransparentStr = ParseStr;
 
         //曖昧さの除去
-        float ResultDouble = 0;
+        float Result = 0;
 
-        if (!float.TryParse(TransparentStr, out ResultDouble))
+        if (!float.TryParse(TransparentStr, out Result))
         {
             //floatにparseError処理
-            ResultDouble = 0;
+            Result = 0;
         }
 
-        return ResultDouble;
+        return Result;
     }
 
     public void Display(string Switch)
