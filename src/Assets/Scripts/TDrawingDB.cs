@@ -375,10 +375,10 @@ public class TDrawingDB : MonoBehaviour
 			DrawingAttribute.type = Type;
 		}
 		
-		int ddd = 0;
-		int.TryParse(Layer, out ddd);
+		int layerNumber = 0;
+		int.TryParse(Layer, out layerNumber);
 		
-		if((ddd <= 0) || Layer == null)
+		if((layerNumber <= 0) || Layer == null)
 		{
 			if(string.IsNullOrEmpty(Parent))
 			{
