@@ -486,18 +486,18 @@ public class TDrawingDB : MonoBehaviour
 			DestroyImmediate(DrawingServer[deletedrawing]);
 			DrawingServer[deletedrawing] = null;		
 
-			ArrayList totallist = new ArrayList();
+			ArrayList deletedIndexes = new ArrayList();
 			for(int i = 0; i < DrawingServer.Count; i++)
 			{
 				if(DrawingServer[i] == null)
 				{
-					totallist.Add(i);
+					deletedIndexes.Add(i);
 				}
 			}
 			
-			for(int i = totallist.Count - 1; i >= 0; i--)
+			for(int i = deletedIndexes.Count - 1; i >= 0; i--)
 			{
-				DrawingServer.RemoveAt((int)totallist[i]);
+				DrawingServer.RemoveAt((int)deletedIndexes[i]);
 			}
 		}
 	}
