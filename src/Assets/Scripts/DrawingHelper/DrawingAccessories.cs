@@ -47,7 +47,7 @@ namespace DrawingHelper {
         public static void GetTextWithAttribute(string OrginalText, GameObject DrawingText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
             TextAndAttribute textAndAttribute = GetTagKeyAndValue(OrginalText);
 
-            SetTextCompressor(textAndAttribute, DrawingText, DrawingInstance, ref FontSize, out EditedSetText, out BorderObjects);
+            ApplyTextAndAttribute(textAndAttribute, DrawingText, DrawingInstance, ref FontSize, out EditedSetText, out BorderObjects);
         }
 
         public static void GetOverText(string OverText, GameObject DrawingText, GameObject DrawingInstance, out GameObject EditedSetText) {
@@ -182,7 +182,7 @@ namespace DrawingHelper {
             return FontSize;
         }
 
-        public static void SetTextCompressor(TextAndAttribute textAndAttribute, GameObject SetText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
+        public static void ApplyTextAndAttribute(TextAndAttribute textAndAttribute, GameObject SetText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
             var ResultColor = (Color)new Color32(0, 0, 0, 40);
             byte Alpha = (byte)225, r = Alpha, g = Alpha, b = Alpha;
 
