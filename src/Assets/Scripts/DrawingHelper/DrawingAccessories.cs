@@ -184,7 +184,7 @@ namespace DrawingHelper {
 
         public static void ApplyTextAndAttribute(TextAndAttribute textAndAttribute, GameObject SetText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
             var ResultColor = (Color)new Color32(0, 0, 0, 40);
-            byte Alpha = (byte)225, r = Alpha, g = Alpha, b = Alpha;
+            byte Alpha = 225, r = Alpha, g = Alpha, b = Alpha;
 
             BorderObjects = new System.Collections.ArrayList();
 
@@ -194,12 +194,12 @@ namespace DrawingHelper {
 
             ///--DrawingText.attribute--///--Beg--///
             for (int RootTagCounter = 0; RootTagCounter < textAndAttribute.Tags.Count; RootTagCounter++) {
-                string TagRootName = (string)textAndAttribute.Tags[RootTagCounter].TagName;
+                string TagRootName = textAndAttribute.Tags[RootTagCounter].TagName;
 
                 if (TagRootName == "font") {
                     for (int TagPropertyCounter = 0; TagPropertyCounter < textAndAttribute.Tags[RootTagCounter].Key.Count; TagPropertyCounter++) {
-                        string TagPropertyKey = (string)textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
-                        string TagPropertyValue = (string)textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
+                        string TagPropertyKey = textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
+                        string TagPropertyValue = textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
 
                         if (TagPropertyKey == "name" || TagPropertyKey == "face") {
                             Font f = (Font)Resources.Load("Fonts/" + TagPropertyValue);
@@ -262,8 +262,8 @@ namespace DrawingHelper {
                     Color ResultBorderColor = Color.black;
 
                     for (int TagPropertyCounter = 0; TagPropertyCounter < textAndAttribute.Tags[RootTagCounter].Key.Count; TagPropertyCounter++) {
-                        string SubTagRootName = (string)textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
-                        string SubTagPropertyValue = (string)textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
+                        string SubTagRootName = textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
+                        string SubTagPropertyValue = textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
 
                         if (SubTagRootName == "color") {
                             ResultBorderColor = GetColor(SubTagPropertyValue);
@@ -500,7 +500,7 @@ namespace DrawingHelper {
 
         private static Color GetColorForText(string R, string G, string B) {
             var ResultColor = (Color)new Color32(0, 0, 0, 40);
-            byte Alpha = (byte)225, r = Alpha, g = Alpha, b = Alpha;
+            byte Alpha = 225, r = Alpha, g = Alpha, b = Alpha;
 
             for (int forcount = 0; forcount < 3; forcount++) {
                 if (forcount == 0) {
