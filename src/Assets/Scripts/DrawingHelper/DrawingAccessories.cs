@@ -262,27 +262,27 @@ namespace DrawingHelper {
                     Color ResultBorderColor = Color.black;
 
                     for (int TagPropertyCounter = 0; TagPropertyCounter < textAndAttribute.Tags[RootTagCounter].Key.Count; TagPropertyCounter++) {
-                        string SubTagRootName = textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
+                        string SubTagPropertyKey = textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
                         string SubTagPropertyValue = textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
 
-                        if (SubTagRootName == "color") {
+                        if (SubTagPropertyKey == "color") {
                             ResultBorderColor = GetColor(SubTagPropertyValue);
                         }
-                        else if (SubTagRootName == "r") {
+                        else if (SubTagPropertyKey == "r") {
                             float dbr = 0;
                             float.TryParse(SubTagPropertyValue, out dbr);
                             dbr = 255 * Mathf.Min(dbr, 1) / 1;
                             r = (byte)dbr;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
-                        else if (SubTagRootName == "g") {
+                        else if (SubTagPropertyKey == "g") {
                             float dbg = 0;
                             float.TryParse(SubTagPropertyValue, out dbg);
                             dbg = 255 * Mathf.Min(dbg, 1) / 1;
                             g = (byte)dbg;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
-                        else if (SubTagRootName == "b") {
+                        else if (SubTagPropertyKey == "b") {
                             float dbb = 0;
                             float.TryParse(SubTagPropertyValue, out dbb);
                             dbb = 255 * Mathf.Min(dbb, 1) / 1;
@@ -290,7 +290,7 @@ namespace DrawingHelper {
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
 
-                        else if (SubTagRootName == "width") {
+                        else if (SubTagPropertyKey == "width") {
                             int BorderWidth = 0;
 
                             if (!int.TryParse(SubTagPropertyValue, out BorderWidth)) {
