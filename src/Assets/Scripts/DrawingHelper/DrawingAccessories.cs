@@ -233,25 +233,25 @@ namespace DrawingHelper {
                             SetText.GetComponent<GUIText>().material.color = ResultColor;
                         }
                         else if (TagPropertyKey == "g") {
-                            float dbr = 0;
-                            float.TryParse(TagPropertyValue, out dbr);
-                            if (dbr > 1) {
-                                dbr = 1;
+                            float dbg = 0;
+                            float.TryParse(TagPropertyValue, out dbg);
+                            if (dbg > 1) {
+                                dbg = 1;
                             }
 
-                            dbr = 255 * dbr / 1;
-                            g = (byte)dbr;
+                            dbg = 255 * dbg / 1;
+                            g = (byte)dbg;
                             ResultColor = new Color32(r, g, b, 225);
                             SetText.GetComponent<GUIText>().material.color = ResultColor;
                         }
                         else if (TagPropertyKey == "b") {
-                            float dbr = 0;
-                            float.TryParse(TagPropertyValue, out dbr);
-                            if (dbr > 1) {
-                                dbr = 1;
+                            float dbb = 0;
+                            float.TryParse(TagPropertyValue, out dbb);
+                            if (dbb > 1) {
+                                dbb = 1;
                             }
-                            dbr = 255 * dbr / 1;
-                            b = (byte)dbr;
+                            dbb = 255 * dbb / 1;
+                            b = (byte)dbb;
                             ResultColor = new Color32(r, g, b, 225);
                             SetText.GetComponent<GUIText>().material.color = ResultColor;
                         }
