@@ -568,7 +568,7 @@ namespace DrawingHelper {
 
             string[] StepOne = TextWithString.Split('>');
             int StepOneCount = (StepOne.Length - 1) / 2;
-            string BorderProperty = string.Empty;
+            string PropertyValue = string.Empty;
 
             for (int i = 0; i < StepOneCount; i++) {
                 Tag tag = new Tag();
@@ -613,13 +613,13 @@ namespace DrawingHelper {
 
                     string strDBufferSubValue = DBufferString.Substring(DBufferString.IndexOf('\'') + 1).Trim();
                     if ((index = strDBufferSubValue.IndexOf('\'')) > -1) {
-                        BorderProperty = strDBufferSubValue.Substring(0, index).Trim();
+                        PropertyValue = strDBufferSubValue.Substring(0, index).Trim();
                     }
 
-                    if (string.IsNullOrEmpty(BorderProperty) && SubKey == "color") {
-                        BorderProperty = "#FFFFFF";
+                    if (string.IsNullOrEmpty(PropertyValue) && SubKey == "color") {
+                        PropertyValue = "#FFFFFF";
                     }
-                    tag.Value.Add(BorderProperty);
+                    tag.Value.Add(PropertyValue);
 
                     DBufferString = strDBufferSubValue.Substring(strDBufferSubValue.IndexOf('\'') + 1).Trim();
 
