@@ -600,9 +600,9 @@ namespace DrawingHelper {
                 } else {
                     DBufferString = string.Empty;
                 }
-                int whilecount = DBufferString.Split('=').Length - 1;
-                int whilecounter = 0;
-                while (whilecounter < whilecount) {
+                int propertyCount = DBufferString.Split('=').Length - 1;
+                int propertyCounter = 0;
+                while (propertyCounter < propertyCount) {
                     string SubKey = string.Empty;
                     if ((index = DBufferString.IndexOf('=')) > -1) {
                         SubKey = DBufferString.Substring(0, index).Trim();
@@ -626,7 +626,7 @@ namespace DrawingHelper {
                     if (string.IsNullOrEmpty(DBufferString)) {
                         Result.Tags.Add(tag);
                     }
-                    whilecounter++;
+                    propertyCounter++;
                 }
 
                 string _BufferString = StepOne[StepOneCount].Trim();
