@@ -350,13 +350,13 @@ public class tvmlparser : MonoBehaviour
         //「=」があるかどうかチェック
         int eqpos = Parameter.IndexOf('=');
         //「,」があるかどうかチェック
-        int dotpos = Parameter.IndexOf(',');
+        int commapos = Parameter.IndexOf(',');
 
         //「=」がないときとか、「=」のほうが「,」より後にあったらfalseを返す
-        if(dotpos==-1)
-            dotpos = eqpos + 1;
+        if(commapos==-1)
+            commapos = eqpos + 1;
 
-        if(eqpos > dotpos || eqpos==-1)
+        if(eqpos > commapos || eqpos==-1)
         {
             if(!string.IsNullOrEmpty(Parameter))
             TError.Log(gameObject, string.Format("Parse Error : \r\ntvml:{0}\r\nError : \r\nParameter Name「{1}」 is not correct parameter name.", OneLineTvmlScript, Parameter));
@@ -369,7 +369,7 @@ public class tvmlparser : MonoBehaviour
     {
         pval = string.Empty;
         next = string.Empty;
-        int dotpos;
+        int commapos;
         int endpos;
         if( parameter.StartsWith("\"") )
         {
@@ -378,9 +378,9 @@ public class tvmlparser : MonoBehaviour
             {
                 pval = tmp.Substring(0,endpos).Trim();
                 tmp = tmp.Substring(endpos+1).Trim();
-                if( (dotpos=tmp.IndexOf( ',' ))!=-1 )
+                if( (commapos=tmp.IndexOf( ',' ))!=-1 )
                 {
-                    next = tmp.Substring(dotpos + 1).Trim();
+                    next = tmp.Substring(commapos + 1).Trim();
                 }
                 else
                 {
@@ -391,11 +391,11 @@ public class tvmlparser : MonoBehaviour
             }
         }
 
-        else if( (dotpos = parameter.IndexOf(',')) != -1)
+        else if( (commapos = parameter.IndexOf(',')) != -1)
         {
 
-            pval = parameter.Substring(0,dotpos).Trim();
-            next = parameter.Substring (dotpos+1).Trim();
+            pval = parameter.Substring(0,commapos).Trim();
+            next = parameter.Substring (commapos+1).Trim();
         }
         else 
         {
