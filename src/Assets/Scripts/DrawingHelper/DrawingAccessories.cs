@@ -47,7 +47,7 @@ namespace DrawingHelper {
         public static void GetTextWithAttribute(string OrginalText, GameObject DrawingText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
             TextAndAttribute textAndAttribute = GetTagKeyAndValue(OrginalText);
 
-            SetTextCompressor(textAndAttribute, DrawingText, DrawingInstance, ref FontSize, out EditedSetText, out BorderObjects);
+            ApplyTextAndAttribute(textAndAttribute, DrawingText, DrawingInstance, ref FontSize, out EditedSetText, out BorderObjects);
         }
 
         public static void GetOverText(string OverText, GameObject DrawingText, GameObject DrawingInstance, out GameObject EditedSetText) {
@@ -182,9 +182,9 @@ namespace DrawingHelper {
             return FontSize;
         }
 
-        public static void SetTextCompressor(TextAndAttribute textAndAttribute, GameObject SetText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
+        public static void ApplyTextAndAttribute(TextAndAttribute textAndAttribute, GameObject SetText, GameObject DrawingInstance, ref string FontSize, out GameObject EditedSetText, out System.Collections.ArrayList BorderObjects) {
             var ResultColor = (Color)new Color32(0, 0, 0, 40);
-            byte Alpha = (byte)225, r = Alpha, g = Alpha, b = Alpha;
+            byte Alpha = 225, r = Alpha, g = Alpha, b = Alpha;
 
             BorderObjects = new System.Collections.ArrayList();
 
@@ -194,12 +194,12 @@ namespace DrawingHelper {
 
             ///--DrawingText.attribute--///--Beg--///
             for (int RootTagCounter = 0; RootTagCounter < textAndAttribute.Tags.Count; RootTagCounter++) {
-                string TagRootName = (string)textAndAttribute.Tags[RootTagCounter].TagName;
+                string TagRootName = textAndAttribute.Tags[RootTagCounter].TagName;
 
                 if (TagRootName == "font") {
                     for (int TagPropertyCounter = 0; TagPropertyCounter < textAndAttribute.Tags[RootTagCounter].Key.Count; TagPropertyCounter++) {
-                        string TagPropertyKey = (string)textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
-                        string TagPropertyValue = (string)textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
+                        string TagPropertyKey = textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
+                        string TagPropertyValue = textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
 
                         if (TagPropertyKey == "name" || TagPropertyKey == "face") {
                             Font f = (Font)Resources.Load("Fonts/" + TagPropertyValue);
@@ -233,25 +233,25 @@ namespace DrawingHelper {
                             SetText.GetComponent<GUIText>().material.color = ResultColor;
                         }
                         else if (TagPropertyKey == "g") {
-                            float dbr = 0;
-                            float.TryParse(TagPropertyValue, out dbr);
-                            if (dbr > 1) {
-                                dbr = 1;
+                            float dbg = 0;
+                            float.TryParse(TagPropertyValue, out dbg);
+                            if (dbg > 1) {
+                                dbg = 1;
                             }
 
-                            dbr = 255 * dbr / 1;
-                            g = (byte)dbr;
+                            dbg = 255 * dbg / 1;
+                            g = (byte)dbg;
                             ResultColor = new Color32(r, g, b, 225);
                             SetText.GetComponent<GUIText>().material.color = ResultColor;
                         }
                         else if (TagPropertyKey == "b") {
-                            float dbr = 0;
-                            float.TryParse(TagPropertyValue, out dbr);
-                            if (dbr > 1) {
-                                dbr = 1;
+                            float dbb = 0;
+                            float.TryParse(TagPropertyValue, out dbb);
+                            if (dbb > 1) {
+                                dbb = 1;
                             }
-                            dbr = 255 * dbr / 1;
-                            b = (byte)dbr;
+                            dbb = 255 * dbb / 1;
+                            b = (byte)dbb;
                             ResultColor = new Color32(r, g, b, 225);
                             SetText.GetComponent<GUIText>().material.color = ResultColor;
                         }
@@ -262,27 +262,27 @@ namespace DrawingHelper {
                     Color ResultBorderColor = Color.black;
 
                     for (int TagPropertyCounter = 0; TagPropertyCounter < textAndAttribute.Tags[RootTagCounter].Key.Count; TagPropertyCounter++) {
-                        string SubTagRootName = (string)textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
-                        string SubTagPropertyValue = (string)textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
+                        string SubTagPropertyKey = textAndAttribute.Tags[RootTagCounter].Key[TagPropertyCounter];
+                        string SubTagPropertyValue = textAndAttribute.Tags[RootTagCounter].Value[TagPropertyCounter];
 
-                        if (SubTagRootName == "color") {
+                        if (SubTagPropertyKey == "color") {
                             ResultBorderColor = GetColor(SubTagPropertyValue);
                         }
-                        else if (SubTagRootName == "r") {
+                        else if (SubTagPropertyKey == "r") {
                             float dbr = 0;
                             float.TryParse(SubTagPropertyValue, out dbr);
                             dbr = 255 * Mathf.Min(dbr, 1) / 1;
                             r = (byte)dbr;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
-                        else if (SubTagRootName == "g") {
+                        else if (SubTagPropertyKey == "g") {
                             float dbg = 0;
                             float.TryParse(SubTagPropertyValue, out dbg);
                             dbg = 255 * Mathf.Min(dbg, 1) / 1;
                             g = (byte)dbg;
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
-                        else if (SubTagRootName == "b") {
+                        else if (SubTagPropertyKey == "b") {
                             float dbb = 0;
                             float.TryParse(SubTagPropertyValue, out dbb);
                             dbb = 255 * Mathf.Min(dbb, 1) / 1;
@@ -290,7 +290,7 @@ namespace DrawingHelper {
                             ResultBorderColor = new Color32(r, g, b, 225);
                         }
 
-                        else if (SubTagRootName == "width") {
+                        else if (SubTagPropertyKey == "width") {
                             int BorderWidth = 0;
 
                             if (!int.TryParse(SubTagPropertyValue, out BorderWidth)) {
@@ -500,7 +500,7 @@ namespace DrawingHelper {
 
         private static Color GetColorForText(string R, string G, string B) {
             var ResultColor = (Color)new Color32(0, 0, 0, 40);
-            byte Alpha = (byte)225, r = Alpha, g = Alpha, b = Alpha;
+            byte Alpha = 225, r = Alpha, g = Alpha, b = Alpha;
 
             for (int forcount = 0; forcount < 3; forcount++) {
                 if (forcount == 0) {
@@ -568,7 +568,7 @@ namespace DrawingHelper {
 
             string[] StepOne = TextWithString.Split('>');
             int StepOneCount = (StepOne.Length - 1) / 2;
-            string BorderProperty = string.Empty;
+            string PropertyValue = string.Empty;
 
             for (int i = 0; i < StepOneCount; i++) {
                 Tag tag = new Tag();
@@ -600,9 +600,9 @@ namespace DrawingHelper {
                 } else {
                     DBufferString = string.Empty;
                 }
-                int whilecount = DBufferString.Split('=').Length - 1;
-                int whilecounter = 0;
-                while (whilecounter < whilecount) {
+                int propertyCount = DBufferString.Split('=').Length - 1;
+                int propertyCounter = 0;
+                while (propertyCounter < propertyCount) {
                     string SubKey = string.Empty;
                     if ((index = DBufferString.IndexOf('=')) > -1) {
                         SubKey = DBufferString.Substring(0, index).Trim();
@@ -613,20 +613,20 @@ namespace DrawingHelper {
 
                     string strDBufferSubValue = DBufferString.Substring(DBufferString.IndexOf('\'') + 1).Trim();
                     if ((index = strDBufferSubValue.IndexOf('\'')) > -1) {
-                        BorderProperty = strDBufferSubValue.Substring(0, index).Trim();
+                        PropertyValue = strDBufferSubValue.Substring(0, index).Trim();
                     }
 
-                    if (string.IsNullOrEmpty(BorderProperty) && SubKey == "color") {
-                        BorderProperty = "#FFFFFF";
+                    if (string.IsNullOrEmpty(PropertyValue) && SubKey == "color") {
+                        PropertyValue = "#FFFFFF";
                     }
-                    tag.Value.Add(BorderProperty);
+                    tag.Value.Add(PropertyValue);
 
                     DBufferString = strDBufferSubValue.Substring(strDBufferSubValue.IndexOf('\'') + 1).Trim();
 
                     if (string.IsNullOrEmpty(DBufferString)) {
                         Result.Tags.Add(tag);
                     }
-                    whilecounter++;
+                    propertyCounter++;
                 }
 
                 string _BufferString = StepOne[StepOneCount].Trim();
