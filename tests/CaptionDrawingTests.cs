@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Captions, supers, titles, 2D drawings and the background colour, played through the interative scene.
-public class T5Tests
+public class CaptionDrawingTests
 {
 	const string Bob = "character: openmodel(model=bob, filename=Characters/Bob/Bob)\ncharacter: casting(name=A, model=bob)\ncharacter: setvoice(name=A)\n";
 	const string Base = "drawing: openbase(name=B, x=0%, y=0%, height=30%, width=40%, color=#0000ff)\n";

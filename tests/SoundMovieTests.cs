@@ -5,9 +5,9 @@ using UnityEngine;
 using Xunit;
 
 // sound:, movie:, webcam: and the movie and webcam plates, through the interative scene.
-public class T4Tests
+public class SoundMovieTests
 {
-	static readonly string Dir = Path.Combine(Path.GetTempPath(), "t4data");
+	static readonly string Dir = Path.Combine(Path.GetTempPath(), "soundmoviedata");
 
 	// A silent mono 16-bit WAV of the given length.
 	static string Wav(string name, float seconds)

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // character: commands through the interative scene (TestScene), on the placeholder Bob.
-public class T3Tests
+public class CharacterTests
 {
 	const string Bob = "character: openmodel(model=bob, filename=Characters/Bob/Bob)\n";
 	const string CastA = Bob + "character: casting(name=A, model=bob)\n";
@@ -92,7 +92,7 @@ public class T3Tests
 	[Fact]
 	public void TalkfilePlaysTheFileWithLipsyncAndEnds()
 	{
-		string wav = Path.GetFullPath(Path.Combine(Application.dataPath, "../../tests/data/t3/hello.wav"));
+		string wav = Path.GetFullPath(Path.Combine(Application.dataPath, "../../tests/data/hello.wav"));
 		tvmlengine e = TestScene.Play(CastA + "character: talkfile(name=A, filename=\"" + wav + "\", wait=yes)\n");
 		TCharacter a = null;
 		Assert.True(TestScene.RunUntil(() => (a = Chara("A")) != null && a.getStatusTalk(), 2) >= 0);
@@ -298,7 +298,7 @@ public class T3Tests
 	[Fact]
 	public void ModelsLoadPastFaultsInAPropertyFile()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "t3odd.bundle"), bob = Path.Combine(Application.dataPath, "Resources/Characters/Bob/Bob");
+		string dir = Path.Combine(Path.GetTempPath(), "oddbob.bundle"), bob = Path.Combine(Application.dataPath, "Resources/Characters/Bob/Bob");
 		Directory.CreateDirectory(dir);
 		File.Copy(bob + ".prefab", Path.Combine(dir, "Bob.prefab"), true);
 		File.WriteAllText(Path.Combine(dir, "Bob.xml"), File.ReadAllText(bob + ".xml")

@@ -3,14 +3,14 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// T2: the engine's start, the camera:, light:, set: and prop: commands and the main loop rules,
+// The engine's start, the camera:, light:, set: and prop: commands and the main loop rules,
 // played through the interative scene (TestScene.Play) and read back from the objects and the log file.
-public class T2Tests
+public class EngineTests
 {
 	const string Cam = "camera: position(name=c1, x=0, y=1, z=5, ry=180)\ncamera: switch(name=c1)\n";
 	const string Box = "prop: openmodel(name=box, filename=Setprops/newnormal/newnormal)\n";
 
-	static string Data { get { return Path.Combine(Path.GetTempPath(), "t2data"); } }
+	static string Data { get { return Path.Combine(Path.GetTempPath(), "enginedata"); } }
 
 	// a 4x2 PNG
 	static string Png()

@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 // The three front ends (tvmlplayer, autonews, interative), camera auto-switching and developper:runmethod.
-public class T6Tests
+public class FrontEndTests
 {
 	const string Bob = "character: openmodel(model=bob, filename=Characters/Bob/Bob)\n";
 
@@ -35,7 +35,7 @@ public class T6Tests
 	// What the file dialog leaves behind when a file is chosen (the dialog itself needs a person).
 	static tvmlplayer Load(string script)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "t6-scripts");
+		string dir = Path.Combine(Path.GetTempPath(), "frontend-scripts");
 		Directory.CreateDirectory(dir);
 		File.Copy(Application.dataPath + "/Resources/Draw/clear.png", Path.Combine(dir, "pic.png"), true);
 		string file = Path.Combine(dir, "play.tvml");
